@@ -48,7 +48,7 @@ internal class ASVLogic
 
         // m_MV_Factor is still 0 here, so the target computed below is 0 until the MINVOL_PC value
         // changes.
-        setParam_PercentMinVol(m_ParameterLogic.ActiveVentilationMode.getControl(ModeControlID.MINVOL_PC.ToString()));
+        setParam_PercentMinVol(m_ParameterLogic.ActiveVentilationMode.getControl(UnityID.CTL_UID[(int)ModeControlID.MINVOL_PC]));
 
         updateMVTarget();
     }
@@ -89,7 +89,7 @@ internal class ASVLogic
 
     private void updateMVPercent()
     {
-        ControlledParameter param = m_ParameterLogic.ActiveVentilationMode.getControl(ModeControlID.MINVOL_PC.ToString());
+        ControlledParameter param = m_ParameterLogic.ActiveVentilationMode.getControl(UnityID.CTL_UID[(int)ModeControlID.MINVOL_PC]);
 
         if (param != null)
         {
@@ -129,7 +129,7 @@ internal class ASVLogic
                 case StartupControlID.ACTIVEMODE:
                     // A mode switch changes which MINVOL_PC parameter exists, so the handler is
                     // moved before the value is read.
-                    setParam_PercentMinVol(m_ParameterLogic.ActiveVentilationMode.getControl(ModeControlID.MINVOL_PC.ToString()));
+                    setParam_PercentMinVol(m_ParameterLogic.ActiveVentilationMode.getControl(UnityID.CTL_UID[(int)ModeControlID.MINVOL_PC]));
                     updateMVPercent();
                     break;
             }

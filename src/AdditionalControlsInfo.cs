@@ -105,7 +105,7 @@ public class AdditionalControlsInfo : MonoBehaviour
     {
         if(display)
         {
-            ResolveModeChange(b_isVirtual ? VentilatorLogic.Instance.activeModeName : VentilatorLogic.Instance.virtualModeName);
+            ResolveModeChange(b_isVirtual ? VentilatorLogic.Instance.virtualModeName : VentilatorLogic.Instance.activeModeName);
         }
         else
         {

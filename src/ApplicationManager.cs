@@ -288,9 +288,6 @@ public class ApplicationManager : MonoBehaviour
             StopCoroutine(cor_LoginCoroutine);
         }
 
-        // The trial flag is cleared before the login result arrives, which also ends the trial
-        // text loop on its next pass.
-        MANAGER_UserManagement.Instance.b_isTrialVersion = false;
         cor_LoginCoroutine = StartCoroutine(MANAGER_UserManagement.Instance.OnLoginCoroutine((value) =>
         {
             if (value.Key)
@@ -335,6 +332,9 @@ public class ApplicationManager : MonoBehaviour
                     MANAGER_UserManagement.Instance.CurrentUser = new Object_User(data);
                 }
 
+                // The trial flag is cleared only once the login succeeded, which also ends the trial
+                // text loop on its next pass.
+                MANAGER_UserManagement.Instance.b_isTrialVersion = false;
                 Utils.FadeTargetCanvasGroup_SmootherStep(cgr_trialExpiredMenu, 0.35f, 0.0f, false, false, true);
                 Utils.FadeTargetCanvasGroup_SmootherStep(cgr_miniLoginMenu, 0.35f, 0.0f, false, false, true);
                 EventSystemExtension.TriggerChangeTimeScale(1);

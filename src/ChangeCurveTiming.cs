@@ -72,13 +72,13 @@ public class ChangeCurveTiming : MonoBehaviour
 
 	public float ParseSecondsString(string seconds)
 	{
-		// Expects labels like "7 s". Parsing uses the current culture's decimal separator, and
-		// text that does not parse falls back to the default width of 11 or 7 seconds.
+		// Expects labels like "7 s" or "5.5 s" (point as decimal separator in every culture); text
+		// that does not parse falls back to the default width of 11 or 7 seconds.
 		string secondsOnly = seconds.Replace(" s", string.Empty);
 
         float output;
 
-        if (float.TryParse(secondsOnly, out output)) {
+        if (float.TryParse(secondsOnly, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out output)) {
             return output;
         }
 

@@ -261,7 +261,7 @@ public abstract class ControlledParameter : Parameter
         m_modes = modes;
         m_siblings = siblings;
         m_name = name;
-        m_labelID = this.LabelID;
+        m_labelID = labelId;
 
         // The top bit of the modes mask makes the parameter active from the start.
         if ((m_modes & 0x80000000u) != 0)

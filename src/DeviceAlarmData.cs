@@ -39,7 +39,19 @@ public class DeviceAlarmData
         /// <summary>
         /// Marks the number of IDs, 22. Items should hold exactly this many entries.
         /// </summary>
-        _COUNT
+        _COUNT,
+
+        /// <summary>
+        /// Tool event ids, never used for a DeviceAlarm: the ToolsEvent ids, so the tool events
+        /// get their labels.
+        /// </summary>
+        PVTOOL_PRESSED = ToolsEvent.ID_PVTOOL_START,
+        PVTOOL_EXPIRED = ToolsEvent.ID_PVTOOL_END,
+        PVTOOL_CANCELLED = ToolsEvent.ID_PVTOOL_CANCELLED,
+        INSPHOLD_PRESSED = ToolsEvent.ID_INSPHOLD_START,
+        INSPHOLD_EXPIRED = ToolsEvent.ID_INSPHOLD_END,
+        EXPHOLD_PRESSED = ToolsEvent.ID_EXPHOLD_START,
+        EXPHOLD_EXPIRED = ToolsEvent.ID_EXPHOLD_END
     }
 
     public AlarmID ID;

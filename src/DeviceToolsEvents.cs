@@ -21,7 +21,7 @@ public abstract class ToolsEvent : DeviceEvent {
 
 public class ToolStartedEvent : ToolsEvent
 {
-    public ToolStartedEvent(int id) : base(id) {
+    public ToolStartedEvent(DeviceAlarmData.AlarmID id) : base((int)id) {
 
     }
 
@@ -49,7 +49,7 @@ public class ToolStartedEvent : ToolsEvent
 public class ToolEndedEvent : ToolsEvent
 {
     float m_duration;
-    public ToolEndedEvent(int id, float duration) : base(id)
+    public ToolEndedEvent(DeviceAlarmData.AlarmID id, float duration) : base((int)id)
     {
         m_duration = duration;
     }
@@ -77,7 +77,7 @@ public class ToolEndedEvent : ToolsEvent
 
 public class ToolCancelledEvent : ToolsEvent
 {
-    public ToolCancelledEvent(int id) : base(id)
+    public ToolCancelledEvent(DeviceAlarmData.AlarmID id) : base((int)id)
     {
 
     }

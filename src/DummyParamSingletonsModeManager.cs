@@ -657,7 +657,7 @@ public class DummyParamSingletonsModeManager
     /// <summary>
     /// "NID" stands in for the text when the ID is missing.
     /// </summary>
-    public string ReturnNewValue(string unity_ID, bool bVirt)
+    public string ReturnNewValue(string unity_ID, bool bVirt = false)
     {
         ControlledParameter p = null;
 
@@ -764,7 +764,7 @@ public class DummyParamSingletonsModeManager
     }
 
     // populate Tri-Panel 
-    public bool IsParamActive(string unity_ID, bool bVirt)
+    public bool IsParamActive(string unity_ID, bool bVirt = false)
     {
         // A parameter counts as active when the chosen mode has a control for it.
         if (!bVirt)

@@ -21,10 +21,10 @@ public class EmptyTrendUI : MonoBehaviour {
     public Text TimeLabel;
 
 	LayoutManager myLayoutManager; 
-    ParamFacade[] ParamFacades;
+    protected ParamFacade[] ParamFacades;
 
 	RectTransform myRectTransform;
-	float currentScale;
+	protected float currentScale;
 	RenderTexture myRenderTexture;
 	Camera myCamera;
 
@@ -34,21 +34,21 @@ public class EmptyTrendUI : MonoBehaviour {
 	float myHeight;
 	float myWidth;
 
-	Vector3 topleft; 
+	protected Vector3 topleft; 
 	Vector3 bottomright;
 	float rightLineX;
 	float baseLineY;
-	float xAxisPosY;
+	protected float xAxisPosY;
 	int yAxisLines;
 	float yAxisDelta;
 	int xAxisLines;
 	float xAxisDelta;
 	float axisLineLength;
 	Vector3 zero;
-	Vector3 curveXScale;
-	Vector3 curveYScale;
+	protected Vector3 curveXScale;
+	protected Vector3 curveYScale;
 
-	List<RectTransform> labels;
+	protected List<RectTransform> labels;
 
 	/// <summary>
 	/// The layout manager may also be fetched in CreateEmptyTrendUI, because that can run before
@@ -94,7 +94,7 @@ public class EmptyTrendUI : MonoBehaviour {
 	/// coordinates. Axis values stay zero until CalcValues has run, so every line collapses to the
 	/// origin before then.
 	/// </summary>
-	private void OnPostRender()
+	protected virtual void OnPostRender()
 	{
         GL.PushMatrix();
 
@@ -207,7 +207,7 @@ public class EmptyTrendUI : MonoBehaviour {
     /// <summary>
     /// calculates the x and y values out of the given parameters
     /// </summary>
-	private void CalcValues()
+	protected void CalcValues()
 	{
 		myHeight = myRectTransform.rect.height;
 		myWidth = myRectTransform.rect.width;
@@ -232,9 +232,9 @@ public class EmptyTrendUI : MonoBehaviour {
 		axisLineLength = myLayoutManager.AxisLineLength;
 
         zero = new Vector3(topleft.x, xAxisPosY, 0f);
-		// Pixels per second across the plotting width, with timeRange defaulting to 3600 seconds,
-		// or one hour.
-		curveXScale = new Vector3( (rightLineX - topleft.x)/(float)timeRange , 0f, 0f);
+		// Pixels per second from the first tick (timeRange ago) to the last tick (now), as the
+		// minute labels place them; timeRange defaults to 3600 seconds, or one hour.
+		curveXScale = new Vector3( (xAxisLines - 1)*xAxisDelta/(float)timeRange , 0f, 0f);
 		float minValue = 0f;
 		float maxValue = 1f;
 		// The y scale maps a fixed value range of 0 to 1 onto the full axis height.
@@ -261,7 +261,7 @@ public class EmptyTrendUI : MonoBehaviour {
     /// <summary>
     /// creates the labels for the axis as well as the name of the parameter
     /// </summary>
-	private void CreateLabels()
+	protected void CreateLabels()
 	{
 		DeleteLabels();
 
@@ -334,7 +334,7 @@ public class EmptyTrendUI : MonoBehaviour {
             if( i > 0 ) // skip first/0 value - we use 3...1 instead of 2..0
 			{
 				label = CreateLabel(myLayoutManager.Curve_LabelXAxis, new Vector2(topleft.x + (i-1)*xAxisDelta, xAxisPosY - myLayoutManager.DeltaCurveLabelX), AnchorPos.BL);
-				label.GetComponent<Text>().text = "-" + Mathf.RoundToInt((float)((xAxisLines-i)*60 /(xAxisLines - 1)));
+				label.GetComponent<Text>().text = "-" + Mathf.RoundToInt((xAxisLines-i)*timeRange/60f /(xAxisLines - 1));
 				labels.Add(label);
 			}
 		}
@@ -343,7 +343,7 @@ public class EmptyTrendUI : MonoBehaviour {
 		for( int i = 0; i < yAxisLines; ++i )  
 		{
 			label = CreateLabel(myLayoutManager.Curve_LabelYAxis, new Vector2(topleft.x - myLayoutManager.DeltaCurveLabelY, xAxisPosY + i*yAxisDelta), AnchorPos.BL);
-			// currentScale is never assigned here, so these labels all read 0.
+			// currentScale is the trend's y maximum (set by TrendUI); an empty trend reads 0.
 			label.GetComponent<Text>().text = "" + Mathf.RoundToInt((float)(i*currentScale/(float)(yAxisLines - 1)));
 			labels.Add(label);
 		}

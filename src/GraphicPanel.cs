@@ -29,8 +29,7 @@ public class Field : GraphicPanel
     public RawImage myCurrentImage;
 
     /// <summary>
-    /// Copies the availability flags from the model panel. Name, Area and MonitoringAvailable keep
-    /// their defaults.
+    /// Copies the availability flags from the model panel. Name and Area keep their defaults.
     /// </summary>
     public Field(GraphicPanel model)
     {
@@ -41,6 +40,7 @@ public class Field : GraphicPanel
         VentStatusAvailable = model.VentStatusAvailable;
         DynamicLungAvailable = model.DynamicLungAvailable;
         ASVGraphAvailable = model.ASVGraphAvailable;
+        MonitoringAvailable = model.MonitoringAvailable;
     }
 
     /// <summary>

@@ -83,14 +83,14 @@ public class LangScript : MonoBehaviour {
     }
 
     /// <summary>
-    /// Copies a fixed window of entries into serialized lists for inspection. ElementAt throws if
-    /// the dictionary is smaller than the window.
+    /// Copies a fixed window of entries into serialized lists for inspection. The window ends early
+    /// when the dictionary is smaller.
     /// </summary>
     void PopulateTempLists()
     {
         TEMPKEYS.Clear();
         TEMPVALUES.Clear();
-        for (int i = 580; i < 630; i++)
+        for (int i = 580; i < 630 && i < finalLangDict.Count; i++)
         {
             TEMPKEYS.Add(finalLangDict.ElementAt(i).Key);
             TEMPVALUES.Add(finalLangDict.ElementAt(i).Value);

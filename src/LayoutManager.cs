@@ -1879,7 +1879,8 @@ public class LayoutManager : MonoBehaviour
         }
         else if (selectedField != null)
         {
-            fieldPositionToTrendArrayPosition[selectedField.position] = arrayPosition;
+            // Keyed by the upper field of the pair, as the trend object is.
+            fieldPositionToTrendArrayPosition[selectedField.top ? selectedField.position : selectedField.position - 1] = arrayPosition;
         }
     }
 

@@ -45,9 +45,7 @@ public class LayoutUITabs : MonoBehaviour {
 
 			if (selectedFieldCollection != null)
 			{
-				// TrendsAvailable fills both the trends and the loops flag, so the loops button
-				// always matches the trends button.
-				this.ActivateAppropriateTabs(selectedFieldCollection.WaveFormsAvailable, selectedFieldCollection.TrendsAvailable, selectedFieldCollection.TrendsAvailable, selectedFieldCollection.DynamicLungAvailable);
+				this.ActivateAppropriateTabs(selectedFieldCollection.WaveFormsAvailable, selectedFieldCollection.TrendsAvailable, selectedFieldCollection.LoopsAvailable, selectedFieldCollection.DynamicLungAvailable);
 
 				if (selectedFieldCollection.currentCD != null)
 				{

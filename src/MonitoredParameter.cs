@@ -119,7 +119,7 @@ public class MonitoredParameter : IndicatedParameter
 		// m_alarms_enabled is assumed to be checked this level.
 
 		// add.26 SpO2-Special Case
-		if (m_ID == (int)VentBackend.mdl_outNum_full_set.SpO2)
+		if (m_ID == (int)VentBackend.mdl_outNum_full_set.MDL_O_SPO2)
 		{
 			// SpO2 ignores the linked lower alarm ID. High priority applies below 85 or more than
 			// 2% under the limit, e.g. limit 90 gives a high-priority alarm below 88.2 and

@@ -78,6 +78,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 		m_activeMode = new VentilationMode (this, false);
 		m_presetMode = new VentilationMode (this, true);
 		_createControls ();
+		VentBackend.UnityID.Register (m_Controls);
 		m_Controls [(int)VentBackend.ModeControlID.BACKUP_PCONTROL_MBAR] = new ControlledBackupParameter (VentBackend.ModeControlID.BACKUP_PCONTROL_MBAR, m_Controls [(int)VentBackend.ModeControlID.PCONTROL_MBAR]);
 		m_Controls [(int)VentBackend.ModeControlID.BACKUP_RATE_BPM] = new ControlledBackupParameter (VentBackend.ModeControlID.BACKUP_RATE_BPM, m_Controls [(int)VentBackend.ModeControlID.RATE_BPM]);
 		m_Controls [(int)VentBackend.ModeControlID.BACKUP_TI_SEC] = new ControlledBackupParameter (VentBackend.ModeControlID.BACKUP_TI_SEC, m_Controls [(int)VentBackend.ModeControlID.TI_SEC]);
@@ -135,6 +136,9 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 			m_Controls [(int)id].registerEventHandler (new Parameter.ChangeHandler (onModeControlChanged));
 		}
 		m_monitor.registerDeviceEventsCallback (new MonitorLogic.DeviceEventCallback (onDeviceEvent));
+		// The start IBW goes the way of an IBW change, so the IBW info value and the default
+		// spontaneous rate are set from the start.
+		onStartupControlChanged (m_Controls [(int)VentBackend.ModeControlID.IBW], ParameterEvents.VALUE);
 	}
 
 	public float getStartupValueFloat (VentBackend.StartupControlID pid)
@@ -850,16 +854,15 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 			// kg gives 12 and 10 kg gives 25.
 			m_ventilator.setDefaultSpontRR (ibw < 5.8f ? 38.0f : ibw < 8.0f ? 32.0f : ibw < 20.0f ? 25.0f : ibw < 29.9f ? 19.0f : ibw < 39.0f ? 17.0f : ibw < 59.0f ? 15.0f : 12.0f);
 		}
-		// Flag value 5 requires two ParameterEvents flags at once. Which flags these are depends
-		// on the enum values.
+		// Flag value 5 requires two ParameterEvents flags at once: VALUE | USER, a value the user
+		// changed.
 		if (ParameterEventsExtension.containsAll (events, (ParameterEvents)5)) {
 			float heightCm;
 			switch ((VentBackend.ModeControlID)sender.ID) {
 			case VentBackend.ModeControlID._FIRST:
 				heightCm = sender.GetValue ();
 				m_patientModel.setHeight_cm (heightCm, m_standBy);
-				// Setting the other height unit raises its own change event. The conversion there
-				// gives back the same centimetre value, so the loop settles after one round.
+				// Setting the other height unit is no user change, so it does not come back here.
 				m_Controls [(int)VentBackend.ModeControlID.BODYHEIGHT_INCH].SetValue (heightCm / 2.54f);
 				m_Controls [(int)VentBackend.ModeControlID.IBW].SetValue (m_patientModel.getIBW ());
 				break;
@@ -1091,17 +1094,17 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 	}
 
 	/// <summary>
-	/// mode is not read. The result depends only on whether the control is active or in the preset.
+	/// True when the control is used in the given mode (the active or the previewed one).
 	/// </summary>
 	private bool TryGetParam (VentBackend.VentModeID mode, VentBackend.ModeControlID id1)
 	{
-		return ControlledParameterStateExtension.IsActiveOrPreset (m_Controls [(int)id1].State);
+		return m_Controls [(int)id1].ControlsMode (m_timingPhilosophy, mode);
 	}
 
 	private bool TryGetParam (VentBackend.VentModeID mode, VentBackend.ModeControlID id1, out ControlledParameter param)
 	{
 		param = m_Controls [(int)id1];
-		return ControlledParameterStateExtension.IsActiveOrPreset (param.State);
+		return param.ControlsMode (m_timingPhilosophy, mode);
 	}
 
 	private bool TryGetParam (VentBackend.VentModeID mode, VentBackend.ModeControlID id1, VentBackend.ModeControlID id2, out ControlledParameter param)

@@ -98,6 +98,9 @@ public class PerformanceSetter : MonoBehaviour
                 QualitySettings.antiAliasing = Mathf.Min(qualityAASetting, maxAA);
             }
 
+            // Curves and loops drop their extra line passes as anti-aliasing goes down.
+            CurveDisplay.curCurveQuality = Mathf.Clamp(3 - qualityAASetting / 2, 0, 3);
+
             // Reset so each sample is measured independently.
             frameNum = 0;
             frameTime = 0;

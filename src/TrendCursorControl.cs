@@ -359,7 +359,7 @@ public class TrendCursorControl : MonoBehaviour
     public void OnValueChanged(float value)
     {
         // Forwards every slider change, including those made by input in Update, to the static
-        // listeners.
-        onUpdateTrendCursor(value);
+        // listeners (the trend panels shown, if any).
+        onUpdateTrendCursor?.Invoke(value);
     }
 }

@@ -29,6 +29,7 @@ public class TrendManager : MonoBehaviour {
 	        //サイズの管理はlayoutManagerに移行中
 	        myLayoutManager.allParamsToLabelIds = ParamIDsToLabels.ToArray();
 		}
+		EventSystemExtension.ChangeTrendTimeRange.AddListener(SelectTrendTimeRange);
         // CreateTrend all available 
         for(int i = 0; i < trendDefinitions.Length; ++i) {
             // Pcuff gets a storage slot under its control name but no trend object, so it never
@@ -255,6 +256,21 @@ public class TrendManager : MonoBehaviour {
         m_trends [0].SetUpdate(MonitorTrendUpdate.nop);
 	}
 	
+	private void OnDestroy() {
+		EventSystemExtension.ChangeTrendTimeRange.RemoveListener(SelectTrendTimeRange);
+	}
+
+	/// <summary>
+	/// Hands a time range picked in seconds to the monitor as the smallest of its ranges (1, 6, 12,
+	/// 24 h) that covers it.
+	/// </summary>
+	private void SelectTrendTimeRange(float seconds) {
+		MonitorLogic.TrendTime range = seconds > 43200f ? MonitorLogic.TrendTime.ONE_DAY
+			: seconds > 21600f ? MonitorLogic.TrendTime.TWELVE_HOURS
+			: seconds > 3600f ? MonitorLogic.TrendTime.SIX_HOURS : MonitorLogic.TrendTime.ONE_HOUR;
+		VentilatorLogic.Instance.monitorLogic.selectTrendTimeRange(range);
+	}
+
 	/// <summary>
 	/// Returns the stored series for a key built from the joined UnityIDs; for an unknown key, what
 	/// is returned depends on the default TrendKeyValuePair.

@@ -171,7 +171,7 @@ public class VentStatus : MonoBehaviour {
                         float secs = (i_secondsCount / 60);
                         float mins = 0;
                         if (secs >= 60) {
-                            mins = (secs / 60);
+                            mins = Mathf.Floor(secs / 60);
                             secs = secs % 60;
                         }
                         txt_timer.text = mins.ToString("00") + ":" + secs.ToString("00");

@@ -300,7 +300,7 @@ namespace VentBackend
 
 		/// <summary>
 		/// Returns to STANDBY without leaving OFF. Timers, counters, mode ids and pressure limits
-		/// go back to their start values and both controllers sleep.
+		/// go back to their start values, both controllers sleep and the breath cycle stops in phase 0.
 		/// </summary>
 		public void standBy()
 		{
@@ -323,6 +323,7 @@ namespace VentBackend
 				FControl_Time_Flow = 0;
 				FControl_Pressure_Max = 100.0f;
 				FControl_Pressure_Limit = 100.0f;
+				controlPhaseChange(IDPHASE_STANDBY);
 			}
 		}
 
@@ -1368,7 +1369,7 @@ namespace VentBackend
 			else if (FTimer_InspMan > FControl_Time_Flow)
 				FPneumatic_Control_Flow = 0;
 			else
-				FPneumatic_Control_Flow = Math.Max(0, (float)(FControl_Flow_Peak * Math.Sin(Math.PI * FTimer_CycleMan / FControl_Time_Flow)));
+				FPneumatic_Control_Flow = Math.Max(0, (float)(FControl_Flow_Peak * Math.Sin(Math.PI * FTimer_InspMan / FControl_Time_Flow)));
 		}
 
 		private void controlPhase_Insp_VCRect()
@@ -1388,7 +1389,7 @@ namespace VentBackend
 			else if (FTimer_InspMan > FControl_Time_Flow)
 				FPneumatic_Control_Flow = 0;
 			else
-				FPneumatic_Control_Flow = Math.Max(0, (float)(FControl_Flow_Peak * (1.0f - FTimer_CycleMan / (2.0f * FControl_Time_Flow))));
+				FPneumatic_Control_Flow = Math.Max(0, (float)(FControl_Flow_Peak * (1.0f - FTimer_InspMan / (2.0f * FControl_Time_Flow))));
 		}
 
 		private void controlPhase_Insp_VCDec100()
@@ -1398,7 +1399,7 @@ namespace VentBackend
 			else if (FTimer_InspMan > FControl_Time_Flow)
 				FPneumatic_Control_Flow = 0;
 			else
-				FPneumatic_Control_Flow = Math.Max(0, (float)(FControl_Flow_Peak * (1.0f - ((float)FTimer_CycleMan / (float)FControl_Time_Flow))));
+				FPneumatic_Control_Flow = Math.Max(0, (float)(FControl_Flow_Peak * (1.0f - ((float)FTimer_InspMan / (float)FControl_Time_Flow))));
 		}
 
 		private void controlPhase_Insp_Pcontrol()

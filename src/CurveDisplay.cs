@@ -3,13 +3,21 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Chart panel for one curve buffer. It rebuilds its axes and labels whenever the buffer's scale
-/// maximum changes.
+/// Live waveform panel for one curve buffer, drawn as a sweep into the field's RawImage. It
+/// rebuilds its axes and labels whenever the buffer's scale maximum changes.
 /// </summary>
-public class TrendDisplay : MonoBehaviour, IGraphicPanel
+public class CurveDisplay : MonoBehaviour, IGraphicPanel
 {
+    /// <summary>
+    /// 4 minus this is the number of half-pixel-offset passes per line; set from the measured
+    /// performance (PerformanceSetter).
+    /// </summary>
+    public static int curCurveQuality;
+
 	//Set through parent
     public LayoutManager myLayoutManager;
+    public bool halfSize;
+    public bool bCanShowTriggerTri;
     RectTransform myRectTransform;
     float currentScale;
     List<RectTransform> labels;
@@ -38,6 +46,7 @@ public class TrendDisplay : MonoBehaviour, IGraphicPanel
     Vector3 zero;                   //Keep for all changes (calculated in CalcValues())
     Vector3 curveXScale;            //is changed during runtime (calculated in CalcValues())
     Vector3 curveYScale;            //is changed during runtime (calculated in CalcValues())
+    List<Vector3> curvePoints = new List<Vector3>();    //texture pixels of the available samples (calculated in Refresh())
 
     /// <summary>
     /// The argument is unused; values are re-read from the curve buffer.
@@ -107,6 +116,15 @@ public class TrendDisplay : MonoBehaviour, IGraphicPanel
                 label.GetComponent<Text>().text = "" + Mathf.RoundToInt((float)(i*MyCurveBuffer.TimeScale/(float)(xAxisLines - 1)));
                 labels.Add(label);
             }
+        }
+
+        // creates the number values for the y axis
+        ScaleDefinition scale = MyCurveBuffer.Scales[MyCurveBuffer.ActiveScale];
+        for (int i = 0; i < scale.ScaleLabels.Length; i++)
+        {
+            label = CreateLabel(myLayoutManager.Curve_LabelYAxis, new Vector2(topleft.x - myLayoutManager.DeltaCurveLabelY, xAxisPosY + scale.ScaleLabels[i] * curveYScale.y), AnchorPos.BL);
+            label.GetComponent<Text>().text = string.Empty + scale.ScaleLabels[i];
+            labels.Add(label);
         }
     }
 
@@ -249,6 +267,79 @@ public class TrendDisplay : MonoBehaviour, IGraphicPanel
 			CalcValues();
 			CreateLabels();
 		}
+
+		curvePoints.Clear();
+		for (int i = 0; i < MyCurveBuffer.availableSamples; i++)
+		{
+			curvePoints.Add(zero + MyCurveBuffer.bufferPositions[i] * curveXScale + MyCurveBuffer.bufferValues[i] * curveYScale);
+		}
+    }
+
+    /// <summary>
+    /// Draws axes, scale markers, extra lines and the sweep into the render texture in pixel
+    /// coordinates. The segment into the write head is left out, so a gap parts the new sweep from
+    /// the old one.
+    /// </summary>
+    private void OnPostRender()
+    {
+        int passes = 4 - curCurveQuality;
+        GL.PushMatrix();
+        myLayoutManager.LineMaterial.SetPass(0);
+        GL.LoadPixelMatrix();
+        GL.Begin(GL.LINES);
+
+        GL.Color(Color.white);
+        GL.Vertex(new Vector3(topleft.x, xAxisPosY, 0f));
+        GL.Vertex(new Vector3(rightLineX, xAxisPosY, 0f));
+        GL.Vertex(new Vector3(topleft.x, topleft.y, 0f));
+        GL.Vertex(new Vector3(topleft.x, baseLineY, 0f));
+        for (int i = 0; i < xAxisLines; i++)
+        {
+            GL.Vertex(new Vector3(topleft.x + i * xAxisDelta, xAxisPosY, 0f));
+            GL.Vertex(new Vector3(topleft.x + i * xAxisDelta, xAxisPosY - axisLineLength, 0f));
+        }
+        foreach (float marker in MyCurveBuffer.Scales[MyCurveBuffer.ActiveScale].ScaleMarkerPositions)
+        {
+            GL.Vertex(new Vector3(topleft.x, xAxisPosY + marker * curveYScale.y, 0f));
+            GL.Vertex(new Vector3(topleft.x - axisLineLength, xAxisPosY + marker * curveYScale.y, 0f));
+        }
+
+        if (MyCurveBuffer.AdditionalLines != null)
+        {
+            foreach (AdditionalLine AL in MyCurveBuffer.AdditionalLines)
+            {
+                float value = AL.yValue;
+                if (VentilatorLogic.Instance.SingletonsModeManager.IsParamActive(AL.id, false))
+                {
+                    float.TryParse(VentilatorLogic.Instance.SingletonsModeManager.ReturnNewValue(AL.id, false), out value);
+                }
+                GL.Color(AL.lineColor);
+                GL.Vertex(new Vector3(topleft.x, xAxisPosY + value * curveYScale.y, 0f));
+                GL.Vertex(new Vector3(rightLineX, xAxisPosY + value * curveYScale.y, 0f));
+            }
+        }
+
+        // Curves are not drawn at time scales of 5.5 or above.
+        if (Time.timeScale < 5.5f)
+        {
+            GL.Color(MyCurveBuffer.CurveColor);
+            for (int i = 1; i < curvePoints.Count; i++)
+            {
+                if (i == MyCurveBuffer.currentSamplePosition)
+                {
+                    continue;
+                }
+                for (int ii = 0; ii < passes; ii++)
+                {
+                    Vector3 offset = new Vector3(0f, ii * 0.5f, 0f);
+                    GL.Vertex(curvePoints[i - 1] + offset);
+                    GL.Vertex(curvePoints[i] + offset);
+                }
+            }
+        }
+
+        GL.End();
+        GL.PopMatrix();
     }
 
     /// <summary>
@@ -265,6 +356,13 @@ public class TrendDisplay : MonoBehaviour, IGraphicPanel
         bottomright = new Vector3(myWidth - myLayoutManager.PositionCurveBottomRight_BR.x, myLayoutManager.PositionCurveBottomRight_BR.y, 1f);
         rightLineX = bottomright.x - myLayoutManager.ExtraDrawWidth;
         baseLineY = bottomright.y + myLayoutManager.ExtraDrawHeight;
+
+        // The x axis sits where 0 falls: on the base line, in the middle for Symmetric, or at the
+        // negative part's share of the height for PositiveNegative (MinScale is negative).
+        float zeroShare = MyCurveBuffer.myCurveScaleType == CurveScaleType.Symmetric ? 0.5f
+            : MyCurveBuffer.myCurveScaleType == CurveScaleType.PositiveNegative ? MyCurveBuffer.GetNegativeScaleMax() / (MyCurveBuffer.GetNegativeScaleMax() - MyCurveBuffer.GetScaleMax()) : 0f;
+        xAxisPosY = baseLineY + zeroShare * (topleft.y - baseLineY);
+        yAxisLines = 3;
 
         //x and y scales 
         yAxisDelta = (topleft.y - xAxisPosY) / (float)(yAxisLines - 1);

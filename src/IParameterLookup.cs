@@ -1,0 +1,4 @@
+public interface IParameterLookup
+{
+	Parameter Lookup(string pid);
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Run state of the ventilator owned by VentilatorLogic.
+/// </summary>
+public enum RunMode
+{
+    Standby,
+    Running
+}

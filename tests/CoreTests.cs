@@ -1,0 +1,123 @@
+using System.Linq;
+using VentBackend;
+using Xunit;
+
+/// <summary>
+/// The rules the core types carry, through ParameterLogic, MonitorLogic and VentModel wired with
+/// the project's own lung, patient and ASV classes (as VentilatorLogic wires them).
+/// </summary>
+public class CoreTests
+{
+    private readonly MonitorLogic monitor = new MonitorLogic();
+    private readonly DummyPatientModel patient = new DummyPatientModel();
+    private readonly VentModel vent;
+    private readonly ParameterLogic logic;
+
+    public CoreTests()
+    {
+        var lung = new LungModel(monitor, patient);
+        vent = new VentModel(lung, patient, new ASVController(lung, monitor), VentConfigTimingPhilosophy.TI_PAUSE);
+        logic = new ParameterLogic_C6(monitor, vent, patient);
+        vent.SetInput(logic);
+    }
+
+    private void Run(float seconds)
+    {
+        for (int i = 0; i < seconds * 50; i++)
+        {
+            vent.Interval(0.02f);
+            monitor.Interval(0.02f);
+        }
+    }
+
+    private void StartVentilating(string mode)
+    {
+        logic.SetActiveVentilationMode(mode);
+        logic.OffStandby();
+        Run(15);
+    }
+
+    [Fact]
+    public void PickingAModeActivatesItsControls()
+    {
+        logic.SetVirtualVentilationMode("PCV+");
+        Assert.True(logic.GetParam("Pcontrol").State.IsPreset());
+        Assert.False(logic.GetParam("Pcontrol").State.IsActive());
+
+        logic.SetActiveVentilationMode("PCV+");
+        Assert.Equal(VentModeID.PCMV, logic.GetCurrentModeID());
+        Assert.True(logic.GetParam("Pcontrol").State.IsActive());
+        Assert.True(logic.GetParam("Percent_MinVol").State.IsIdle());
+    }
+
+    [Fact]
+    public void PreviewTakesOverSettingsButLeavesTheRunningOnes()
+    {
+        logic.SetActiveVentilationMode("PCV+");
+        logic.GetParam("PEEP").ChangeValue(8f);
+
+        logic.SetVirtualVentilationMode("APRV");
+        Assert.Equal(8f, logic.GetParam("Plow APRV").GetCurrentValueFloat());
+        logic.CancelVirtualVentilationMode();
+        Assert.Equal(8f, logic.GetParam("PEEP").GetActiveValueFloat());
+    }
+
+    [Fact]
+    public void UserChangeMovesTheLimitsOfItsSiblings()
+    {
+        // The start mode is ASV: its pressure limit stays 5 mbar above PEEP.
+        logic.GetParam("PEEP").ChangeValue(12f);
+        Assert.Equal(17f, logic.GetParam("Pasvlimit").GetDynamicMin());
+    }
+
+    [Fact]
+    public void GenderGoesThroughThePatientModelToIBW()
+    {
+        float before = logic.GetParam("IBW").GetValue();
+        Assert.Equal(before, logic.GetInfo(InfoParameterID.IBW).GetValue());
+
+        logic.SetGender(1 - logic.GetGender());
+        float ibw = logic.GetParam("IBW").GetValue();
+        Assert.NotEqual(before, ibw);
+        Assert.Equal(patient.getIBW(), ibw, 1);
+        Assert.Equal(ibw, logic.GetInfo(InfoParameterID.IBW).GetValue());
+    }
+
+    [Fact]
+    public void MonitoredValuePastItsLimitRaisesTheAlarmAndLogsIt()
+    {
+        StartVentilating("PCV+");
+        logic.GetParam("Vt_high").ChangeValue(monitor.GetMonitoredParamValue(mdl_outNum_full_set.MDL_O_VT) / 2);
+        Run(10);
+
+        var events = (IDeviceEvents)monitor;
+        Assert.Equal(DeviceAlarmData.AlarmID.VT_HIGH, events.getCurrentAlarm().AlarmId);
+        Assert.Contains(events.getAllEvents(), e => e is DeviceAlarm alarm && alarm.AlarmId == DeviceAlarmData.AlarmID.VT_HIGH);
+        Assert.Contains(events.getAllEvents(), e => e.EventClass == DeviceEventClass.SETTING_LIMIT);
+    }
+
+    [Fact]
+    public void HoldIsLoggedWithItsLabels()
+    {
+        StartVentilating("PCV+");
+        logic.StartManeuver_InspHold();
+        Run(15);
+
+        var labels = ((IDeviceEvents)monitor).getAllEvents().Select(e => e.formatLabel()).ToList();
+        Assert.Contains("Insp hold Started", labels);
+        Assert.Contains("Insp hold 10.0 s", labels);
+    }
+
+    [Fact]
+    public void ApneaStartsTheBackupMode()
+    {
+        // The default patient does not breathe on its own.
+        logic.SetActiveVentilationMode("SPONT");
+        logic.setApneaBackup(true);
+        logic.OffStandby();
+        Run(60);
+
+        Assert.Equal(VentilatorState.BACKUP_VENTILATION, vent.getState());
+        Assert.Equal(VentModeID.PCMV, logic.GetBackupModeID());
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using VentBackend;
+using Xunit;
+
+/// <summary>
+/// The lung model, the ASV and APV controllers and the two VentModel mends, through VentModel,
+/// ParameterLogic_C6, MonitorLogic and the patient model wired as VentilatorLogic wires them.
+/// </summary>
+public class LungModelTests
+{
+    private readonly MonitorLogic monitor = new MonitorLogic();
+    private readonly DummyPatientModel patient = new DummyPatientModel();
+    private readonly VentModel vent;
+    private readonly ParameterLogic logic;
+
+    public LungModelTests()
+    {
+        var lung = new LungModel(monitor, patient);
+        vent = new VentModel(lung, patient, new ASVController(lung, monitor), VentConfigTimingPhilosophy.I2E_PAUSE);
+        logic = new ParameterLogic_C6(monitor, vent, patient);
+        vent.SetInput(logic);
+    }
+
+    private void Run(float seconds)
+    {
+        for (int i = 0; i < seconds * 50; i++)
+        {
+            vent.Interval(0.02f);
+            monitor.Interval(0.02f);
+        }
+    }
+
+    private void Ventilate(string mode, float seconds, params (string id, float value)[] settings)
+    {
+        logic.SetActiveVentilationMode(mode);
+        foreach (var s in settings)
+            logic.GetParam(s.id).ChangeValue(s.value);
+        logic.OffStandby();
+        Run(seconds);
+    }
+
+    private float Monitored(mdl_outNum_full_set id) => monitor.GetMonitoredParamValue(id);
+
+    [Fact]
+    public void VolumeControlDeliversTheSetVolume()
+    {
+        Ventilate("(S)CMV", 30, ("VT", 450));
+        // VentModel keeps the flow on for the step at the end of the flow time too (about 1 %).
+        Assert.InRange(Monitored(mdl_outNum_full_set.MDL_O_VT), 450, 460);
+        Assert.Equal(Monitored(mdl_outNum_full_set.MDL_O_VT), Monitored(mdl_outNum_full_set.VTE), 0);
+    }
+
+    [Fact]
+    public void PressureControlGivesTheVolumeOfTheLungsTimeConstant()
+    {
+        Ventilate("PCV+", 30, ("Pcontrol", 15), ("PEEP", 5), ("Pramp", 0), ("Rate", 15), ("I_2_E", -1));
+        // Ti 1.333 s, Te 2.667 s; the steady state of charging and emptying through R*C.
+        float tau = patient.Resistance * patient.Compliance / 1000;
+        float a = MathF.Exp(-1.3333f / tau), b = MathF.Exp(-2.6667f / tau);
+        float expected = patient.Compliance * 15 * (1 - a) * (1 - b) / (1 - a * b);
+        Assert.InRange(Monitored(mdl_outNum_full_set.VTE), 0.98f * expected, 1.02f * expected);
+        Assert.Equal(5, Monitored(mdl_outNum_full_set.PEEP), 1);
+        Assert.Equal(20, Monitored(mdl_outNum_full_set.MDL_O_PMAX), 1);
+        Assert.Equal(15, Monitored(mdl_outNum_full_set.MDL_O_F_TOTAL), 1);
+    }
+
+    [Fact]
+    public void ASVReachesItsTargetsOverSomeBreaths()
+    {
+        Ventilate("ASV", 60, ("Percent_MinVol", 100));
+        var status = (IASVStatus)monitor;
+        Assert.Equal(ASVController.TargetMinuteVolume(patient.getIBW(), 100) / 1000, status.getTargetMinuteVolume(), 2);
+        Assert.InRange(status.getActualVolume(), 0.95f * status.getTargetVolume(), 1.05f * status.getTargetVolume());
+        Assert.InRange(Monitored(mdl_outNum_full_set.MDL_O_V_EXP_MIN), 0.95f * status.getTargetMinuteVolume(), 1.05f * status.getTargetMinuteVolume());
+    }
+
+    [Fact]
+    public void APVAdaptsThePressureToTheTargetVolume()
+    {
+        Ventilate("APVcmv", 40, ("VT", 350));
+        Assert.Equal(350, Monitored(mdl_outNum_full_set.MDL_O_VT), 0);
+        Assert.Equal(vent.getAPVController().getControl_Pinsp(), Monitored(mdl_outNum_full_set.Pinsp), 1);
+    }
+
+    [Fact]
+    public void HoldAndPVToolRunToTheirEndEvents()
+    {
+        var ended = new List<string>();
+        EventSystemExtension.EndInspHold.AddListener(() => ended.Add("hold"));
+        EventSystemExtension.EndPVTool.AddListener(() => ended.Add("pv"));
+        Ventilate("PCV+", 10);
+
+        Assert.Equal(ManeuverOperationResult.OK, logic.StartManeuver_InspHold());
+        Run(20);
+        Assert.Equal(ManeuverOperationResult.OK, logic.StartManeuver_PVTool());
+        Run(60);
+        Assert.Equal(new[] { "hold", "pv" }, ended);
+    }
+
+    [Fact]
+    public void StandbyStopsTheBreathCycle()
+    {
+        Ventilate("(S)CMV", 10);
+        int breaths = 0;
+        EventSystemExtension.StartBreath.AddListener(() => breaths++);
+        logic.OnStandby();
+        Run(10);
+        Assert.Equal(0, breaths);
+        Assert.Equal(0, monitor.GetCurveValue(VentCurveID.Paw), 1);
+    }
+
+    [Fact]
+    public void PatientTriggeredVolumeBreathKeepsItsFlowShape()
+    {
+        // Patient period 3 s against an SIMV cycle of 5 s: most mandatory breaths are triggered
+        // inside the trigger window, where the cycle timer runs negative.
+        patient.CustomModeSettingsFloat("pt_motiv", 1);
+        patient.CustomModeSettingsFloat("otis_mod", 20 / patient.PatientRate - 1);
+        var volumes = new List<float>();
+        EventSystemExtension.StartBreath.AddListener(() => volumes.Add(Monitored(mdl_outNum_full_set.MDL_O_VT)));
+        Ventilate("SIMV", 60, ("VT", 500), ("Rate", 12), ("Flow_pattern", 3), ("Psupport", 0));
+        Assert.InRange(volumes.Count, 15, 25);
+        Assert.InRange(volumes.Max(), 490, 510);
+    }
+}

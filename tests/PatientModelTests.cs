@@ -1,0 +1,93 @@
+using VentBackend;
+using Xunit;
+
+/// <summary>
+/// The patient model and its scenarios, through VentModel, ParameterLogic_C6, MonitorLogic and
+/// the lung model wired as VentilatorLogic wires them. Scenarios: 0 Default (passive, 174 cm
+/// male), 1 ARDS (passive, 164 cm female; chapters Mild, Moderate, Severe), 2 COPD (active).
+/// </summary>
+public class PatientModelTests
+{
+    private readonly MonitorLogic monitor = new MonitorLogic();
+    private readonly DummyPatientModel patient = new DummyPatientModel();
+    private readonly VentModel vent;
+    private readonly ParameterLogic logic;
+
+    public PatientModelTests()
+    {
+        var lung = new LungModel(monitor, patient);
+        vent = new VentModel(lung, patient, new ASVController(lung, monitor), VentConfigTimingPhilosophy.I2E_PAUSE);
+        logic = new ParameterLogic_C6(monitor, vent, patient);
+        vent.SetInput(logic);
+    }
+
+    private void Run(float seconds)
+    {
+        for (int i = 0; i < seconds * 50; i++)
+        {
+            vent.Interval(0.02f);
+            monitor.Interval(0.02f);
+        }
+    }
+
+    [Fact]
+    public void AScenarioChapterChangesTheLungTheVentilatorBreathesInto()
+    {
+        patient.selectScenario(1);
+        float mildCompliance = patient.Compliance;
+        logic.SetActiveVentilationMode("PCV+");
+        logic.GetParam("Pcontrol").ChangeValue(15);
+        logic.GetParam("Rate").ChangeValue(10);
+        logic.GetParam("I_2_E").ChangeValue(0);
+        logic.OffStandby();
+        Run(20);
+        float mildVolume = monitor.GetMonitoredParamValue(mdl_outNum_full_set.VTE);
+
+        patient.selectChapter(2);
+        Run(20);
+
+        // Both time constants are short against Ti (3 s), so at the same pressure the volume
+        // follows the compliance: "Severe" has half the compliance of "Mild".
+        Assert.Equal(0.5f, patient.Compliance / mildCompliance, 3);
+        Assert.InRange(monitor.GetMonitoredParamValue(mdl_outNum_full_set.VTE) / mildVolume, 0.48f, 0.52f);
+    }
+
+    [Fact]
+    public void APassivePatientDoesNotTriggerAndAnActiveOneTriggersAtItsRate()
+    {
+        int breaths = 0;
+        UnityEngine.Events.UnityAction count = () => breaths++;
+        EventSystemExtension.StartInspiration.AddListener(count);
+        logic.setApneaBackup(false);
+        logic.SetActiveVentilationMode("SPONT");
+        logic.OffStandby();
+        Run(15);
+        Assert.Equal(0, breaths);
+
+        // COPD "Tiring": an active patient; its new IBW turns on VentModel's polling of the rate.
+        patient.selectScenario(2);
+        patient.selectChapter(2);
+        Run(10);
+        breaths = 0;
+        Run(60);
+        EventSystemExtension.StartInspiration.RemoveListener(count);
+
+        float expected = 60000f / patient.pollSpontaneousRate();
+        Assert.InRange(breaths, expected - 1, expected + 1);
+    }
+
+    [Fact]
+    public void IBWFollowsHeightAndGender()
+    {
+        // A scenario brings its patient (164 cm, female) to the ventilator's patient controls.
+        patient.selectScenario(1);
+        Assert.Equal(164, logic.getPatientHeightCM(), 1);
+        Assert.Equal(1, logic.GetGender());
+        Assert.Equal(56.06f, logic.GetParam("IBW").GetValue(), 2);
+
+        Assert.Equal(75.1f, patient.calculateIBW(0, 180), 1);
+        Assert.Equal(70.6f, patient.calculateIBW(1, 180), 1);
+        // Below adult size the child formula takes over from Devine's (which would give 3.8 kg).
+        Assert.Equal(15.4f, patient.calculateIBW(0, 100), 1);
+    }
+}
