@@ -50,7 +50,7 @@ public class HotButtonControl : MonoBehaviour {
     {
         if (myImage == null)
         {
-            this.gameObject.GetComponent<Image>();
+            myImage = this.gameObject.GetComponent<Image>();
         }
 
         manager = VentilatorLogic.Instance.SingletonsModeManager;

@@ -32,15 +32,20 @@ static class Program
 
         // The mode picked on the first screen, then the standby screen's start button.
         VentilatorLogic vent = VentilatorLogic.Instance;
+        if (!VentBackend.UnityID.ModesHash.ContainsKey(mode))
+        {
+            Console.Error.WriteLine("unknown mode " + mode + "; modes: " + string.Join(", ", VentBackend.UnityID.MODE_NAMES));
+            return 2;
+        }
         vent.parameterLogic.SetActiveVentilationMode(mode);
         vent.SetModeRunning();
         for (int s = 1; s <= seconds; s++)
         {
             UnityPlayer.Run(1f);
             MonitorLogic m = vent.monitorLogic;
-            Console.WriteLine("{0,4} s  {1,-8} {2,-8} Ppeak {3} PEEP {4} VTE {5} ExpMinVol {6} fTotal {7}",
-                s, vent.RunModeActive, vent.activeModeName, Show(m, "MDL_O_PMAX"), Show(m, "PEEP"), Show(m, "VTE"),
-                Show(m, "MDL_O_V_EXP_MIN"), Show(m, "MDL_O_F_TOTAL"));
+            Console.WriteLine("{0,4} s (model {1,6:0.0} s, speed {9})  {2,-8} {3,-8} Ppeak {4} PEEP {5} VTE {6} ExpMinVol {7} fTotal {8}",
+                s, Time.time, vent.RunModeActive, vent.activeModeName, Show(m, "MDL_O_PMAX"), Show(m, "PEEP"), Show(m, "VTE"),
+                Show(m, "MDL_O_V_EXP_MIN"), Show(m, "MDL_O_F_TOTAL"), Time.timeScale);
             if (UnityPlayer.QuitRequested) break;
         }
         return 0;

@@ -89,7 +89,7 @@ public class ShellTests : IDisposable
     [Fact]
     public void AScenarioAndChapterChosenOnTheScenarioScreenReachThePatientModel()
     {
-        var vent = World();
+        var vent = TestWorld.Build();
         var scenarios = Build<DummyScenarioImplementor>("Scenarios", d => d.tempBVL = vent);
         var screen = Build<ScenarioGUIManager>("ScenarioScreen", g => g.myDummyScenarioImplementor = scenarios);
         UnityPlayer.Frame();
@@ -105,7 +105,7 @@ public class ShellTests : IDisposable
     [Fact]
     public void TheComplianceEditorStepsTheModelToTheChosenChange()
     {
-        var vent = World();
+        var vent = TestWorld.Build();
         var editor = Build<ComplianceEditor>("ComplianceEditor", e =>
         {
             Set(e, "f_increaseIncrement", 10f);
@@ -127,7 +127,7 @@ public class ShellTests : IDisposable
     [Fact]
     public void AnAlarmIsLoggedAndSoundsInItsPatternUntilSilenced()
     {
-        var vent = World();
+        var vent = TestWorld.Build();
         var lang = Build<LangScript>("LangScript");
         var sound = Build<AlarmSoundManager>("AlarmSound", a =>
         {
@@ -159,7 +159,7 @@ public class ShellTests : IDisposable
     [Fact]
     public void TheEventLogListsAConfirmedSettingChange()
     {
-        var vent = World();
+        var vent = TestWorld.Build();
         Build<LangScript>("LangScript");
         var events = Build<DeviceEventLogManager>("EventLog", m => m.EventTextPrefab = Build<DeviceEventTextLogItem>("EventRow").gameObject);
         UnityPlayer.Frame();
@@ -182,9 +182,10 @@ public class ShellTests : IDisposable
     [Fact]
     public void TheBugReportWritesItsFilesAndZip()
     {
-        var vent = World();
+        App();
+        var vent = new GameObject("VentilatorLogic").AddComponent<VentilatorLogic>();
         Build<DeviceEventLogManager>("EventLog", m => m.EventTextPrefab = Build<DeviceEventTextLogItem>("EventRow").gameObject);
-        var camera = new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
+        new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
         var report = Build<BugReport>("BugReport");
         UnityPlayer.Frame();
         new GameObject("UserManagement").AddComponent<MANAGER_UserManagement>();
@@ -219,21 +220,12 @@ public class ShellTests : IDisposable
         });
     }
 
-    static VentilatorLogic World()
-    {
-        App();
-        return new GameObject("VentilatorLogic").AddComponent<VentilatorLogic>();
-    }
-
     static TextAsset Asset(string name, string text) => new TextAsset(text) { name = name };
 
-    // Adds the component to an inactive object, lets setup set its fields, fills its still empty
-    // widget references with fresh widgets as the scene would, then activates it.
-    static T Build<T>(string name, Action<T> setup = null) where T : Component
+    // A scene object (TestWorld.Make) whose still empty widget references are filled with fresh
+    // widgets, as the scene would have them.
+    static T Build<T>(string name, Action<T> setup = null) where T : Component => TestWorld.Make<T>(name, component =>
     {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        T component = go.AddComponent<T>();
         setup?.Invoke(component);
         foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
@@ -249,12 +241,9 @@ public class ShellTests : IDisposable
                 if (f.FieldType == typeof(Button)) widget.AddComponent<Text>();
             }
         }
-        go.SetActive(true);
-        return component;
-    }
+    });
 
-    static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    static void Set(object target, string field, object value) => TestWorld.SetField(target, field, value);
 
     static T Get<T>(object target, string field) =>
         (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);

@@ -42,4 +42,23 @@ public static class TestWorld
         EventSystemExtension.StartBreath.RemoveListener(count);
         return breaths;
     }
+
+    /// <summary>
+    /// A scene object: the component's serialized fields are set before Awake and OnEnable, as
+    /// when a scene loads.
+    /// </summary>
+    public static T Make<T>(string name, System.Action<T> serialize = null) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        serialize?.Invoke(c);
+        go.SetActive(true);
+        return c;
+    }
+
+    public static void SetField(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+    }
 }

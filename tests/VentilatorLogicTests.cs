@@ -28,14 +28,22 @@ public class VentilatorLogicTests
     [Fact]
     public void Standby_StopsBreaths()
     {
-        VentilatorLogic vent = TestWorld.Running("PCV+", 20);
-        Assert.True(TestWorld.Breaths(10) > 0);
+        VentilatorLogic vent = TestWorld.Build();
+        CanvasGroup standbyScreen = TestWorld.Make<CanvasGroup>("Standby screen");
+        TestWorld.Make<StandbyMenu>("StandbyMenu", m => TestWorld.SetField(m, "cgr_myCanvasGroup", standbyScreen));
+        C3_powerButton power = TestWorld.Make<C3_powerButton>("Power", p => p.toggleObjects = new GameObject[0]);
+        UnityPlayer.Frame();
+        vent.parameterLogic.SetActiveVentilationMode("PCV+");
+        vent.SetModeRunning();
+        Assert.Equal(0f, standbyScreen.alpha);
+        Assert.True(TestWorld.Breaths(20) > 0);
 
-        vent.SetModeStandby();
+        power.OnPointerClick(null);
 
         Assert.Equal(0, TestWorld.Breaths(30));
         Assert.Equal(RunMode.Standby, vent.RunModeActive);
         Assert.Equal(VentBackend.VentilatorState.STANDBY, vent.ventModel.getState());
+        Assert.Equal(1f, standbyScreen.alpha);
     }
 
     [Fact]

@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The mode and control screens on stand-in GameObjects wired as the scene wires them.
+/// </summary>
+public class ControlsTests
+{
+    static LangScript Lang()
+    {
+        LangScript lang = TestWorld.Make<LangScript>("LangScript");
+        ApplicationManager.Instance.SceneLangScript = lang;
+        return lang;
+    }
+
+    static ConfirmMode Confirm(string name, bool changesVirtual, params Button[] modes)
+    {
+        Text label = TestWorld.Make<Text>(name + " label");
+        ConfirmMode confirm = TestWorld.Make<ConfirmMode>(name, c =>
+        {
+            c.gameObject.AddComponent<Button>();
+            c.changesVirtual = changesVirtual;
+            c.tToChange = label;
+            List<ButtonToString> bs = new List<ButtonToString>();
+            foreach (Button b in modes)
+                bs.Add(new ButtonToString { b = b, s = b.name });
+            c.BS = bs.ToArray();
+        });
+        confirm.GetComponent<Button>().onClick.AddListener(confirm.CatchButtonClick);
+        return confirm;
+    }
+
+    [Fact]
+    public void PickPreviewCancelAndConfirmMode()
+    {
+        VentilatorLogic vent = TestWorld.Running("PCV+", 5);
+        LangScript lang = Lang();
+        Button cmv = TestWorld.Make<Button>("(S)CMV"), simv = TestWorld.Make<Button>("SIMV");
+        ConfirmMode preview = Confirm("Preview", true, cmv, simv);
+        ConfirmMode confirm = Confirm("Confirm", false, cmv, simv);
+        CloseOrCancel cancel = TestWorld.Make<CloseOrCancel>("Cancel");
+        UnityPlayer.Frame();
+
+        simv.onClick.Invoke();
+        preview.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("SIMV", vent.virtualModeName);
+        Assert.Equal("PCV+", vent.activeModeName);
+        Assert.Equal(lang.GetModeNameTranslation("SIMV"), preview.tToChange.text);
+        cancel.CancelVirtualMode();
+        Assert.Equal("PCV+", vent.virtualModeName);
+
+        cmv.onClick.Invoke();
+        confirm.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("(S)CMV", vent.activeModeName);
+        cmv.onClick.Invoke();
+        Assert.False(confirm.GetComponent<Button>().interactable);
+        UnityPlayer.Run(20);
+        float vt = vent.parameterLogic.GetParam("Vt").GetValue();
+        Assert.InRange(TestWorld.Monitored("VTE"), 0.9f * vt, 1.1f * vt);
+    }
+
+    [Fact]
+    public void ChangeSettingWithHotControlAndConfirm_VentilatorUsesIt()
+    {
+        VentilatorLogic vent = TestWorld.Running("PCV+", 5);
+        ButtonRefHolder pcontrol = TestWorld.Make<ButtonRefHolder>("Pcontrol", b =>
+        {
+            b.unity_ID = "Pcontrol";
+            b.gameObject.AddComponent<Button>();
+            b.gameObject.AddComponent<ParamControl>().myBRef = b;
+        });
+        Slider slider = TestWorld.Make<Slider>("HotSlider");
+        HotButtonControl hot = TestWorld.Make<HotButtonControl>("HotButtonControl", h =>
+        {
+            h.gameObject.AddComponent<Image>();
+            h.hotButtonControls = new GameObject[] { slider.gameObject };
+            h.myHotSlider = slider;
+            h.CurrentValueText = TestWorld.Make<Text>("Current");
+        });
+        UnityPlayer.Frame();
+        float before = vent.parameterLogic.GetParam("Pcontrol").GetValue();
+
+        pcontrol.GetComponent<ParamControl>().OnPointerClick(null);
+        UnityPlayer.Frame();
+        Assert.True(hot.GetComponent<Image>().enabled);
+        hot.SliderActivated();
+        slider.value = before + 5;
+        hot.SliderDeActivated();
+        UnityPlayer.Run(1);
+        Assert.Equal(before, vent.parameterLogic.GetParam("Pcontrol").GetValue());
+        hot.ConfirmHotButton();
+
+        Assert.Equal(before + 5, vent.parameterLogic.GetParam("Pcontrol").GetValue());
+        Assert.Null(GlobalVariables.hotParamControl);
+        UnityPlayer.Frame();
+        Assert.False(hot.GetComponent<Image>().enabled);
+        UnityPlayer.Run(20);
+        float peep = vent.parameterLogic.GetParam("PEEP").GetValue();
+        Assert.InRange(TestWorld.Monitored("MDL_O_PMAX"), peep + before + 4, peep + before + 6);
+    }
+
+    [Fact]
+    public void ApneaBackupOnAndOff()
+    {
+        // The default patient is passive, so SPONT runs into apnea.
+        VentilatorLogic vent = TestWorld.Running("SPONT", 1);
+        Lang();
+        ModeManager modes = TestWorld.Make<ModeManager>("ModeManager", m =>
+        {
+            m.gModeKeyVal = new ModeKeyValue[0];
+            TestWorld.SetField(m, "list_backupStatusForModes", new List<ModeBackupEnabled> { new ModeBackupEnabled { modeName = "SPONT", isEnabled = false } });
+        });
+        Button enable = TestWorld.Make<Button>("Backup on", b => b.gameObject.AddComponent<Image>().gameObject.AddComponent<BackupEnableBtn>());
+        enable.onClick.AddListener(() => modes.EnableBackupForMode(false));
+        Button disable = TestWorld.Make<Button>("Backup off", b => { b.gameObject.AddComponent<Image>(); TestWorld.SetField(b.gameObject.AddComponent<BackupEnableBtn>(), "b_isDisableBtn", true); });
+        disable.onClick.AddListener(() => modes.DisableBackupForMode(false));
+        TestWorld.Make<BackupModeSwitch>("BackupModeSwitch", s => { s.TextToChange = new Text[0]; s.altTextToChange = new TMPro.TextMeshProUGUI[0]; });
+        UnityPlayer.Frame();
+        Assert.False(vent.parameterLogic.getApneaBackup());
+        Assert.True(enable.interactable);
+        Assert.False(disable.interactable);
+
+        Assert.Equal(0, TestWorld.Breaths(60));
+        enable.onClick.Invoke();
+        Assert.True(vent.parameterLogic.getApneaBackup());
+        Assert.True(TestWorld.Breaths(30) > 3);
+
+        disable.onClick.Invoke();
+        Assert.False(vent.parameterLogic.getApneaBackup());
+    }
+
+    [Fact]
+    public void ReadOutShowsMonitoredValueWithUnitAfterBreath()
+    {
+        VentilatorLogic vent = TestWorld.Build();
+        PlayerPrefs.SetString("pressure", "cmH2O");
+        LangScript lang = Lang();
+        Text value = null, unit = null;
+        ButtonRefHolder panel = TestWorld.Make<ButtonRefHolder>("Ppeak", b =>
+        {
+            value = TestWorld.Make<Text>("Value");
+            value.transform.SetParent(b.transform);
+            value.gameObject.AddComponent<GetParamValueForText>().OutPutVal = "MDL_O_PMAX";
+            unit = TestWorld.Make<Text>("Unit");
+            unit.transform.SetParent(b.transform);
+            b.idTexts.Add(new IdText { id = "LM_LanguageID_Label_PtUnitPressurembar", T = unit });
+        });
+        UnityPlayer.Frame();
+        Assert.Equal("---", value.text);
+
+        vent.parameterLogic.SetActiveVentilationMode("PCV+");
+        vent.SetModeRunning();
+        UnityPlayer.Run(10);
+
+        Assert.Equal(vent.monitorLogic.GetMonitoredParam("MDL_O_PMAX").GetCurrentValueString(), value.text);
+        Assert.NotEqual("---", value.text);
+        Assert.Equal(lang.GetTranslatedText("LM_LanguageID_Label_PtUnitPressurecmH20"), unit.text);
+    }
+}
