@@ -1,7 +1,7 @@
 using System;
 using VentBackend;
 
-internal class ASVLogic
+public class ASVLogic
 {
     /// <summary>
     /// This is the dead-space volume per kg of IBW. Twice this gives Vt_SafetyMin.
@@ -75,16 +75,24 @@ internal class ASVLogic
 
     private void updateMVTarget()
     {
-        // Below 30 kg IBW the per-kg volume rises linearly as weight falls. IBW 15 gives 322.22 -
-        // 111.11 = 211.11, and IBW 27 gives 122.22. From 30 kg on it is a flat 100.
-        float MV_ml = (m_IBW < 30f)
-                    ? 322.22222f - (200 * m_IBW / 27)
-                    : 100f;
-        // For example, IBW 70 with a factor of 100 gives 100 * 70 * 100 / 100 = 7000.
-        m_MV_Target = (MV_ml * m_IBW * m_MV_Factor) / 100f;   //l/min
+        m_MV_Target = calculateMVTarget(m_IBW, m_MV_Factor);
 
         // With a target of 7000 and IBW 70: min(7000/5, 22 * 70) = min(1400, 1540) = 1400.
         m_Vt_SafetyMax = Math.Min((m_MV_Target / C_FREQ_MIN), C_VT_KG_MAX * m_IBW);
+    }
+
+    /// <summary>
+    /// The target minute volume for an IBW and a %MinVol; ASVController breathes to it too.
+    /// </summary>
+    public static float calculateMVTarget(float IBW, float MV_Factor)
+    {
+        // Below 30 kg IBW the per-kg volume rises linearly as weight falls. IBW 15 gives 322.22 -
+        // 111.11 = 211.11, and IBW 27 gives 122.22. From 30 kg on it is a flat 100.
+        float MV_ml = (IBW < 30f)
+                    ? 322.22222f - (200 * IBW / 27)
+                    : 100f;
+        // For example, IBW 70 with a factor of 100 gives 100 * 70 * 100 / 100 = 7000.
+        return (MV_ml * IBW * MV_Factor) / 100f;   //l/min
     }
 
     private void updateMVPercent()

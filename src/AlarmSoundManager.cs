@@ -136,10 +136,10 @@ public class AlarmSoundManager : MonoBehaviour
 
                     if (previousAlarm != null)
                     {
-                        // A new alarm restarts the repeat count only when both the id and the
-                        // timestamp differ from the last one started and neither id is NONE, so
-                        // the same alarm arriving again with a fresh timestamp keeps its count.
-                        if (currentAlarm.AlarmId != previousAlarm.AlarmId && currentAlarmTimeStamp != previousTimeStamp && currentAlarm.AlarmId != DeviceAlarmData.AlarmID.NONE && previousAlarm.AlarmId != DeviceAlarmData.AlarmID.NONE)
+                        // A new alarm restarts the repeat count when the id or the timestamp
+                        // differs from the last one started and neither id is NONE, so the same
+                        // alarm arriving again with a fresh timestamp starts over.
+                        if ((currentAlarm.AlarmId != previousAlarm.AlarmId || currentAlarmTimeStamp != previousTimeStamp) && currentAlarm.AlarmId != DeviceAlarmData.AlarmID.NONE && previousAlarm.AlarmId != DeviceAlarmData.AlarmID.NONE)
                         {
                             StartNewAlarm();
                         }

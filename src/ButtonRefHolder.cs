@@ -599,9 +599,13 @@ public class ButtonRefHolder : MonoBehaviour
             img_off.enabled = true;
         }
 
-        else
+        else if (Value)
         {
             Value.text = "Off";
+        }
+        else
+        {
+            altValue.text = "Off";
         }
     }
 

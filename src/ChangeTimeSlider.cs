@@ -7,9 +7,9 @@ public class ChangeTimeSlider : MonoBehaviour {
 
 	public void ChangeTimeScaleWithSlider()
     {
-        // This only logs the current scale. The slider's value is not applied.
         if (mySlider != null)
         {
+            EventSystemExtension.TriggerChangeTimeScale(mySlider.value);
             Debug.Log("Time scale is " + Time.timeScale);
         }
     }

@@ -12,11 +12,7 @@ public class ColorChangeOnAlarm : MonoBehaviour {
     public Color [] prioritizedColors;
 
 
-	/// <summary>
-	/// Main is not a Unity message, so this fallback lookup does not run on its own; myMG has to be
-	/// assigned in the inspector.
-	/// </summary>
-	void Main () {
+	void Awake () {
         if (myMG == null)
         {
             myMG = gameObject.GetComponent<MaskableGraphic>();

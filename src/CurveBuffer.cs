@@ -147,7 +147,9 @@ public class CurveBuffer
 			case 2:
 				curveTimeScale = myCurveManager.list_halfCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, nTimeScale));
 				break;
+			// Layouts above 2 keep the dropdown options of the layout before, so either list may hold the value.
 			default:
+				curveTimeScale = myCurveManager.list_fullCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, nTimeScale)) ?? myCurveManager.list_halfCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, nTimeScale));
 				break;
 		}
 

@@ -396,9 +396,9 @@ public class CurveManager : MonoBehaviour
                 curveBuffer.SetCurveTimeScale(curveTimeAxisWidth);
             }
 
-            // Layouts 0 and 1 use the full-curve list, layout 2 the half-curve list. newValue must
-            // have an entry in the list for the current layout; that entry supplies width,
-            // divisions and label interval.
+            // Layouts 0 and 1 use the full-curve list, layout 2 the half-curve list, later layouts
+            // (which keep the options of the layout before) either list. newValue must have an
+            // entry in the list used; that entry supplies width, divisions and label interval.
             CurveTimeScale curve_tmoScl = null;
             switch (layoutManager.i_currentLayout)
             {    
@@ -410,6 +410,7 @@ public class CurveManager : MonoBehaviour
                      curve_tmoScl = list_halfCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue));
                      break;
                 default:
+                    curve_tmoScl = list_fullCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue)) ?? list_halfCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue));
                     break;
             }
 

@@ -59,14 +59,10 @@ public class DeviceAlarmLogManager : MonoBehaviour {
     private List<DeviceAlarm> list_currentBufferToDisplay = new List<DeviceAlarm>();
     private Coroutine cor_toggleAlarmsCoroutine;
 
-    /// <summary>
-    /// The callback is registered before L and ref_APU are looked up, so both must be set before
-    /// the first device event arrives.
-    /// </summary>
     void Start () {
-        VentilatorLogic.Instance.monitorLogic.registerDeviceEventsCallback(DeviceEventsCallback);
         L = FindObjectOfType<LangScript>();
         ref_APU = GetComponent<AlarmPopUp>();
+        VentilatorLogic.Instance.monitorLogic.registerDeviceEventsCallback(DeviceEventsCallback);
 	}
 
     /// <summary>
@@ -130,9 +126,9 @@ public class DeviceAlarmLogManager : MonoBehaviour {
             } else {
                 list_currentAlarmsToDisplay.AddRange(HighPriorityAlarms);
                 list_currentAlarmsToDisplay.AddRange(MediumPriorityAlarms);
-                // The sort is ascending by priority, so medium (2) comes before high (3) in the
+                // The sort is descending by priority, so high (3) comes before medium (2) in the
                 // rotation.
-                list_currentAlarmsToDisplay.Sort((a, b) => a.Priority.CompareTo(b.Priority));
+                list_currentAlarmsToDisplay.Sort((a, b) => b.Priority.CompareTo(a.Priority));
             }
 
             // The index must be reset before the coroutine restarts, because the new list may be

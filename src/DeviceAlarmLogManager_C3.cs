@@ -56,9 +56,9 @@ public class DeviceAlarmLogManager_C3 : MonoBehaviour {
     private Coroutine cor_toggleAlarmsCoroutine;
 
     void Start () {
-        VentilatorLogic.Instance.monitorLogic.registerDeviceEventsCallback(DeviceEventsCallback);
         L = FindObjectOfType<LangScript>();
         ref_APU = GetComponent<AlarmPopUp>();
+        VentilatorLogic.Instance.monitorLogic.registerDeviceEventsCallback(DeviceEventsCallback);
 	}
 
     /// <summary>
@@ -117,8 +117,8 @@ public class DeviceAlarmLogManager_C3 : MonoBehaviour {
             } else {
                 list_currentAlarmsToDisplay.AddRange(HighPriorityAlarms);
                 list_currentAlarmsToDisplay.AddRange(MediumPriorityAlarms);
-                // The sort is ascending by priority, so medium alarms rotate before high ones.
-                list_currentAlarmsToDisplay.Sort((a, b) => a.Priority.CompareTo(b.Priority));
+                // The sort is descending by priority, so high alarms rotate before medium ones.
+                list_currentAlarmsToDisplay.Sort((a, b) => b.Priority.CompareTo(a.Priority));
             }
 
             // The index is reset before restarting, because the new list may be shorter than the

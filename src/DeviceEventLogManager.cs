@@ -58,12 +58,11 @@ public class DeviceEventLogManager : MonoBehaviour
 
     // Use this for initialization
     void Start() {
+        L = FindObjectOfType<LangScript>();
+
         // Start assumes VentilatorLogic.Instance exists; OnDestroy checks for null because the
         // singleton may already be gone at teardown.
         VentilatorLogic.Instance.monitorLogic.registerDeviceEventsCallback(DeviceEventsCallback);
-
-        L = FindObjectOfType<LangScript>();
-
     }
 
     void OnDestroy() {
@@ -95,6 +94,9 @@ public class DeviceEventLogManager : MonoBehaviour
                 } else if (!eventDic[timeString].Contains(de)) {
                     eventDic[timeString].Add(de);
                 }
+                // The event history holds the alarms too and is read first, so they are marked here.
+                if (de is DeviceAlarm && !alarmCheck.ContainsKey(de))
+                    alarmCheck[de] = (DeviceAlarm)de;
             }
         }
 

@@ -68,6 +68,11 @@ public class DummyPatientModel : VentBackend.IPatientModel
     /// </summary>
     public float CO2Production { get { return 200f * Mathf.Pow(getIBW() / 70f, 0.75f) * MetabolicRate; } }
 
+    /// <summary>
+    /// The oxygen the ventilator gives (the Oxygen setting, %), as handed over at the last breath.
+    /// </summary>
+    public float FiO2 { get; private set; }
+
     private List<Scenario> _scenarios = new List<Scenario>();
     private Dictionary<string, float> _initial;
     private Dictionary<string, float> _live;
@@ -91,6 +96,7 @@ public class DummyPatientModel : VentBackend.IPatientModel
 
     public int beginInspiration(VentBackend.TriggerType trigger, bool mandatoryVolume, float mechanicalRate, float peep, float target, float fio2, float mechanicalIE)
     {
+        FiO2 = fio2;
         return pollSpontaneousRate();
     }
 

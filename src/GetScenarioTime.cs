@@ -23,11 +23,9 @@ public class GetScenarioTime : MonoBehaviour
             // Model time is in seconds. For example 5400 s gives 90 minutes, which becomes 1 hour
             // and 30 minutes, shown as "01:30".
             float floatTime = VentilatorLogic.Instance.patientModel.getScenarioTime();
-            float Minutes = floatTime / 60;
+            float Minutes = Mathf.Floor(floatTime / 60);
             float hours = 0;
-            // At exactly 60 minutes no hours are split out, so 3600 s shows "00:60". Minutes is
-            // not floored, so the format rounds its fraction.
-            if (Minutes > 60)
+            if (Minutes >= 60)
             {
                 hours = Mathf.Floor(Minutes / 60);
                 Minutes %= 60;

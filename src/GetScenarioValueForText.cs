@@ -47,7 +47,7 @@ public class GetScenarioValueForText : MonoBehaviour
                     float iTime = myDSI.GetModelTime();
                     // Seconds in, shown as mm:ss. For example 125 s gives minutes 2 and seconds 5,
                     // shown as "02:05". Minutes are not wrapped into hours.
-                    float seconds = iTime % 60;
+                    float seconds = Mathf.Floor(iTime % 60);
                     float minutes = Mathf.Floor(iTime / 60);
                     cstrOutput = "Model Time: " + string.Format("{0:00}:{1:00}", minutes, seconds);
 
@@ -60,7 +60,7 @@ public class GetScenarioValueForText : MonoBehaviour
 
                 case "scenariot":
                     float i_scenario_time = myDSI.GetScenarioRuntime();
-                    float m_seconds = i_scenario_time % 60;
+                    float m_seconds = Mathf.Floor(i_scenario_time % 60);
                     float m_minutes = Mathf.Floor(i_scenario_time / 60);
                     cstrOutput = "Scenario Run Time: " + string.Format("{0:00}:{1:00}", m_minutes, m_seconds);
 

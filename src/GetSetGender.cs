@@ -62,6 +62,8 @@ public class GetSetGender : MonoBehaviour
     //When called enables or disables the button in the interface depending on whether the value has been changed or not.
     public void CheckGender()
     {
+        i_curGender = VentilatorLogic.Instance.parameterLogic.GetGender();
+        OnGenderChange?.Invoke(i_curGender);
         if (VentilatorLogic.Instance.parameterLogic.GetGender() == setToGender)
         {
             if (myButton != null)

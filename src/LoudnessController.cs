@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shows the alarm volume once at start, as a 0 to 100 percent on the tri view and as a rounded 0
+/// Shows the alarm volume each frame, as a 0 to 100 percent on the tri view and as a rounded 0
 /// to 10 value.
 /// </summary>
 public class LoudnessController : MonoBehaviour {
@@ -37,7 +37,7 @@ public class LoudnessController : MonoBehaviour {
     }
 
 	void Update () {
-		
+		CheckCurrentVolume();
 	}
 
 }

@@ -15,8 +15,8 @@ public class TrendManager : MonoBehaviour {
     public List<ParamKeyToLabel> ParamIDsToLabels = new List<ParamKeyToLabel>();
     
 	/// <summary>
-	/// Index i here must stay aligned with trendDefinitions, but Pcuff entries and definitions
-	/// without FirstID add nothing, so later indices shift against the definition array.
+	/// Index i here stays aligned with trendDefinitions: Pcuff entries, definitions without FirstID
+	/// and trends the monitor cannot create hold null.
 	/// </summary>
 	private List<IMonitorTrend> m_trends = new List<IMonitorTrend>();
 
@@ -32,14 +32,14 @@ public class TrendManager : MonoBehaviour {
 		EventSystemExtension.ChangeTrendTimeRange.AddListener(SelectTrendTimeRange);
         // CreateTrend all available 
         for(int i = 0; i < trendDefinitions.Length; ++i) {
-            // Pcuff gets a storage slot under its control name but no trend object, so it never
-            // enters m_trends.
+            // Pcuff gets a storage slot under its control name but no trend object.
             if(trendDefinitions[i].ControlName.Equals("Pcuff")) {
                 TrendKeyValuePair entry = new TrendKeyValuePair("Pcuff", new List<List<float>>());
                 list_trendValueDataPoints.Add(entry);
+                m_trends.Add(null);
                 continue;
             }
-            // A definition without FirstID gets neither a trend nor a storage slot.
+            // A definition without FirstID gets neither a trend object nor a storage slot.
             if (trendDefinitions[i].FirstID != null && trendDefinitions[i].FirstID != string.Empty) { // First is needed!!
                 // A null or empty scale list falls back to the default ladder of 21 maximums, from
                 // 1 up to 2000.
@@ -61,10 +61,11 @@ public class TrendManager : MonoBehaviour {
                 }
                 // The IDs passed are in order First, Second, Third, with empty ones skipped.
                 newTrend =  VentilatorLogic.Instance.monitorLogic.createTrend(trendScaleSelector, foundIDs.ToArray());
+                m_trends.Add(newTrend);
                 if (newTrend == null){
                 	Debug.Log("m is null for "+trendDefinitions[i].FirstID+" and "+ trendDefinitions[i].SecondID + " and "+ trendDefinitions[i].ThirdID);
+                	continue;
                 }
-                m_trends.Add(newTrend);
                 // The storage key joins the UnityIDs of the first two parameters, for example
                 // "Paw" and "Flow" become "PawFlow"; a third parameter is not part of the key, and
                 // Update must build the same key.
@@ -74,7 +75,9 @@ public class TrendManager : MonoBehaviour {
                 }
                 TrendKeyValuePair trendTestValues = new TrendKeyValuePair(trendKey, new List<List<float>>());
                 list_trendValueDataPoints.Add(trendTestValues);
-            } // else WARNING! missing definition
+            } else { // WARNING! missing definition
+                m_trends.Add(null);
+            }
         }
 	}
 
@@ -175,9 +178,13 @@ public class TrendManager : MonoBehaviour {
         if (VentilatorLogic.Instance.RunModeActive != RunMode.Running){
             return;
         }
-		// Only the first trend's update flag is read and reset, so it drives the refresh of every
-		// trend.
-		MonitorTrendUpdate trendUpdate = m_trends [0].GetUpdate();
+		// Only the first existing trend's update flag is read and reset, so it drives the refresh
+		// of every trend.
+		IMonitorTrend firstTrend = m_trends.Find(t => t != null);
+		if (firstTrend == null) {
+			return;
+		}
+		MonitorTrendUpdate trendUpdate = firstTrend.GetUpdate();
         if (!trendUpdate.Equals(MonitorTrendUpdate.nop)) {
             if (trendUpdate.Equals(MonitorTrendUpdate.redrawAxis)) {
                 if (OnRedrawAxis != null) {
@@ -187,6 +194,9 @@ public class TrendManager : MonoBehaviour {
 			
                 //Storing Trends in a List
                 foreach (IMonitorTrend m in m_trends) {
+                    if (m == null) {
+                        continue;
+                    }
                     IMonitorTrendPlots plots = m.getPlots();
                     float x;
                     float[] y;
@@ -253,7 +263,7 @@ public class TrendManager : MonoBehaviour {
             }
         }
         // Resetting to nop makes sure each update is handled only once.
-        m_trends [0].SetUpdate(MonitorTrendUpdate.nop);
+        firstTrend.SetUpdate(MonitorTrendUpdate.nop);
 	}
 	
 	private void OnDestroy() {

@@ -79,8 +79,7 @@ public class VentilatorLogic : MonoBehaviour
         while (m_stepTime >= STEP_SEC)
         {
             m_stepTime -= STEP_SEC;
-            // VentModel keeps running its last phase after standBy(), so it only advances while
-            // running.
+            // In standby the ventilator rests; the monitor goes on.
             if (RunModeActive == RunMode.Running)
             {
                 ventModel.Interval(STEP_SEC);

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 public static class VendorServices
 {
-    public const string Refused = "The sign-in service cannot be reached.";
+    const string Refused = "The sign-in service cannot be reached.";
 
     // Sign-in: answers (false, reason) after one frame.
     public static IEnumerator SignIn(string credentials, string password, Action<KeyValuePair<bool, string>> onResult)

@@ -6,30 +6,8 @@ using Xunit;
 /// The rules the core types carry, through ParameterLogic, MonitorLogic and VentModel wired with
 /// the project's own lung, patient and ASV classes (as VentilatorLogic wires them).
 /// </summary>
-public class CoreTests
+public class CoreTests : SimulationTests
 {
-    private readonly MonitorLogic monitor = new MonitorLogic();
-    private readonly DummyPatientModel patient = new DummyPatientModel();
-    private readonly VentModel vent;
-    private readonly ParameterLogic logic;
-
-    public CoreTests()
-    {
-        var lung = new LungModel(monitor, patient);
-        vent = new VentModel(lung, patient, new ASVController(lung, monitor), VentConfigTimingPhilosophy.TI_PAUSE);
-        logic = new ParameterLogic_C6(monitor, vent, patient);
-        vent.SetInput(logic);
-    }
-
-    private void Run(float seconds)
-    {
-        for (int i = 0; i < seconds * 50; i++)
-        {
-            vent.Interval(0.02f);
-            monitor.Interval(0.02f);
-        }
-    }
-
     private void StartVentilating(string mode)
     {
         logic.SetActiveVentilationMode(mode);
@@ -48,6 +26,14 @@ public class CoreTests
         Assert.Equal(VentModeID.PCMV, logic.GetCurrentModeID());
         Assert.True(logic.GetParam("Pcontrol").State.IsActive());
         Assert.True(logic.GetParam("Percent_MinVol").State.IsIdle());
+    }
+
+    [Fact]
+    public void LeavingTheStartModeBeforeASVRanKeepsTheVolumeSetting()
+    {
+        // An ASV that never breathed has no volume target, so VT keeps its default, not its minimum.
+        logic.SetActiveVentilationMode("(S)CMV");
+        Assert.NotEqual(logic.GetParam("VT").GetMinValue(), logic.GetParam("VT").GetActiveValueFloat());
     }
 
     [Fact]

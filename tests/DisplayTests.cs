@@ -73,7 +73,9 @@ public class DisplayTests : IDisposable
         trends = new GameObject("TrendManager").AddComponent<TrendManager>();
         trends.myLayoutManager = layout;
         layout.myTrendManager = trends;
-        trends.trendDefinitions = new[] { new TrendDefinition { ControlName = "Pressure", FirstID = "MDL_O_PMAX", SecondID = "PEEP" } };
+        // Pcuff and a parameter without trend history get no trend but keep their index.
+        trends.trendDefinitions = new[] { new TrendDefinition { ControlName = "Pcuff" }, new TrendDefinition { ControlName = "VDs/VTE", FirstID = "MDL_O_VDS_PER_VTE" },
+                                          new TrendDefinition { ControlName = "Pressure", FirstID = "MDL_O_PMAX", SecondID = "PEEP" } };
         trends.ParamIDsToLabels = new List<ParamKeyToLabel> { new ParamKeyToLabel { key = "MDL_O_PMAX", label = "Ppeak" } };
 
         UnityPlayer.Frame();
@@ -190,6 +192,26 @@ public class DisplayTests : IDisposable
         var pawField = layout.MainArea.GetComponentsInChildren<CurveDisplay>().First(d => d.MyCurveBuffer == curves.curveBuffers[0]).GetComponent<RectTransform>();
         Assert.Equal(new Vector2(1000, 150), pawField.sizeDelta);
         Assert.Equal("7 s", timing.MyDropDown.options[timing.MyDropDown.value].text);
+
+        // Layout 3 keeps the time options of the layout before.
+        layout.AvailableLayouts = layout.AvailableLayouts.Concat(layout.AvailableLayouts).ToArray();
+        layout.SelectLayout(3);
+        timing.TimeText.text = "14 s";
+        timing.SetTime();
+        Assert.Equal(14f, curves.curveBuffers[0].TimeScale);
+    }
+
+    [Fact]
+    public void ASettingTileWithOnlyATextMeshShowsOff()
+    {
+        vent.parameterLogic.GetParam("Oxygen").ChangeValue(21);
+        ButtonRefHolder tile = TestWorld.Make<ButtonRefHolder>("Oxygen", b =>
+        {
+            b.unity_ID = "Oxygen";
+            b.altValue = new GameObject("Value").AddComponent<TMPro.TextMeshProUGUI>();
+            SetField(b, "b_canBeOff", true);
+        });
+        Assert.Equal("Off", tile.altValue.text);
     }
 
     // ---- scene parts ----

@@ -8,28 +8,10 @@ using Xunit;
 /// The lung model, the ASV and APV controllers and the two VentModel mends, through VentModel,
 /// ParameterLogic_C6, MonitorLogic and the patient model wired as VentilatorLogic wires them.
 /// </summary>
-public class LungModelTests
+public class LungModelTests : SimulationTests
 {
-    private readonly MonitorLogic monitor = new MonitorLogic();
-    private readonly DummyPatientModel patient = new DummyPatientModel();
-    private readonly VentModel vent;
-    private readonly ParameterLogic logic;
-
-    public LungModelTests()
+    public LungModelTests() : base("I_2_E")
     {
-        var lung = new LungModel(monitor, patient);
-        vent = new VentModel(lung, patient, new ASVController(lung, monitor), VentConfigTimingPhilosophy.I2E_PAUSE);
-        logic = new ParameterLogic_C6(monitor, vent, patient);
-        vent.SetInput(logic);
-    }
-
-    private void Run(float seconds)
-    {
-        for (int i = 0; i < seconds * 50; i++)
-        {
-            vent.Interval(0.02f);
-            monitor.Interval(0.02f);
-        }
     }
 
     private void Ventilate(string mode, float seconds, params (string id, float value)[] settings)
@@ -71,9 +53,22 @@ public class LungModelTests
     {
         Ventilate("ASV", 60, ("Percent_MinVol", 100));
         var status = (IASVStatus)monitor;
-        Assert.Equal(ASVController.TargetMinuteVolume(patient.getIBW(), 100) / 1000, status.getTargetMinuteVolume(), 2);
+        Assert.Equal(ASVLogic.calculateMVTarget(patient.getIBW(), 100) / 1000, status.getTargetMinuteVolume(), 2);
         Assert.InRange(status.getActualVolume(), 0.95f * status.getTargetVolume(), 1.05f * status.getTargetVolume());
         Assert.InRange(Monitored(mdl_outNum_full_set.MDL_O_V_EXP_MIN), 0.95f * status.getTargetMinuteVolume(), 1.05f * status.getTargetMinuteVolume());
+    }
+
+    [Fact]
+    public void SpO2FollowsTheAlveolarCO2AndIEFollowsTheTiming()
+    {
+        Ventilate("PCV+", 30, ("Oxygen", 21), ("Rate", 15), ("I_2_E", -1));
+        Assert.Equal("1:2.0", monitor.GetMonitoredParam("I_2_E").GetCurrentValueString());
+        float normal = Monitored(mdl_outNum_full_set.MDL_O_SPO2);
+        // On room air, less ventilation leaves more CO2 and less O2 in the alveoli.
+        logic.GetParam("Rate").ChangeValue(6);
+        Run(60);
+        Assert.InRange(normal, 98, 99);
+        Assert.InRange(Monitored(mdl_outNum_full_set.MDL_O_SPO2), 96, 97.5f);
     }
 
     [Fact]

@@ -6,28 +6,10 @@ using Xunit;
 /// the lung model wired as VentilatorLogic wires them. Scenarios: 0 Default (passive, 174 cm
 /// male), 1 ARDS (passive, 164 cm female; chapters Mild, Moderate, Severe), 2 COPD (active).
 /// </summary>
-public class PatientModelTests
+public class PatientModelTests : SimulationTests
 {
-    private readonly MonitorLogic monitor = new MonitorLogic();
-    private readonly DummyPatientModel patient = new DummyPatientModel();
-    private readonly VentModel vent;
-    private readonly ParameterLogic logic;
-
-    public PatientModelTests()
+    public PatientModelTests() : base("I_2_E")
     {
-        var lung = new LungModel(monitor, patient);
-        vent = new VentModel(lung, patient, new ASVController(lung, monitor), VentConfigTimingPhilosophy.I2E_PAUSE);
-        logic = new ParameterLogic_C6(monitor, vent, patient);
-        vent.SetInput(logic);
-    }
-
-    private void Run(float seconds)
-    {
-        for (int i = 0; i < seconds * 50; i++)
-        {
-            vent.Interval(0.02f);
-            monitor.Interval(0.02f);
-        }
     }
 
     [Fact]

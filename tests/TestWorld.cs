@@ -62,3 +62,43 @@ public static class TestWorld
         target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
     }
 }
+
+/// <summary>
+/// Base of the tests that drive the simulation's objects directly, as VentilatorLogic wires them
+/// (C6), each test on a fresh player, with the timing control the config screen stores ("TI",
+/// "I_2_E" or "Peak_flow").
+/// </summary>
+public abstract class SimulationTests
+{
+    protected readonly MonitorLogic monitor;
+    protected readonly DummyPatientModel patient;
+    protected readonly VentBackend.VentModel vent;
+    protected readonly ParameterLogic logic;
+
+    protected SimulationTests(string tiCode = "TI")
+    {
+        // The timing choice is kept away from the PlayerPrefs file the start reads.
+        UnityPlayer.PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "SimulationTests");
+        UnityPlayer.Reset();
+        PlayerPrefs.SetString("TICode", tiCode);
+        new GameObject("_appManager").AddComponent<ApplicationManager>().isC6 = true;
+        VentilatorLogic sim = new GameObject("VentilatorLogic").AddComponent<VentilatorLogic>();
+        monitor = sim.monitorLogic;
+        patient = sim.patientModel;
+        vent = sim.ventModel;
+        logic = sim.parameterLogic;
+    }
+
+    /// <summary>
+    /// Steps the ventilator and the monitor in VentilatorLogic's 20 ms step without frames, so
+    /// also in standby.
+    /// </summary>
+    protected void Run(float seconds)
+    {
+        for (int i = 0; i < seconds * 50; i++)
+        {
+            vent.Interval(0.02f);
+            monitor.Interval(0.02f);
+        }
+    }
+}

@@ -18,7 +18,7 @@ namespace VentBackend
 		private float m_MinVol = 100;
 		private float m_Rate = 15;
 		private float m_I2E = 0.5f;
-		private float m_Vt;
+		private float m_Vt = Parameter.NEGATIVE_INVALID;	// no volume target before the first breath
 
 		public ASVController(LungModel lung, IASVStatus status)
 		{
@@ -38,16 +38,6 @@ namespace VentBackend
 		public void start() => m_Pressure.start();
 
 		/// <summary>
-		/// The minute volume per kg of IBW is 100 ml from 30 kg up and rises linearly below (ASVLogic's
-		/// rule), e.g. IBW 70 at 100 % gives 7000 ml/min.
-		/// </summary>
-		public static float TargetMinuteVolume(float ibw, float percentMinVol)
-		{
-			float perKg = ibw < 30f ? 322.22222f - 200 * ibw / 27 : 100f;
-			return perKg * ibw * percentMinVol / 100f;
-		}
-
-		/// <summary>
 		/// For example IBW 70, 100 %, RC 0.6 s: 7000 ml/min, and Otis gives about 14 /min (500 ml)
 		/// before the protection limits apply.
 		/// </summary>
@@ -56,7 +46,7 @@ namespace VentBackend
 			float ibw = m_Lung.getMonitoringValue(mdl_outNum_full_set.MDL_O_IBW);
 			float rc = m_Lung.getMonitoringValue(mdl_outNum_full_set.MDL_O_RC_EXP);
 			float deadSpace = ASVLogic.C_VDS_PER_KG * ibw;
-			float minuteVolume = TargetMinuteVolume(ibw, m_MinVol);
+			float minuteVolume = ASVLogic.calculateMVTarget(ibw, m_MinVol);
 			// Otis: f = (sqrt(1 + 2a(MV - f Vd)/Vd) - 1)/a with a = 2 pi^2 RC (RC in minutes); it
 			// converges in a few rounds from the last rate.
 			float a = 2 * Mathf.PI * Mathf.PI * rc / 60;

@@ -28,7 +28,7 @@ namespace VentBackend
 		public readonly float[] ASVOutput = new float[30];
 		public float Peep { get; private set; }
 
-		private readonly IPatientModel m_Patient;
+		private readonly DummyPatientModel m_Patient;
 		private readonly IVentilatorParameterDataSink m_Sink;
 		private readonly float[] m_Values = new float[(int)mdl_outNum_full_set.MDL_O_SIZE];
 		private readonly float[] m_RingTimes = new float[AVERAGED_BREATHS];
@@ -47,7 +47,7 @@ namespace VentBackend
 		private float m_Vti, m_Vte, m_Ppeak, m_Pplat, m_PawSum, m_PeakInspFlow, m_PeakExpFlow, m_BreathVolume;
 		private float m_LastVti, m_LastVte, m_LastVPRatio = INVALID;
 
-		public LungModel(IVentilatorParameterDataSink sink, IPatientModel patient)
+		public LungModel(IVentilatorParameterDataSink sink, DummyPatientModel patient)
 		{
 			m_Patient = patient;
 			m_Sink = sink;
@@ -139,6 +139,10 @@ namespace VentBackend
 				// PaCO2 = 0.863 * VCO2 / VA (mmHg, ml/min, l/min).
 				float alveolar = Math.Max(0.1f, minuteVolume - fTotal * ASVLogic.C_VDS_PER_KG * ibw / 1000);
 				float etco2 = Math.Min(150, 0.863f * m_Patient.CO2Production / alveolar);
+				// Alveolar gas equation (PaCO2 taken as etCO2, PaO2 as the alveolar PO2, mmHg) and
+				// Severinghaus' dissociation curve: FiO2 21 % at 40 mmHg gives PAO2 100, SpO2 97.7 %.
+				float pao2 = Math.Max(0, m_Patient.FiO2 / 100 * (760 - 47) - etco2 / 0.8f);
+				float spo2 = 100 / (23400 / (pao2 * pao2 * pao2 + 150 * pao2) + 1);
 
 				m_LastVti = m_Vti;
 				m_LastVte = m_Vte;
@@ -162,6 +166,7 @@ namespace VentBackend
 				set(mdl_outNum_full_set.Fspont_2_Ftotal, fSpont / fTotal);
 				set(mdl_outNum_full_set.MDL_O_T_INSP, m_InspSteps * DT);
 				set(mdl_outNum_full_set.MDL_O_T_EXP, (m_Steps - m_InspSteps) * DT);
+				set(mdl_outNum_full_set.I_2_E, m_InspSteps / (float)(m_Steps - m_InspSteps));
 				set(mdl_outNum_full_set.MDL_O_F_MX_INSP, m_PeakInspFlow * 0.06f);
 				set(mdl_outNum_full_set.MDL_O_F_MX_EXP, m_PeakExpFlow * 0.06f);
 				set(mdl_outNum_full_set.MDL_O_RSB_MONI, m_Vte > 0 ? fTotal * 1000 / m_Vte : INVALID);
@@ -170,6 +175,8 @@ namespace VentBackend
 				set(mdl_outNum_full_set.MDL_O_MV_LEAK, 0);
 				set(mdl_outNum_full_set.MDL_O_ETCO2, etco2);
 				set(mdl_outNum_full_set.FetCO2, etco2 / 7.13f);
+				set(mdl_outNum_full_set.MDL_O_SPO2, spo2);
+				set(mdl_outNum_full_set.MDL_O_OXYGEN, m_Patient.FiO2);
 			}
 			m_Sink.writePerBreathData(patientTriggered ? TriggerType.PATIENT_SUPPORT : TriggerType.TIME, (float[])m_Values.Clone(), (float[])ASVOutput.Clone());
 

@@ -9,17 +9,15 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { this.text = text; bytes = System.Text.Encoding.UTF8.GetBytes(text); }
+        public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes { get; internal set; }
         public override string ToString() => text;
     }
 
     public class Sprite : Object { }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+    public enum FilterMode { Trilinear = 2 }
+    public enum TextureFormat { RGB24 = 3 }
 
     public class Texture : Object
     {
@@ -32,12 +30,12 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         Color32[] pixels;
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height)
         {
             this.width = width; this.height = height;
             pixels = new Color32[width * height];
         }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
         public Color32[] GetPixels32() => (Color32[])pixels.Clone();
         public void SetPixels32(Color32[] colors) => pixels = (Color32[])colors.Clone();
         public void Apply() { }
@@ -108,14 +106,14 @@ namespace UnityEngine
         public static void Vertex(Vector3 v) { }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { SolidColor = 2 }
 
     public class Camera : Behaviour
     {
         public static Camera main => (Camera)UnityPlayer.AllObjects(typeof(Camera), false).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).gameObject.tag == "MainCamera");
         public float fieldOfView { get; set; } = 60f;
         public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public CameraClearFlags clearFlags { get; set; }
         public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public int targetDisplay { get; set; }

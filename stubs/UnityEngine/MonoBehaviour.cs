@@ -15,17 +15,13 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = this, root = routine };
+            var c = new Coroutine { owner = this };
             c.stack.Push(routine);
             UnityPlayer.coroutines.Add(c);
             c.Step();
             return c;
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in UnityPlayer.coroutines.Where(c => c.owner == (object)this && c.root == routine)) c.done = true;
-        }
         public void StopAllCoroutines()
         {
             foreach (var c in UnityPlayer.coroutines.Where(c => c.owner == (object)this)) c.done = true;
@@ -33,18 +29,11 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => UnityPlayer.invokes.Add(new UnityPlayer.Invocation { owner = this, method = methodName, at = UnityPlayer.time + UnityPlayer.D(time) });
         public void CancelInvoke() => UnityPlayer.invokes.RemoveAll(i => i.owner == (object)this);
-        public void CancelInvoke(string methodName) => UnityPlayer.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
-        public bool IsInvoking(string methodName) => UnityPlayer.invokes.Any(i => i.owner == (object)this && i.method == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal double waitStart;
@@ -75,24 +64,22 @@ namespace UnityEngine
             }
         }
 
-        internal bool Ready(bool endOfFrame)
+        internal bool Ready()
         {
             switch (wait)
             {
-                case WaitForEndOfFrame: return endOfFrame;
-                case WaitForSeconds w: return !endOfFrame && UnityPlayer.time >= waitStart + UnityPlayer.D(w.seconds) - 1e-9;
-                case Coroutine c: return !endOfFrame && c.done;
-                default: return !endOfFrame && UnityPlayer.frameCount > yieldFrame;
+                case WaitForSeconds w: return UnityPlayer.time >= waitStart + UnityPlayer.D(w.seconds) - 1e-9;
+                case Coroutine c: return c.done;
+                default: return UnityPlayer.frameCount > yieldFrame;
             }
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -104,7 +91,7 @@ namespace UnityEngine
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
         double until = -1;
-        public float waitTime { get; set; }
+        readonly float waitTime;
         public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting
         {

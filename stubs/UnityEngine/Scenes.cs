@@ -4,14 +4,13 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         internal Scene(int buildIndex, string name) { this.buildIndex = buildIndex; this.name = name; }
         public int buildIndex { get; }
         public string name { get; }
-        public bool IsValid() => buildIndex >= 0;
     }
 
     public static class SceneManager

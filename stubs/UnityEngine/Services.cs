@@ -22,10 +22,10 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Return = 13, Space = 32, A = 97, D = 100, H = 104, M = 109, Q = 113, S = 115, W = 119,
+        Return = 13, Space = 32, A = 97, D = 100, H = 104, M = 109, Q = 113, S = 115, W = 119,
         Keypad4 = 260, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, LeftShift = 304, LeftControl = 306,
     }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Moved = 1 }
     public struct Touch { public TouchPhase phase { get; set; } public Vector2 position { get; set; } }
 
     public static class Input
@@ -103,7 +103,6 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void Log(object message, Object context) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogError(object message, Object context) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
@@ -150,8 +149,8 @@ namespace UnityEngine
         public void Activate() { }
     }
 
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
-    public enum BatteryStatus { Unknown, Charging, Discharging, NotCharging, Full }
+    public enum DeviceType { Desktop = 3 }
+    public enum BatteryStatus { Unknown }
 
     public static class SystemInfo
     {
@@ -177,14 +176,13 @@ namespace UnityEngine
     // Loads from the Resources folder next to the program (the build copies src/Resources there).
     public static class Resources
     {
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
         {
             var dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
             var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").FirstOrDefault(f => !f.EndsWith(".meta")) : null;
             if (file == null || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
-            return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path), bytes = File.ReadAllBytes(file) };
+            return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
         }
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => UnityPlayer.AllObjects(typeof(T), true).Cast<T>().ToArray();
     }

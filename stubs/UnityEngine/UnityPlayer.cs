@@ -96,11 +96,10 @@ namespace UnityEngine
                 invokes.Remove(i);
                 if (i.owner) Call(i.owner, i.method);
             }
-            RunCoroutines(false);
+            RunCoroutines();
             foreach (var b in Live()) if (b.started) Call(b, "LateUpdate");
             foreach (var b in Live()) if (b.started && b.gameObject.GetComponent<Camera>() is Camera c && c.enabled) Call(b, "OnPostRender");
             foreach (var b in Live()) if (b.started) Call(b, "OnGUI");
-            RunCoroutines(true);
 
             foreach (var d in pendingDestroys.Where(d => d.at <= time + 1e-9).ToArray())
             {
@@ -112,10 +111,10 @@ namespace UnityEngine
 
         static IEnumerable<Behaviour> Live() => behaviours.ToArray().Where(b => b.live);
 
-        static void RunCoroutines(bool endOfFrame)
+        static void RunCoroutines()
         {
             foreach (var c in coroutines.ToArray())
-                if (!c.done && c.owner && c.Ready(endOfFrame)) c.Step();
+                if (!c.done && c.owner && c.Ready()) c.Step();
             coroutines.RemoveAll(c => c.done || !c.owner);
         }
 

@@ -1,4 +1,4 @@
-// Stands in for Unity UI's graphics (UnityEngine.UI: Graphic, Text, Image, RawImage, Outline, GraphicRaycaster,
+// Stands in for Unity UI's graphics (UnityEngine.UI: MaskableGraphic, Text, Image, RawImage, Outline, GraphicRaycaster,
 // LayoutRebuilder) and the canvas components of UnityEngine (Canvas, CanvasGroup). They keep the values set on
 // them; nothing is drawn or laid out.
 using UnityEngine.EventSystems;
@@ -21,22 +21,19 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UIBehaviour
+    public abstract class MaskableGraphic : UIBehaviour
     {
-        [SerializeField] protected Color m_Color = Color.white;
-        public virtual Color color { get => m_Color; set => m_Color = value; }
+        public Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
 
         // Unity tweens the CanvasRenderer's tint, never the color property; with no renderer there is nothing to tween.
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { }
+        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { }
     }
-
-    public abstract class MaskableGraphic : Graphic { }
 
     public class Text : MaskableGraphic
     {
-        [SerializeField] protected string m_Text = string.Empty;
-        public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
+        string m_Text = string.Empty;
+        public string text { get => m_Text; set => m_Text = value ?? string.Empty; }
         public int fontSize { get; set; } = 14;
         public bool resizeTextForBestFit { get; set; }
         public int resizeTextMaxSize { get; set; } = 40;
@@ -55,12 +52,10 @@ namespace UnityEngine.UI
         public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
     }
 
-    public class Shadow : UIBehaviour
+    public class Outline : UIBehaviour
     {
         public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
     }
-
-    public class Outline : Shadow { }
 
     public class GraphicRaycaster : UIBehaviour { }
 

@@ -3,11 +3,9 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public abstract class TMP_Text : MaskableGraphic
+    public class TextMeshProUGUI : MaskableGraphic
     {
-        [UnityEngine.SerializeField] protected string m_text = string.Empty;
-        public virtual string text { get => m_text; set => m_text = value ?? string.Empty; }
+        string m_text = string.Empty;
+        public string text { get => m_text; set => m_text = value ?? string.Empty; }
     }
-
-    public class TextMeshProUGUI : TMP_Text { }
 }
