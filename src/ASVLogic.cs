@@ -95,6 +95,17 @@ public class ASVLogic
         return (MV_ml * IBW * MV_Factor) / 100f;   //l/min
     }
 
+    /// <summary>
+    /// Otis' rate of least work (1/min) for an alveolar ventilation per minute and a dead space in
+    /// the same volume unit, and a time constant in minutes: f = (sqrt(1 + 2a VA/Vd) - 1)/a with
+    /// a = 2 pi^2 RC. ASVController and the patient model breathe at it.
+    /// </summary>
+    public static float calculateOtisRate(float alveolarVentilation, float deadSpace, float rcMinutes)
+    {
+        float a = 2 * (float)Math.PI * (float)Math.PI * rcMinutes;
+        return ((float)Math.Sqrt(Math.Max(1, 1 + 2 * a * alveolarVentilation / deadSpace)) - 1) / a;
+    }
+
     private void updateMVPercent()
     {
         ControlledParameter param = m_ParameterLogic.ActiveVentilationMode.getControl(UnityID.CTL_UID[(int)ModeControlID.MINVOL_PC]);

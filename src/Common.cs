@@ -1,13 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// A panel the layout manager places on a field pair: curves, loops, PV tool, dynamic lung.
+/// A panel the layout manager places on a field pair: curves, loops, PV tool, dynamic lung. Each
+/// has its own Startup, Shutdown and Refresh; none is called through this interface.
 /// </summary>
 public interface IGraphicPanel
 {
-    void Startup();
-    void Shutdown();
-    void Refresh();
 }
 
 /// <summary>

@@ -309,9 +309,9 @@ public class CurveDisplay : MonoBehaviour, IGraphicPanel
             foreach (AdditionalLine AL in MyCurveBuffer.AdditionalLines)
             {
                 float value = AL.yValue;
-                if (VentilatorLogic.Instance.SingletonsModeManager.IsParamActive(AL.id, false))
+                if (VentilatorLogic.Instance.SingletonsModeManager.IsParamActive(AL.id))
                 {
-                    float.TryParse(VentilatorLogic.Instance.SingletonsModeManager.ReturnNewValue(AL.id, false), out value);
+                    float.TryParse(VentilatorLogic.Instance.SingletonsModeManager.ReturnNewValue(AL.id), out value);
                 }
                 GL.Color(AL.lineColor);
                 GL.Vertex(new Vector3(topleft.x, xAxisPosY + value * curveYScale.y, 0f));
@@ -362,7 +362,6 @@ public class CurveDisplay : MonoBehaviour, IGraphicPanel
         float zeroShare = MyCurveBuffer.myCurveScaleType == CurveScaleType.Symmetric ? 0.5f
             : MyCurveBuffer.myCurveScaleType == CurveScaleType.PositiveNegative ? MyCurveBuffer.GetNegativeScaleMax() / (MyCurveBuffer.GetNegativeScaleMax() - MyCurveBuffer.GetScaleMax()) : 0f;
         xAxisPosY = baseLineY + zeroShare * (topleft.y - baseLineY);
-        yAxisLines = 3;
 
         //x and y scales 
         yAxisDelta = (topleft.y - xAxisPosY) / (float)(yAxisLines - 1);

@@ -44,11 +44,8 @@ public class DummyPatientModel : VentBackend.IPatientModel
         {
             if (PatientEffort <= 0.002f)
                 return 0;
-            float rcMinutes = Resistance * Compliance / 60000f;
             float alveolarVentilation = 0.863f * CO2Production / 40f;
-            float deadSpace = ASVLogic.C_VDS_PER_KG * getIBW() / 1000;
-            float a = 2 * Mathf.PI * Mathf.PI * rcMinutes;
-            float rate = (Mathf.Sqrt(1 + 2 * a * alveolarVentilation / deadSpace) - 1) / a;
+            float rate = ASVLogic.calculateOtisRate(alveolarVentilation, ASVLogic.C_VDS_PER_KG * getIBW() / 1000, Resistance * Compliance / 60000f);
             return rate * (1 + GetCustomModeSettingFloat("otis_mod"));
         }
     }

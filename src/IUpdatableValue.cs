@@ -1,12 +1,13 @@
 /// <summary>
-/// A display the ventilator pushes the value of control ID() into once it is registered.
+/// A float display (CurveValueSampler); nothing registers one, so it needs no members here.
 /// </summary>
 public interface IUpdatableValueFloat
 {
-	string ID();
-	void UpdateValue(float value);
 }
 
+/// <summary>
+/// A display the ventilator pushes the value of ID() into once it is registered.
+/// </summary>
 public interface IUpdatableValueString
 {
 	string ID();

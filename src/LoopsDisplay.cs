@@ -449,9 +449,9 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel {
                     GL.Color(AL.lineColor);
                     float AdditionalValue = AL.yValue;
 
-                    if (VentilatorLogic.Instance.SingletonsModeManager.IsParamActive(AL.id, false))
+                    if (VentilatorLogic.Instance.SingletonsModeManager.IsParamActive(AL.id))
                     {
-                        string sValue = VentilatorLogic.Instance.SingletonsModeManager.ReturnNewValue(AL.id, false);
+                        string sValue = VentilatorLogic.Instance.SingletonsModeManager.ReturnNewValue(AL.id);
                         float.TryParse(sValue, out AdditionalValue);
                     }
                     // Both branches give baseLineY, so the limit lines always run from the top
@@ -465,7 +465,7 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel {
                         {
                             if (!VentilatorLogic.Instance.activeModeName.Equals("ASV"))
                             {
-                                string pHigh = VentilatorLogic.Instance.SingletonsModeManager.ReturnNewValue("Pressure_high", false);
+                                string pHigh = VentilatorLogic.Instance.SingletonsModeManager.ReturnNewValue("Pressure_high");
                                 float.TryParse(pHigh, out AdditionalValue);
                                 AdditionalValue -= 10;
                             }

@@ -29,16 +29,10 @@ public class MANAGER_UserManagement : MonoBehaviour
     private double d_trialSecondsLeft = 0;
     private Coroutine cor_trialCount;
 
-    private Object_User currentUser;
-
     /// <summary>
     /// Never null while the manager exists: a guest until a login succeeds.
     /// </summary>
-    public Object_User CurrentUser
-    {
-        get { return currentUser; }
-        set { currentUser = value; }
-    }
+    public Object_User CurrentUser { get; set; }
 
     private static string CredentialsPath
     {
@@ -55,8 +49,8 @@ public class MANAGER_UserManagement : MonoBehaviour
         Instance = this;
         DontDestroyOnLoad(gameObject);
 
-        currentUser = new Object_User();
-        currentUser.SetAsTrial();
+        CurrentUser = new Object_User();
+        CurrentUser.SetAsTrial();
     }
 
     void OnDestroy()
@@ -123,7 +117,7 @@ public class MANAGER_UserManagement : MonoBehaviour
         onResult(result);
         if (result.Key && RememberMe.IsRememberMeActive())
         {
-            StoreCredentials(currentUser);
+            StoreCredentials(CurrentUser);
         }
     }
 

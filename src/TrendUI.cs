@@ -12,7 +12,7 @@ public class TrendUI : EmptyTrendUI
     public IMonitorTrend m_trend;
 
     // Shared with a later TrendUI of the same parameters (LayoutManager).
-    public List<List<float>> valueDataPoints;   // per parameter, -1000000 = no value
+    public List<List<float>> valueDataPoints;   // per parameter, Parameter.NEGATIVE_INVALID = no value
     public List<float> valueXVals;              // x pixel of each sample
     public List<float> valueXValTimes;          // age of each sample in seconds
 
@@ -136,7 +136,7 @@ public class TrendUI : EmptyTrendUI
                 if (t.text.StartsWith(ParamFacades[k].Label + " : "))
                 {
                     float v = valueDataPoints[k][cursorIndex];
-                    t.text = ParamFacades[k].Label + " : " + (v == -1000000f ? "---" : v.ToString("0.##"));
+                    t.text = ParamFacades[k].Label + " : " + (Parameter.IsValidValue(v) ? v.ToString("0.##") : "---");
                 }
             }
         }
@@ -154,7 +154,7 @@ public class TrendUI : EmptyTrendUI
             List<float> series = valueDataPoints[k];
             for (int i = 1; i < series.Count; i++)
             {
-                if (series[i - 1] != -1000000f && series[i] != -1000000f)
+                if (Parameter.IsValidValue(series[i - 1]) && Parameter.IsValidValue(series[i]))
                 {
                     GL.Vertex(new Vector3(valueXVals[i - 1], xAxisPosY + series[i - 1] / currentScale * curveYScale.y, 0f));
                     GL.Vertex(new Vector3(valueXVals[i], xAxisPosY + series[i] / currentScale * curveYScale.y, 0f));

@@ -47,11 +47,10 @@ namespace VentBackend
 			float rc = m_Lung.getMonitoringValue(mdl_outNum_full_set.MDL_O_RC_EXP);
 			float deadSpace = ASVLogic.C_VDS_PER_KG * ibw;
 			float minuteVolume = ASVLogic.calculateMVTarget(ibw, m_MinVol);
-			// Otis: f = (sqrt(1 + 2a(MV - f Vd)/Vd) - 1)/a with a = 2 pi^2 RC (RC in minutes); it
-			// converges in a few rounds from the last rate.
-			float a = 2 * Mathf.PI * Mathf.PI * rc / 60;
+			// Otis for the alveolar ventilation MV - f Vd; it converges in a few rounds from the
+			// last rate.
 			for (int i = 0; i < 4; i++)
-				m_Rate = (Mathf.Sqrt(Mathf.Max(1, 1 + 2 * a * (minuteVolume - m_Rate * deadSpace) / deadSpace)) - 1) / a;
+				m_Rate = ASVLogic.calculateOtisRate(minuteVolume - m_Rate * deadSpace, deadSpace, rc / 60);
 
 			float minRate, maxRate, minVolume, maxVolume;
 			m_Status.getProtectionLimits(out minRate, out maxRate, out minVolume, out maxVolume);

@@ -3,7 +3,7 @@ namespace VentBackend
 	/// <summary>
 	/// The patient the ventilator breathes for. VentModel asks it for the spontaneous period at
 	/// each breath start and while waiting in expiration; ParameterLogic gets the patient data
-	/// (height, gender, IBW) from it. The lung model reads the mechanics and drive properties.
+	/// (height, gender, IBW) from it.
 	/// </summary>
 	public interface IPatientModel
 	{
@@ -30,35 +30,5 @@ namespace VentBackend
 		float getIBW();
 
 		float calculateIBW(int gender, float height_cm);
-
-		/// <summary>
-		/// Airway resistance, mbar/(l/s).
-		/// </summary>
-		float Resistance { get; }
-
-		/// <summary>
-		/// Respiratory system compliance, ml/mbar.
-		/// </summary>
-		float Compliance { get; }
-
-		/// <summary>
-		/// Spontaneous rate, 1/min; 0 for a passive patient.
-		/// </summary>
-		float PatientRate { get; }
-
-		/// <summary>
-		/// Peak inspiratory muscle pressure of a spontaneous breath, mbar; 0 for a passive patient.
-		/// </summary>
-		float PatientEffort { get; }
-
-		/// <summary>
-		/// Metabolic rate relative to normal (1 = normal).
-		/// </summary>
-		float MetabolicRate { get; }
-
-		/// <summary>
-		/// CO2 production, ml/min.
-		/// </summary>
-		float CO2Production { get; }
 	}
 }

@@ -13,7 +13,6 @@ namespace VentBackend
 	public class LungModel : IVentilatorParameters
 	{
 		private const float DT = 0.02f;
-		private const float INVALID = -1e6f;
 		private const int AVERAGED_BREATHS = 8;
 		private const uint CFLAGS_PLATEAU = 0x1;
 		private const uint CFLAGS_INSPIRATION = 0x2;
@@ -45,14 +44,14 @@ namespace VentBackend
 		private bool m_BreathRunning, m_Spont;
 		private int m_Steps, m_InspSteps;
 		private float m_Vti, m_Vte, m_Ppeak, m_Pplat, m_PawSum, m_PeakInspFlow, m_PeakExpFlow, m_BreathVolume;
-		private float m_LastVti, m_LastVte, m_LastVPRatio = INVALID;
+		private float m_LastVti, m_LastVte, m_LastVPRatio = Parameter.NEGATIVE_INVALID;
 
 		public LungModel(IVentilatorParameterDataSink sink, DummyPatientModel patient)
 		{
 			m_Patient = patient;
 			m_Sink = sink;
 			for (int i = 0; i < m_Values.Length; i++)
-				m_Values[i] = INVALID;
+				m_Values[i] = Parameter.NEGATIVE_INVALID;
 			setMechanics();
 		}
 
@@ -146,7 +145,7 @@ namespace VentBackend
 
 				m_LastVti = m_Vti;
 				m_LastVte = m_Vte;
-				m_LastVPRatio = m_Ppeak > peep ? m_Vti / (m_Ppeak - peep) : INVALID;
+				m_LastVPRatio = m_Ppeak > peep ? m_Vti / (m_Ppeak - peep) : Parameter.NEGATIVE_INVALID;
 				set(mdl_outNum_full_set.MDL_O_VT, m_Vti);
 				set(mdl_outNum_full_set.VTE, m_Vte);
 				if (m_Spont)
@@ -169,7 +168,7 @@ namespace VentBackend
 				set(mdl_outNum_full_set.I_2_E, m_InspSteps / (float)(m_Steps - m_InspSteps));
 				set(mdl_outNum_full_set.MDL_O_F_MX_INSP, m_PeakInspFlow * 0.06f);
 				set(mdl_outNum_full_set.MDL_O_F_MX_EXP, m_PeakExpFlow * 0.06f);
-				set(mdl_outNum_full_set.MDL_O_RSB_MONI, m_Vte > 0 ? fTotal * 1000 / m_Vte : INVALID);
+				set(mdl_outNum_full_set.MDL_O_RSB_MONI, m_Vte > 0 ? fTotal * 1000 / m_Vte : Parameter.NEGATIVE_INVALID);
 				set(mdl_outNum_full_set.VDaw, ASVLogic.C_VDS_PER_KG * ibw);
 				set(mdl_outNum_full_set.MDL_O_VLEAK, 0);
 				set(mdl_outNum_full_set.MDL_O_MV_LEAK, 0);

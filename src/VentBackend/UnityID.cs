@@ -9,8 +9,6 @@ namespace VentBackend
 	/// </summary>
 	public static class UnityID
 	{
-		private const int CONTROL_COUNT = 77;
-
 		public static string[] CTL_UID;
 		public static string[] MODE_NAMES;
 		public static Dictionary<string, ModeControlID> ControlsHash;
@@ -20,8 +18,6 @@ namespace VentBackend
 		{
 			if (ControlsHash != null)
 				return;
-			CTL_UID = new string[CONTROL_COUNT];
-			MODE_NAMES = new string[0];
 			ControlsHash = new Dictionary<string, ModeControlID>();
 			ModesHash = new Dictionary<string, VentModeID>();
 		}
@@ -32,7 +28,8 @@ namespace VentBackend
 		/// </summary>
 		public static void Register(ControlledParameter[] controls)
 		{
-			for (int id = (int)ModeControlID._FIRST; id < CONTROL_COUNT; id++)
+			CTL_UID = new string[controls.Length];
+			for (int id = (int)ModeControlID._FIRST; id < controls.Length; id++)
 			{
 				if (controls[id] != null)
 					CTL_UID[id] = controls[id].UnityID;
@@ -40,7 +37,7 @@ namespace VentBackend
 			foreach (ModeControlID backup in new ModeControlID[] { ModeControlID.BACKUP_PCONTROL_MBAR, ModeControlID.BACKUP_RATE_BPM,
 				ModeControlID.BACKUP_TI_SEC, ModeControlID.BACKUP_I_2_E, ModeControlID.BACKUP_VT_ML })
 				CTL_UID[(int)backup] = "Backup_" + CTL_UID[(int)backup - 1];
-			for (int id = (int)ModeControlID._FIRST; id < CONTROL_COUNT; id++)
+			for (int id = (int)ModeControlID._FIRST; id < controls.Length; id++)
 				ControlsHash[CTL_UID[id]] = (ModeControlID)id;
 
 			ControlledParameter modeControl = controls[(int)ModeControlID.ACTIVEMODE];
