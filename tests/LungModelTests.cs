@@ -62,7 +62,7 @@ public class LungModelTests : SimulationTests
     public void SpO2FollowsTheAlveolarCO2AndIEFollowsTheTiming()
     {
         Ventilate("PCV+", 30, ("Oxygen", 21), ("Rate", 15), ("I_2_E", -1));
-        Assert.Equal("1:2.0", monitor.GetMonitoredParam("I_2_E").GetCurrentValueString());
+        Assert.Equal("1:2.0", monitor.GetMonitoredParam("MDL_O_I_2_E").GetCurrentValueString());
         float normal = Monitored(mdl_outNum_full_set.MDL_O_SPO2);
         // On room air, less ventilation leaves more CO2 and less O2 in the alveoli.
         logic.GetParam("Rate").ChangeValue(6);

@@ -165,7 +165,7 @@ namespace VentBackend
 				set(mdl_outNum_full_set.Fspont_2_Ftotal, fSpont / fTotal);
 				set(mdl_outNum_full_set.MDL_O_T_INSP, m_InspSteps * DT);
 				set(mdl_outNum_full_set.MDL_O_T_EXP, (m_Steps - m_InspSteps) * DT);
-				set(mdl_outNum_full_set.I_2_E, m_InspSteps / (float)(m_Steps - m_InspSteps));
+				set(mdl_outNum_full_set.MDL_O_I_2_E, m_InspSteps / (float)(m_Steps - m_InspSteps));
 				set(mdl_outNum_full_set.MDL_O_F_MX_INSP, m_PeakInspFlow * 0.06f);
 				set(mdl_outNum_full_set.MDL_O_F_MX_EXP, m_PeakExpFlow * 0.06f);
 				set(mdl_outNum_full_set.MDL_O_RSB_MONI, m_Vte > 0 ? fTotal * 1000 / m_Vte : Parameter.NEGATIVE_INVALID);

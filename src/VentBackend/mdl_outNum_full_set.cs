@@ -61,9 +61,8 @@ namespace VentBackend
 		PI = 79,
 		PVI = 80,
 		MDL_O_VLEAK = 84,
-		// Ti/Te as one number, on the slot with the I:E unit; named like the I:E control, as PEEP
-		// and Pinsp are named like theirs.
-		I_2_E = 85,
+		// Ti/Te as one number, on the slot with the I:E unit.
+		MDL_O_I_2_E = 85,
 		MDL_O_HLI_OUT = 86,
 		MDL_O_SIZE = 88
 	}

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine (part 6: Time, Input, Application, PlayerPrefs, Debug, JsonUtility, Screen, Display,
-// SystemInfo, QualitySettings, Resources, GUI). Devices report only what the start or a test sets.
+// SystemInfo, QualitySettings, Resources, GUI). Devices report no input.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,11 +30,11 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static bool GetKey(KeyCode key) => UnityPlayer.keysHeld.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => UnityPlayer.keysDown.Contains(key);
+        public static bool GetKey(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => false;
         public static float GetAxis(string axisName) => 0f;
         public static bool GetMouseButton(int button) => false;
-        public static Vector3 mousePosition => UnityPlayer.MousePosition;
+        public static Vector3 mousePosition => Vector3.zero;
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
     }

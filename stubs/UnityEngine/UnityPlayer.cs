@@ -1,5 +1,5 @@
 // Stands in for the Unity engine (part 4: the player loop). UnityPlayer is not Unity API: the start and the tests
-// drive the loop through it (frames, time, scenes, keys, paths), as Unity's player would.
+// drive the loop through it (frames, time, scenes, paths), as Unity's player would.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float FrameTime { get; set; } = 0.02f;
         public static string StreamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string PersistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "UnityPlayer", "persistent");
-        public static Vector3 MousePosition { get; set; }
         // Set once Application.Quit was called; Run stops there.
         public static bool QuitRequested { get; internal set; }
 
@@ -28,7 +27,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<(Object obj, double at)> pendingDestroys = new List<(Object, double)>();
-        internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
         internal static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         internal static Scene activeScene = new Scene(-1, "");
         static int pendingScene = -1;
@@ -36,12 +34,6 @@ namespace UnityEngine
         internal class Invocation { public MonoBehaviour owner; public string method; public double at; }
         // Seconds given as float, read as the decimal the caller wrote (0.1f is 0.1), so steps add up exactly.
         internal static double D(float seconds) => (double)(decimal)seconds;
-
-        public static void SetKey(KeyCode key, bool down)
-        {
-            if (down && keysHeld.Add(key)) keysDown.Add(key);
-            if (!down) keysHeld.Remove(key);
-        }
 
         // SceneManager.LoadScene(name) and LoadScene(buildIndex) call build; build indices follow the order of registration.
         public static void RegisterScene(string name, Action build) => scenes.Add((name, build));
@@ -106,7 +98,6 @@ namespace UnityEngine
                 pendingDestroys.Remove(d);
                 DestroyNow(d.obj);
             }
-            keysDown.Clear();
         }
 
         static IEnumerable<Behaviour> Live() => behaviours.ToArray().Where(b => b.live);
@@ -123,10 +114,9 @@ namespace UnityEngine
         {
             foreach (var g in gameObjects.Where(g => g.transform.parent is null).ToArray()) DestroyNow(g);
             gameObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroys.Clear();
-            keysHeld.Clear(); keysDown.Clear(); scenes.Clear();
+            scenes.Clear();
             time = unscaledTime = fixedTime = 0; timeScale = 1f; FrameTime = Time.fixedDeltaTime = 0.02f; deltaTime = unscaledDeltaTime = 0; frameCount = 0;
             pendingScene = -1; activeScene = new Scene(-1, ""); QuitRequested = false;
-            MousePosition = Vector3.zero;
             SceneManager.ClearHandlers();
             PlayerPrefs.Clear();
         }
