@@ -549,6 +549,7 @@ public class LangScript : MonoBehaviour {
             case "HiFlowO2":
                 ID = "LM_LanguageID_Label_ModeHighFlowO2";
                 break;
+            case "I-ASV":
             case "INTELLiVENT - ASV":
                 ID = "LM_LanguageID_Label_INTELLiVENT_ASV";
                 break;
