@@ -167,6 +167,7 @@ public class DummyScenarioImplementor : MonoBehaviour, IScenario
     {
         if(index < VentilatorLogic.Instance.patientModel.getChapterCount() && index > -1){
           VentilatorLogic.Instance.patientModel.selectChapter(index);
+          EventSystemExtension.TriggerChangeChapter();
         }
     }
 

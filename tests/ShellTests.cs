@@ -92,6 +92,8 @@ public class ShellTests : IDisposable
         var vent = TestWorld.Build();
         var scenarios = Build<DummyScenarioImplementor>("Scenarios", d => d.tempBVL = vent);
         var screen = Build<ScenarioGUIManager>("ScenarioScreen", g => g.myDummyScenarioImplementor = scenarios);
+        var forward = Build<Button>("Forward");
+        Build<GetChapterForText>("Chapter", c => { c.ChapText = Build<Text>("ChapterText"); c.buttonsToDisableOnChapterChangeStart = new[] { forward }; });
         UnityPlayer.Frame();
 
         // What the scenario and chapter radio lists send when a button is clicked.
@@ -100,6 +102,10 @@ public class ShellTests : IDisposable
 
         Assert.Equal(1, vent.patientModel.getCurrentScenario());
         Assert.Equal(1, vent.patientModel.getCurrentChapter());
+        // The chapter screen is locked while the chapter changes, and free once the model has it.
+        Assert.False(forward.interactable);
+        UnityPlayer.Frame();
+        Assert.True(forward.interactable);
     }
 
     [Fact]
