@@ -34,8 +34,8 @@ public class AlarmAndLogTests : System.IDisposable
             m.LPAlarmBarWindow = new GameObject("LowBar");
             m.HPAlarmBarWindowText = m.HPAlarmBarWindow.AddComponent<Text>();
             m.LPAlarmBarWindowText = m.LPAlarmBarWindow.AddComponent<Text>();
-            TestWorld.SetField(m, "go_HPBufferEntryPrefab", Row<DeviceAlarmLogItem_C3>("HighRow"));
-            TestWorld.SetField(m, "go_LPBufferEntryPrefab", Row<DeviceAlarmLogItem_C3>("LowRow"));
+            TestWorld.SetField(m, "go_HPBufferEntryPrefab", TestWorld.Scene<DeviceAlarmLogItem_C3>("HighRow").gameObject);
+            TestWorld.SetField(m, "go_LPBufferEntryPrefab", TestWorld.Scene<DeviceAlarmLogItem_C3>("LowRow").gameObject);
             TestWorld.SetField(m, "go_infoButton", new GameObject("Info"));
             var reset = new GameObject("Reset");
             reset.AddComponent<Text>();
@@ -60,8 +60,8 @@ public class AlarmAndLogTests : System.IDisposable
         var events = TestWorld.Make<DeviceEventLogManager>("EventLog", m =>
         {
             m.EventTextParent = new GameObject("Rows");
-            m.EventTextPrefab = Row<DeviceEventTextLogItem>("EventRow");
-            TestWorld.SetField(m, "go_eventEntryPrefab", Row<DeviceEventLogItem>("AlarmRow"));
+            m.EventTextPrefab = TestWorld.Scene<DeviceEventTextLogItem>("EventRow").gameObject;
+            TestWorld.SetField(m, "go_eventEntryPrefab", TestWorld.Scene<DeviceEventLogItem>("AlarmRow").gameObject);
         });
         UnityPlayer.Frame();
         int texts = events.List_AllEventTexts.Count;
@@ -78,14 +78,8 @@ public class AlarmAndLogTests : System.IDisposable
     public void ASecondAlarmRaisedAfterTheFirstHasFallenSilentSoundsAtOnce()
     {
         var vent = TestWorld.Build();
-        var sound = TestWorld.Make<AlarmSoundManager>("AlarmSound", a =>
-        {
-            a.gameObject.AddComponent<AudioSource>();
-            a.AlarmSoundsByPriority = Enumerable.Range(0, 4).Select(i => AudioClip.Create("alarm" + i, 22050, 1, 44100, false)).ToArray();
-            // Three plays 3 s apart, then no repeat.
-            a.AST_ByPrio = Enumerable.Range(0, 4).Select(i => new AlarmSoundTiming { firstRate = 3, firstRatePlayNumber = 3, secondRate = 0 }).ToArray();
-            TestWorld.SetField(a, "go_alarmButton", new GameObject("AlarmButton"));
-        });
+        // Three plays 3 s apart, then no repeat.
+        var sound = TestWorld.AlarmSound(0);
         UnityPlayer.Frame();
         vent.monitorLogic.setAlarm(DeviceAlarmData.AlarmID.MINVOL_LOW);
         UnityPlayer.Run(10f);
@@ -126,20 +120,6 @@ public class AlarmAndLogTests : System.IDisposable
         Assert.Equal(Color.white, tint.GetComponent<Image>().color);
         Assert.Same(sprites[0], swap.myImage.sprite);
     }
-
-    // A row prefab whose widgets are its children, so that every row made from it has its own.
-    static GameObject Row<T>(string name) where T : Component => TestWorld.Make<T>(name, row =>
-    {
-        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            if (f.FieldType == typeof(Text) || f.FieldType == typeof(Button) || f.FieldType == typeof(Image))
-            {
-                var widget = new GameObject(f.Name);
-                widget.transform.SetParent(row.transform);
-                f.SetValue(row, widget.AddComponent(f.FieldType));
-            }
-        }
-    }).gameObject;
 
     static T Field<T>(object target, string field) =>
         (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);

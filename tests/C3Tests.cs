@@ -11,7 +11,6 @@ public class C3Tests
     public void PowerButtonShowsStartScreen_BreathsMonitored_ThenStandby()
     {
         VentilatorLogic vent = TestWorld.Build(false);
-        ApplicationManager.Instance.SceneLangScript = TestWorld.Make<LangScript>("LangScript");
         CanvasGroup standbyScreen = TestWorld.Make<CanvasGroup>("Standby screen");
         TestWorld.Make<StandbyMenu>("StandbyMenu", m => TestWorld.SetField(m, "cgr_myCanvasGroup", standbyScreen));
         GameObject screen = new GameObject("Screen");
@@ -21,23 +20,14 @@ public class C3Tests
         start.onClick.AddListener(vent.SetModeRunning);
         Standbytime timer = TestWorld.Make<Standbytime>("Standby time", t => { t.gameObject.AddComponent<Text>(); TestWorld.SetField(t, "b_isMain", true); });
         C3_powerButton power = TestWorld.Make<C3_powerButton>("Power", p => p.toggleObjects = new[] { screen });
-        Button cmv = TestWorld.Make<Button>("(S)CMV");
-        ConfirmMode confirm = TestWorld.Make<ConfirmMode>("Confirm", c =>
-        {
-            c.changesVirtual = false;
-            c.tToChange = TestWorld.Make<Text>("Mode label");
-            c.BS = new[] { new ButtonToString { b = cmv, s = "(S)CMV" } };
-        });
         UnityPlayer.Frame();
 
         power.OnPointerClick(null);
         Assert.True(screen.activeInHierarchy);
-        cmv.onClick.Invoke();
-        confirm.CatchButtonClick();
+        vent.parameterLogic.SetActiveVentilationMode("(S)CMV");
         start.onClick.Invoke();
 
         Assert.Equal(RunMode.Running, vent.RunModeActive);
-        Assert.Equal("(S)CMV", vent.activeModeName);
         Assert.Equal(0f, standbyScreen.alpha);
         Assert.True(TestWorld.Breaths(30) >= 7);
         float vt = vent.parameterLogic.GetParam("Vt").GetValue();
@@ -47,6 +37,7 @@ public class C3Tests
         timer.Enable();
         Assert.Equal(0, TestWorld.Breaths(65));
         Assert.Equal(RunMode.Standby, vent.RunModeActive);
+        Assert.Equal(VentBackend.VentilatorState.STANDBY, vent.ventModel.getState());
         Assert.Equal(1f, standbyScreen.alpha);
         Assert.Equal("00:01:05", timer.GetComponent<Text>().text);
     }
@@ -56,22 +47,11 @@ public class C3Tests
     {
         VentilatorLogic vent = TestWorld.Running("PCV+", 20, false);
         float peakFlow = TestWorld.Monitored("MDL_O_F_MX_INSP");
-        ButtonRefHolder pramp = TestWorld.Make<ButtonRefHolder>("Pramp", b =>
-        {
-            b.unity_ID = "Pramp";
-            b.gameObject.AddComponent<Button>();
-            b.gameObject.AddComponent<ParamControl>().myBRef = b;
-        });
-        HotButtonControl hot = TestWorld.Make<HotButtonControl>("HotButtonControl", h =>
-        {
-            h.hotButtonControls = new GameObject[0];
-            h.myHotSlider = TestWorld.Make<Slider>("HotSlider");
-            h.CurrentValueText = TestWorld.Make<Text>("Current");
-        });
+        HotButtonControl hot = TestWorld.HotControl("Pramp", out ParamControl pramp);
         UnityPlayer.Frame();
         Assert.Equal(100f, vent.parameterLogic.GetParam("Pramp").GetValue());
 
-        pramp.GetComponent<ParamControl>().OnPointerClick(null);
+        pramp.OnPointerClick(null);
         hot.DecreaseActiveParam();
         Assert.Equal(75f, vent.SingletonsModeManager.GetEditValueFloat("Pramp", false));
         for (int i = 0; i < 9; i++)

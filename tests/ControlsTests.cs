@@ -37,9 +37,9 @@ public class ControlsTests
     {
         VentilatorLogic vent = TestWorld.Running("PCV+", 5);
         LangScript lang = Lang();
-        Button cmv = TestWorld.Make<Button>("(S)CMV"), simv = TestWorld.Make<Button>("SIMV");
-        ConfirmMode preview = Confirm("Preview", true, cmv, simv);
-        ConfirmMode confirm = Confirm("Confirm", false, cmv, simv);
+        Button spont = TestWorld.Make<Button>("SPONT"), simv = TestWorld.Make<Button>("SIMV");
+        ConfirmMode preview = Confirm("Preview", true, spont, simv);
+        ConfirmMode confirm = Confirm("Confirm", false, spont, simv);
         CloseOrCancel cancel = TestWorld.Make<CloseOrCancel>("Cancel");
         UnityPlayer.Frame();
 
@@ -51,42 +51,29 @@ public class ControlsTests
         cancel.CancelVirtualMode();
         Assert.Equal("PCV+", vent.virtualModeName);
 
-        cmv.onClick.Invoke();
+        spont.onClick.Invoke();
         confirm.GetComponent<Button>().onClick.Invoke();
-        Assert.Equal("(S)CMV", vent.activeModeName);
-        cmv.onClick.Invoke();
+        Assert.Equal("SPONT", vent.activeModeName);
+        spont.onClick.Invoke();
         Assert.False(confirm.GetComponent<Button>().interactable);
-        UnityPlayer.Run(20);
-        float vt = vent.parameterLogic.GetParam("Vt").GetValue();
-        Assert.InRange(TestWorld.Monitored("VTE"), 0.9f * vt, 1.1f * vt);
+        // The default patient is passive: in SPONT nothing triggers a breath.
+        UnityPlayer.Run(3);
+        Assert.Equal(0, TestWorld.Breaths(10));
     }
 
     [Fact]
     public void ChangeSettingWithHotControlAndConfirm_VentilatorUsesIt()
     {
         VentilatorLogic vent = TestWorld.Running("PCV+", 5);
-        ButtonRefHolder pcontrol = TestWorld.Make<ButtonRefHolder>("Pcontrol", b =>
-        {
-            b.unity_ID = "Pcontrol";
-            b.gameObject.AddComponent<Button>();
-            b.gameObject.AddComponent<ParamControl>().myBRef = b;
-        });
-        Slider slider = TestWorld.Make<Slider>("HotSlider");
-        HotButtonControl hot = TestWorld.Make<HotButtonControl>("HotButtonControl", h =>
-        {
-            h.gameObject.AddComponent<Image>();
-            h.hotButtonControls = new GameObject[] { slider.gameObject };
-            h.myHotSlider = slider;
-            h.CurrentValueText = TestWorld.Make<Text>("Current");
-        });
+        HotButtonControl hot = TestWorld.HotControl("Pcontrol", out ParamControl pcontrol);
         UnityPlayer.Frame();
         float before = vent.parameterLogic.GetParam("Pcontrol").GetValue();
 
-        pcontrol.GetComponent<ParamControl>().OnPointerClick(null);
+        pcontrol.OnPointerClick(null);
         UnityPlayer.Frame();
         Assert.True(hot.GetComponent<Image>().enabled);
         hot.SliderActivated();
-        slider.value = before + 5;
+        hot.myHotSlider.value = before + 5;
         hot.SliderDeActivated();
         UnityPlayer.Run(1);
         Assert.Equal(before, vent.parameterLogic.GetParam("Pcontrol").GetValue());

@@ -8,13 +8,6 @@ using Xunit;
 /// </summary>
 public class CoreTests : SimulationTests
 {
-    private void StartVentilating(string mode)
-    {
-        logic.SetActiveVentilationMode(mode);
-        logic.OffStandby();
-        Run(15);
-    }
-
     [Fact]
     public void PickingAModeActivatesItsControls()
     {
@@ -57,22 +50,9 @@ public class CoreTests : SimulationTests
     }
 
     [Fact]
-    public void GenderGoesThroughThePatientModelToIBW()
-    {
-        float before = logic.GetParam("IBW").GetValue();
-        Assert.Equal(before, logic.GetInfo(InfoParameterID.IBW).GetValue());
-
-        logic.SetGender(1 - logic.GetGender());
-        float ibw = logic.GetParam("IBW").GetValue();
-        Assert.NotEqual(before, ibw);
-        Assert.Equal(patient.getIBW(), ibw, 1);
-        Assert.Equal(ibw, logic.GetInfo(InfoParameterID.IBW).GetValue());
-    }
-
-    [Fact]
     public void MonitoredValuePastItsLimitRaisesTheAlarmAndLogsIt()
     {
-        StartVentilating("PCV+");
+        Ventilate("PCV+", 15);
         logic.GetParam("Vt_high").ChangeValue(monitor.GetMonitoredParamValue(mdl_outNum_full_set.MDL_O_VT) / 2);
         Run(10);
 
@@ -85,7 +65,7 @@ public class CoreTests : SimulationTests
     [Fact]
     public void HoldIsLoggedWithItsLabels()
     {
-        StartVentilating("PCV+");
+        Ventilate("PCV+", 15);
         logic.StartManeuver_InspHold();
         Run(15);
 

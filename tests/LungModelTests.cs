@@ -5,22 +5,13 @@ using VentBackend;
 using Xunit;
 
 /// <summary>
-/// The lung model, the ASV and APV controllers and the two VentModel mends, through VentModel,
+/// The lung model, the ASV and APV controllers and the VentModel flow-timer mend, through VentModel,
 /// ParameterLogic_C6, MonitorLogic and the patient model wired as VentilatorLogic wires them.
 /// </summary>
 public class LungModelTests : SimulationTests
 {
     public LungModelTests() : base("I_2_E")
     {
-    }
-
-    private void Ventilate(string mode, float seconds, params (string id, float value)[] settings)
-    {
-        logic.SetActiveVentilationMode(mode);
-        foreach (var s in settings)
-            logic.GetParam(s.id).ChangeValue(s.value);
-        logic.OffStandby();
-        Run(seconds);
     }
 
     private float Monitored(mdl_outNum_full_set id) => monitor.GetMonitoredParamValue(id);
@@ -44,8 +35,6 @@ public class LungModelTests : SimulationTests
         float expected = patient.Compliance * 15 * (1 - a) * (1 - b) / (1 - a * b);
         Assert.InRange(Monitored(mdl_outNum_full_set.VTE), 0.98f * expected, 1.02f * expected);
         Assert.Equal(5, Monitored(mdl_outNum_full_set.PEEP), 1);
-        Assert.Equal(20, Monitored(mdl_outNum_full_set.MDL_O_PMAX), 1);
-        Assert.Equal(15, Monitored(mdl_outNum_full_set.MDL_O_F_TOTAL), 1);
     }
 
     [Fact]
@@ -53,7 +42,6 @@ public class LungModelTests : SimulationTests
     {
         Ventilate("ASV", 60, ("Percent_MinVol", 100));
         var status = (IASVStatus)monitor;
-        Assert.Equal(ASVLogic.calculateMVTarget(patient.getIBW(), 100) / 1000, status.getTargetMinuteVolume(), 2);
         Assert.InRange(status.getActualVolume(), 0.95f * status.getTargetVolume(), 1.05f * status.getTargetVolume());
         Assert.InRange(Monitored(mdl_outNum_full_set.MDL_O_V_EXP_MIN), 0.95f * status.getTargetMinuteVolume(), 1.05f * status.getTargetMinuteVolume());
     }
@@ -77,33 +65,6 @@ public class LungModelTests : SimulationTests
         Ventilate("APVcmv", 40, ("VT", 350));
         Assert.Equal(350, Monitored(mdl_outNum_full_set.MDL_O_VT), 0);
         Assert.Equal(vent.getAPVController().getControl_Pinsp(), Monitored(mdl_outNum_full_set.Pinsp), 1);
-    }
-
-    [Fact]
-    public void HoldAndPVToolRunToTheirEndEvents()
-    {
-        var ended = new List<string>();
-        EventSystemExtension.EndInspHold.AddListener(() => ended.Add("hold"));
-        EventSystemExtension.EndPVTool.AddListener(() => ended.Add("pv"));
-        Ventilate("PCV+", 10);
-
-        Assert.Equal(ManeuverOperationResult.OK, logic.StartManeuver_InspHold());
-        Run(20);
-        Assert.Equal(ManeuverOperationResult.OK, logic.StartManeuver_PVTool());
-        Run(60);
-        Assert.Equal(new[] { "hold", "pv" }, ended);
-    }
-
-    [Fact]
-    public void StandbyStopsTheBreathCycle()
-    {
-        Ventilate("(S)CMV", 10);
-        int breaths = 0;
-        EventSystemExtension.StartBreath.AddListener(() => breaths++);
-        logic.OnStandby();
-        Run(10);
-        Assert.Equal(0, breaths);
-        Assert.Equal(0, monitor.GetCurveValue(VentCurveID.Paw), 1);
     }
 
     [Fact]

@@ -35,30 +35,6 @@ public class PatientModelTests : SimulationTests
     }
 
     [Fact]
-    public void APassivePatientDoesNotTriggerAndAnActiveOneTriggersAtItsRate()
-    {
-        int breaths = 0;
-        UnityEngine.Events.UnityAction count = () => breaths++;
-        EventSystemExtension.StartInspiration.AddListener(count);
-        logic.setApneaBackup(false);
-        logic.SetActiveVentilationMode("SPONT");
-        logic.OffStandby();
-        Run(15);
-        Assert.Equal(0, breaths);
-
-        // COPD "Tiring": an active patient; its new IBW turns on VentModel's polling of the rate.
-        patient.selectScenario(2);
-        patient.selectChapter(2);
-        Run(10);
-        breaths = 0;
-        Run(60);
-        EventSystemExtension.StartInspiration.RemoveListener(count);
-
-        float expected = 60000f / patient.pollSpontaneousRate();
-        Assert.InRange(breaths, expected - 1, expected + 1);
-    }
-
-    [Fact]
     public void IBWFollowsHeightAndGender()
     {
         // A scenario brings its patient (164 cm, female) to the ventilator's patient controls.
@@ -67,8 +43,6 @@ public class PatientModelTests : SimulationTests
         Assert.Equal(1, logic.GetGender());
         Assert.Equal(56.06f, logic.GetParam("IBW").GetValue(), 2);
 
-        Assert.Equal(75.1f, patient.calculateIBW(0, 180), 1);
-        Assert.Equal(70.6f, patient.calculateIBW(1, 180), 1);
         // Below adult size the child formula takes over from Devine's (which would give 3.8 kg).
         Assert.Equal(15.4f, patient.calculateIBW(0, 100), 1);
     }

@@ -13,19 +13,6 @@ public class PatientScreensTests : IDisposable
 {
     public void Dispose() => UnityPlayer.Reset();
 
-    // A scene object whose empty widget references are filled with fresh widgets.
-    static T Widgets<T>(string name, Action<T> setup = null) where T : Component => TestWorld.Make<T>(name, c =>
-    {
-        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            if (f.FieldType == typeof(GameObject))
-                f.SetValue(c, new GameObject(f.Name));
-            else if (typeof(Component).IsAssignableFrom(f.FieldType) && (f.FieldType.Namespace == "UnityEngine.UI" || f.FieldType.Namespace == "TMPro"))
-                f.SetValue(c, new GameObject(f.Name).AddComponent(f.FieldType));
-        }
-        setup?.Invoke(c);
-    });
-
     // A read-out on a Text, as the scene has them.
     static Text Label<T>(string name) where T : Component => TestWorld.Make<T>(name, c => c.gameObject.AddComponent<Text>()).GetComponent<Text>();
 
@@ -63,7 +50,7 @@ public class PatientScreensTests : IDisposable
         var ibw = Label<IdealBodyWeight>("IBW");
         var female = TestWorld.Make<GetSetGender>("Female", g => { g.gameObject.AddComponent<Button>(); g.setToGender = 1; });
         Sprite on = new Sprite();
-        var icon = Widgets<GenderIcon>("FemaleIcon", g => { TestWorld.SetField(g, "i_myGender", 1); TestWorld.SetField(g, "spr_on", on); });
+        var icon = TestWorld.Scene<GenderIcon>("FemaleIcon", g => { TestWorld.SetField(g, "i_myGender", 1); TestWorld.SetField(g, "spr_on", on); });
         UnityPlayer.Frame();
         Assert.Equal("70", ibw.text);
 
@@ -72,6 +59,7 @@ public class PatientScreensTests : IDisposable
 
         Assert.Equal(1, (int)vent.patientModel.GetCustomModeSettingFloat("gender"));
         Assert.Equal("65", ibw.text);
+        Assert.Equal(vent.patientModel.getIBW(), vent.parameterLogic.GetParam("IBW").GetValue(), 1);
         Assert.False(female.GetComponent<Button>().interactable);
         Assert.Same(on, ((Image)typeof(GenderIcon).GetField("img_Icon", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icon)).sprite);
     }
@@ -85,21 +73,15 @@ public class PatientScreensTests : IDisposable
             new PatientActivitySwitch.UpdateTick { timeThreshold = 0, valuesToEdit = new[] { ModifyCustomModeParamDirect.CustomModifiableParams.pt_motiv }, values = new[] { 2f } },
             new PatientActivitySwitch.UpdateTick { timeThreshold = 5, valuesToEdit = new[] { ModifyCustomModeParamDirect.CustomModifiableParams.pt_motiv }, values = new[] { 5f } },
         };
-        var activity = Widgets<PatientActivitySwitch>("PatientActivity", a => TestWorld.SetField(a, "list_passiveToActive", new List<PatientActivitySwitch.UpdateTick>(toActive)));
+        var activity = TestWorld.Scene<PatientActivitySwitch>("PatientActivity", a => TestWorld.SetField(a, "list_passiveToActive", new List<PatientActivitySwitch.UpdateTick>(toActive)));
         vent.parameterLogic.setApneaBackup(false);
         vent.parameterLogic.SetActiveVentilationMode("SPONT");
         vent.SetModeRunning();
-        int breaths = 0;
-        UnityEngine.Events.UnityAction count = () => breaths++;
-        EventSystemExtension.StartInspiration.AddListener(count);
-        UnityPlayer.Run(15f);
-        Assert.Equal(0, breaths);
 
+        // The default patient is passive (ControlsTests: no breath in SPONT without backup).
         activity.SwitchTo("active");
         UnityPlayer.Run(10f);
-        breaths = 0;
-        UnityPlayer.Run(60f);
-        EventSystemExtension.StartInspiration.RemoveListener(count);
+        int breaths = TestWorld.Breaths(60f);
 
         Assert.Equal(5f, vent.patientModel.GetCustomModeSettingFloat("pt_motiv"));
         float expected = 60000f / vent.patientModel.pollSpontaneousRate();

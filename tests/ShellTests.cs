@@ -28,8 +28,8 @@ public class ShellTests : IDisposable
     [Fact]
     public void TheSplashChecksTheDateAndFadesIntoTheSimulator()
     {
-        var expiry = Build<ExpiryMenu>("ExpiryMenu");
-        var startup = Build<Startup>("Startup", s => Set(s, "ref_expiryMenu", expiry));
+        var expiry = TestWorld.Scene<ExpiryMenu>("ExpiryMenu");
+        var startup = TestWorld.Scene<Startup>("Startup", s => Set(s, "ref_expiryMenu", expiry));
         var splash = Get<CanvasGroup>(startup, "cgr_splashScreen");
 
         UnityPlayer.Run(0.9f);
@@ -69,8 +69,8 @@ public class ShellTests : IDisposable
         string en = File.ReadAllText(Path.Combine(LanguageDir, "languages", "enGB.txt"));
         string guiEn = Resources.Load<TextAsset>("GUITranslation/enDefault").text;
         App(Asset("deDE", guiEn.Replace("Active\n", "Aktiv\n")));
-        Build<LangScript>("LangScript", l => l.languageTexts = new List<TextAsset> { Asset("enGB", en), Asset("deDE", en.Replace("Male\r\n", "Maennlich\r\n")) });
-        var label = Build<TranslateRefHolder>("GenderLabel", h => h.id = "LM_LanguageID_Label_BtnGenderMale");
+        TestWorld.Scene<LangScript>("LangScript", l => l.languageTexts = new List<TextAsset> { Asset("enGB", en), Asset("deDE", en.Replace("Male\r\n", "Maennlich\r\n")) });
+        var label = TestWorld.Scene<TranslateRefHolder>("GenderLabel", h => h.id = "LM_LanguageID_Label_BtnGenderMale");
         var dropdown = new GameObject("Languages").AddComponent<Dropdown>();
         dropdown.AddOptions(new List<string> { "enGB", "deDE" });
         dropdown.gameObject.AddComponent<GUITranslationDropDown>();
@@ -90,10 +90,10 @@ public class ShellTests : IDisposable
     public void AScenarioAndChapterChosenOnTheScenarioScreenReachThePatientModel()
     {
         var vent = TestWorld.Build();
-        var scenarios = Build<DummyScenarioImplementor>("Scenarios", d => d.tempBVL = vent);
-        var screen = Build<ScenarioGUIManager>("ScenarioScreen", g => g.myDummyScenarioImplementor = scenarios);
-        var forward = Build<Button>("Forward");
-        Build<GetChapterForText>("Chapter", c => { c.ChapText = Build<Text>("ChapterText"); c.buttonsToDisableOnChapterChangeStart = new[] { forward }; });
+        var scenarios = TestWorld.Scene<DummyScenarioImplementor>("Scenarios", d => d.tempBVL = vent);
+        var screen = TestWorld.Scene<ScenarioGUIManager>("ScenarioScreen", g => g.myDummyScenarioImplementor = scenarios);
+        var forward = TestWorld.Scene<Button>("Forward");
+        TestWorld.Scene<GetChapterForText>("Chapter", c => { c.ChapText = TestWorld.Scene<Text>("ChapterText"); c.buttonsToDisableOnChapterChangeStart = new[] { forward }; });
         UnityPlayer.Frame();
 
         // What the scenario and chapter radio lists send when a button is clicked.
@@ -112,7 +112,7 @@ public class ShellTests : IDisposable
     public void TheComplianceEditorStepsTheModelToTheChosenChange()
     {
         var vent = TestWorld.Build();
-        var editor = Build<ComplianceEditor>("ComplianceEditor", e =>
+        var editor = TestWorld.Scene<ComplianceEditor>("ComplianceEditor", e =>
         {
             Set(e, "f_increaseIncrement", 10f);
             Set(e, "f_decreaseIncrement", -10f);
@@ -134,17 +134,12 @@ public class ShellTests : IDisposable
     public void AnAlarmIsLoggedAndSoundsInItsPatternUntilSilenced()
     {
         var vent = TestWorld.Build();
-        var lang = Build<LangScript>("LangScript");
-        var sound = Build<AlarmSoundManager>("AlarmSound", a =>
-        {
-            a.gameObject.AddComponent<AudioSource>();
-            a.AlarmSoundsByPriority = Enumerable.Range(0, 4).Select(i => AudioClip.Create("alarm" + i, 22050, 1, 44100, false)).ToArray();
-            a.AST_ByPrio = Enumerable.Range(0, 4).Select(i => new AlarmSoundTiming { firstRate = 3, firstRatePlayNumber = 3, secondRate = 10 }).ToArray();
-        });
-        var log = Build<DeviceAlarmLogManager>("AlarmLog", m =>
+        var lang = TestWorld.Scene<LangScript>("LangScript");
+        var sound = TestWorld.AlarmSound(10);
+        var log = TestWorld.Scene<DeviceAlarmLogManager>("AlarmLog", m =>
         {
             m.L = lang;
-            Set(m, "go_BufferEntryPrefab", Build<DeviceAlarmLogItem>("AlarmRow").gameObject);
+            Set(m, "go_BufferEntryPrefab", TestWorld.Scene<DeviceAlarmLogItem>("AlarmRow").gameObject);
             Set(m, "go_alarmBarTop", new GameObject("AlarmBar").AddComponent<Image>().gameObject);
         });
         UnityPlayer.Frame();
@@ -166,8 +161,8 @@ public class ShellTests : IDisposable
     public void TheEventLogListsAConfirmedSettingChange()
     {
         var vent = TestWorld.Build();
-        Build<LangScript>("LangScript");
-        var events = Build<DeviceEventLogManager>("EventLog", m => m.EventTextPrefab = Build<DeviceEventTextLogItem>("EventRow").gameObject);
+        TestWorld.Scene<LangScript>("LangScript");
+        var events = TestWorld.Scene<DeviceEventLogManager>("EventLog", m => m.EventTextPrefab = TestWorld.Scene<DeviceEventTextLogItem>("EventRow").gameObject);
         UnityPlayer.Frame();
         vent.SetModeRunning();
         UnityPlayer.Frame();
@@ -190,9 +185,9 @@ public class ShellTests : IDisposable
     {
         App();
         var vent = new GameObject("VentilatorLogic").AddComponent<VentilatorLogic>();
-        Build<DeviceEventLogManager>("EventLog", m => m.EventTextPrefab = Build<DeviceEventTextLogItem>("EventRow").gameObject);
+        TestWorld.Scene<DeviceEventLogManager>("EventLog", m => m.EventTextPrefab = TestWorld.Scene<DeviceEventTextLogItem>("EventRow").gameObject);
         new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
-        var report = Build<BugReport>("BugReport");
+        var report = TestWorld.Scene<BugReport>("BugReport");
         UnityPlayer.Frame();
         new GameObject("UserManagement").AddComponent<MANAGER_UserManagement>();
 
@@ -217,7 +212,7 @@ public class ShellTests : IDisposable
     static ApplicationManager App(params TextAsset[] languages)
     {
         new GameObject("GUITranslationTable").AddComponent<GUITranslationTable>();
-        return Build<ApplicationManager>("ApplicationManager", a =>
+        return TestWorld.Scene<ApplicationManager>("ApplicationManager", a =>
         {
             a.isC6 = true;
             a.keys = Resources.Load<TextAsset>("GUITranslation/keys");
@@ -227,27 +222,6 @@ public class ShellTests : IDisposable
     }
 
     static TextAsset Asset(string name, string text) => new TextAsset(text) { name = name };
-
-    // A scene object (TestWorld.Make) whose still empty widget references are filled with fresh
-    // widgets, as the scene would have them.
-    static T Build<T>(string name, Action<T> setup = null) where T : Component => TestWorld.Make<T>(name, component =>
-    {
-        setup?.Invoke(component);
-        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            if (f.GetValue(component) is UnityEngine.Object o && o) continue;
-            if (f.FieldType == typeof(GameObject))
-            {
-                f.SetValue(component, new GameObject(f.Name));
-            }
-            else if (new[] { typeof(Text), typeof(Slider), typeof(CanvasGroup), typeof(Button), typeof(InputField), typeof(Image) }.Contains(f.FieldType))
-            {
-                var widget = new GameObject(f.Name);
-                f.SetValue(component, widget.AddComponent(f.FieldType));
-                if (f.FieldType == typeof(Button)) widget.AddComponent<Text>();
-            }
-        }
-    });
 
     static void Set(object target, string field, object value) => TestWorld.SetField(target, field, value);
 

@@ -1,4 +1,7 @@
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Shared test helper: a fresh player with the objects the ventilator's scene holds for the
@@ -57,9 +60,67 @@ public static class TestWorld
         return c;
     }
 
+    /// <summary>
+    /// A scene object (Make) whose widget references the setup left empty get fresh widgets as its
+    /// children (a button with its label), so that an instance made from it has its own.
+    /// </summary>
+    public static T Scene<T>(string name, System.Action<T> setup = null) where T : Component => Make<T>(name, c =>
+    {
+        setup?.Invoke(c);
+        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+        {
+            System.Type type = f.FieldType;
+            bool widget = type == typeof(GameObject) || type == typeof(CanvasGroup) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && (type.Namespace == "UnityEngine.UI" || type.Namespace == "TMPro"));
+            if (!widget || (f.GetValue(c) is Object set && set))
+                continue;
+            GameObject go = new GameObject(f.Name);
+            go.transform.SetParent(c.transform);
+            f.SetValue(c, type == typeof(GameObject) ? go : go.AddComponent(type));
+            if (type == typeof(Button))
+                go.AddComponent<Text>();
+        }
+    });
+
+    /// <summary>
+    /// A setting's tile (ButtonRefHolder with its ParamControl) and the hot control with its slider
+    /// that a click on the tile opens.
+    /// </summary>
+    public static HotButtonControl HotControl(string id, out ParamControl tile)
+    {
+        tile = Make<ButtonRefHolder>(id, b =>
+        {
+            b.unity_ID = id;
+            b.gameObject.AddComponent<Button>();
+            b.gameObject.AddComponent<ParamControl>().myBRef = b;
+        }).GetComponent<ParamControl>();
+        Slider slider = Make<Slider>("HotSlider");
+        return Make<HotButtonControl>("HotButtonControl", h =>
+        {
+            h.gameObject.AddComponent<Image>();
+            h.hotButtonControls = new[] { slider.gameObject };
+            h.myHotSlider = slider;
+            h.CurrentValueText = Make<Text>("Current");
+        });
+    }
+
+    /// <summary>
+    /// The alarm sound with a clip per priority, each played three times 3 s apart, then every
+    /// secondRate seconds (0: no repeat).
+    /// </summary>
+    public static AlarmSoundManager AlarmSound(float secondRate)
+    {
+        return Make<AlarmSoundManager>("AlarmSound", a =>
+        {
+            a.gameObject.AddComponent<AudioSource>();
+            a.AlarmSoundsByPriority = Enumerable.Range(0, 4).Select(i => AudioClip.Create("alarm" + i, 22050, 1, 44100, false)).ToArray();
+            a.AST_ByPrio = Enumerable.Range(0, 4).Select(i => new AlarmSoundTiming { firstRate = 3, firstRatePlayNumber = 3, secondRate = secondRate }).ToArray();
+            SetField(a, "go_alarmButton", new GameObject("AlarmButton"));
+        });
+    }
+
     public static void SetField(object target, string field, object value)
     {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 }
 
@@ -87,6 +148,18 @@ public abstract class SimulationTests
         patient = sim.patientModel;
         vent = sim.ventModel;
         logic = sim.parameterLogic;
+    }
+
+    /// <summary>
+    /// Picks the mode, changes the given settings, leaves standby and runs the given seconds.
+    /// </summary>
+    protected void Ventilate(string mode, float seconds, params (string id, float value)[] settings)
+    {
+        logic.SetActiveVentilationMode(mode);
+        foreach (var s in settings)
+            logic.GetParam(s.id).ChangeValue(s.value);
+        logic.OffStandby();
+        Run(seconds);
     }
 
     /// <summary>

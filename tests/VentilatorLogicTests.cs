@@ -24,38 +24,4 @@ public class VentilatorLogicTests
         Assert.InRange(TestWorld.Monitored("VTE"), 100, 2000);
         Assert.Equal(vent.monitorLogic.GetMonitoredParam("VTE").GetCurrentValueString(), text.text);
     }
-
-    [Fact]
-    public void Standby_StopsBreaths()
-    {
-        VentilatorLogic vent = TestWorld.Build();
-        CanvasGroup standbyScreen = TestWorld.Make<CanvasGroup>("Standby screen");
-        TestWorld.Make<StandbyMenu>("StandbyMenu", m => TestWorld.SetField(m, "cgr_myCanvasGroup", standbyScreen));
-        C3_powerButton power = TestWorld.Make<C3_powerButton>("Power", p => p.toggleObjects = new GameObject[0]);
-        UnityPlayer.Frame();
-        vent.parameterLogic.SetActiveVentilationMode("PCV+");
-        vent.SetModeRunning();
-        Assert.Equal(0f, standbyScreen.alpha);
-        Assert.True(TestWorld.Breaths(20) > 0);
-
-        power.OnPointerClick(null);
-
-        Assert.Equal(0, TestWorld.Breaths(30));
-        Assert.Equal(RunMode.Standby, vent.RunModeActive);
-        Assert.Equal(VentBackend.VentilatorState.STANDBY, vent.ventModel.getState());
-        Assert.Equal(1f, standbyScreen.alpha);
-    }
-
-    [Fact]
-    public void ModeConfirmedWhileRunning_TakesEffect()
-    {
-        // The default patient is passive: in SPONT nothing triggers a breath.
-        VentilatorLogic vent = TestWorld.Running("PCV+", 10);
-
-        vent.parameterLogic.SetActiveVentilationMode("SPONT");
-        UnityPlayer.Run(3);
-
-        Assert.Equal("SPONT", vent.activeModeName);
-        Assert.Equal(0, TestWorld.Breaths(10));
-    }
 }

@@ -160,11 +160,7 @@ public class WidgetTests : IDisposable
     public void AlarmLoudnessPcuffAndSmallWidgetsShowTheirValues()
     {
         VentilatorLogic vent = TestWorld.Build();
-        var sound = TestWorld.Make<AlarmSoundManager>("AlarmSound", a =>
-        {
-            a.gameObject.AddComponent<AudioSource>();
-            TestWorld.SetField(a, "go_alarmButton", new GameObject("AlarmButton"));
-        });
+        var sound = TestWorld.AlarmSound(0);
         Text loudness = TestWorld.Make<Text>("LoudnessValue");
         TestWorld.Make<LoudnessController>("Loudness", l => { l.AlarmAudioSource = sound.GetComponent<AudioSource>(); l.myLoudnessVal = loudness; });
         Text ppeak = TestWorld.Make<Text>("MDL_O_PMAX");
