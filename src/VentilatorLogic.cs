@@ -79,11 +79,7 @@ public class VentilatorLogic : MonoBehaviour
         while (m_stepTime >= STEP_SEC)
         {
             m_stepTime -= STEP_SEC;
-            // In standby the ventilator rests; the monitor goes on.
-            if (RunModeActive == RunMode.Running)
-            {
-                ventModel.Interval(STEP_SEC);
-            }
+            ventModel.Interval(STEP_SEC);
             monitorLogic.Interval(STEP_SEC);
         }
         EventSystemExtension.TriggerRCModelInterval();
