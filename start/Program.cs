@@ -43,13 +43,15 @@ static class Program
         {
             UnityPlayer.Run(1f);
             MonitorLogic m = vent.monitorLogic;
-            Console.WriteLine("{0,4} s (model {1,6:0.0} s, speed {9})  {2,-8} {3,-8} Ppeak {4} PEEP {5} VTE {6} ExpMinVol {7} fTotal {8}",
+            Console.WriteLine("{0,4} s (model {1,6:0.0} s, speed {9})  {2,-8} {3,-8} Ppeak {4} PEEP {5} VTE {6} ExpMinVol {7} fTotal {8}{10}",
                 s, Time.time, vent.RunModeActive, vent.activeModeName, Show(m, "MDL_O_PMAX"), Show(m, "PEEP"), Show(m, "VTE"),
-                Show(m, "MDL_O_V_EXP_MIN"), Show(m, "MDL_O_F_TOTAL"), Time.timeScale);
+                Show(m, "MDL_O_V_EXP_MIN"), Show(m, "MDL_O_F_TOTAL"), Time.timeScale, trialExpiredMenu.alpha > 0 ? "  [trial expired menu shown]" : "");
             if (UnityPlayer.QuitRequested) break;
         }
         return 0;
     }
+
+    static CanvasGroup trialExpiredMenu;
 
     static string Show(MonitorLogic m, string id)
     {
@@ -78,7 +80,7 @@ static class Program
             a.LanguagesNonMachine = new System.Collections.Generic.List<TextAsset>();
             Set(a, "go_trialCanvas", new GameObject("TrialCanvas"));
             Set(a, "txt_trialVersion", Make<Text>("TrialText", null));
-            Set(a, "cgr_trialExpiredMenu", Make<CanvasGroup>("TrialExpiredMenu", null));
+            Set(a, "cgr_trialExpiredMenu", trialExpiredMenu = Make<CanvasGroup>("TrialExpiredMenu", null));
             Set(a, "cgr_miniLoginMenu", Make<CanvasGroup>("MiniLoginMenu", null));
             Set(a, "go_loginLoading", new GameObject("LoginLoading"));
             Set(a, "btn_login", Make<Button>("Login", null));
