@@ -1,7 +1,7 @@
 using System;
 using VentBackend;
 
-public class ASVLogic
+internal class ASVLogic
 {
     /// <summary>
     /// This is the dead-space volume per kg of IBW. Twice this gives Vt_SafetyMin.

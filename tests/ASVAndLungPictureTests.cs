@@ -20,8 +20,9 @@ public class ASVAndLungPictureTests
         vent.parameterLogic.GetParam("Percent_MinVol").ChangeValue(120);
         UnityPlayer.Run(30);
 
-        float target = ASVLogic.calculateMVTarget(vent.patientModel.getIBW(), 120) / 1000;
-        Assert.Equal(((IASVStatus)vent.monitorLogic).formatMinuteVolume(target), readOut.text);
+        // 120 % of 100 ml/min per kg for the default patient's IBW of 70 kg.
+        Assert.Equal(70f, vent.patientModel.getIBW(), 0);
+        Assert.Equal("8.4", readOut.text);
     }
 
     [Fact]
