@@ -3,7 +3,6 @@
 // prints once a second of the run what the main screen shows. Usage: Start [C6|C3] [mode] [seconds]
 using System;
 using System.Globalization;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -90,17 +89,7 @@ static class Program
         Make<VentilatorLogic>("VentilatorLogic", null);
     }
 
-    // A scene object: its component's serialized fields are set before Awake, as when a scene loads.
-    static T Make<T>(string name, Action<T> serialize) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        serialize?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
+    static T Make<T>(string name, Action<T> serialize) where T : Component => UnityPlayer.SceneObject(name, serialize);
 
-    static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    static void Set(object target, string field, object value) => UnityPlayer.SetField(target, field, value);
 }

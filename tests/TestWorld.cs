@@ -46,19 +46,7 @@ public static class TestWorld
         return breaths;
     }
 
-    /// <summary>
-    /// A scene object: the component's serialized fields are set before Awake and OnEnable, as
-    /// when a scene loads.
-    /// </summary>
-    public static T Make<T>(string name, System.Action<T> serialize = null) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        serialize?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
+    public static T Make<T>(string name, System.Action<T> serialize = null) where T : Component => UnityPlayer.SceneObject(name, serialize);
 
     /// <summary>
     /// A scene object (Make) whose widget references the setup left empty get fresh widgets as its
@@ -118,10 +106,7 @@ public static class TestWorld
         });
     }
 
-    public static void SetField(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
+    public static void SetField(object target, string field, object value) => UnityPlayer.SetField(target, field, value);
 }
 
 /// <summary>

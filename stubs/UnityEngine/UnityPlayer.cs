@@ -37,6 +37,21 @@ namespace UnityEngine
 
         // SceneManager.LoadScene(name) and LoadScene(buildIndex) call build; build indices follow the order of registration.
         public static void RegisterScene(string name, Action build) => scenes.Add((name, build));
+
+        // A scene object as a scene load makes it: the component's serialized fields (set by serialize, through
+        // SetField for private ones) are in place before Awake and OnEnable.
+        public static T SceneObject<T>(string name, Action<T> serialize = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            T c = go.AddComponent<T>();
+            serialize?.Invoke(c);
+            go.SetActive(true);
+            return c;
+        }
+
+        public static void SetField(object target, string field, object value) =>
+            target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
         internal static void RequestScene(int index)
         {
             if (index < 0 || index >= scenes.Count) { Debug.LogError("Scene with build index " + index + " couldn't be loaded because it has not been added to the build settings."); return; }
