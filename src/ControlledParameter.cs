@@ -286,6 +286,7 @@ public abstract class ControlledParameter : Parameter
     /// Opens an update batch that is closed only by FinalizePreset, and that stays open if the
     /// parameter is not in preset then. Every BeginPreset on a controlled mode needs a matching
     /// FinalizePreset.
+    /// A parameter the mode does not use leaves an earlier preset.
     /// </summary>
     public void BeginPreset(VentConfigTimingPhilosophy timingPhilosophy, VentModeID mode, float ibw)
     {
@@ -294,6 +295,10 @@ public abstract class ControlledParameter : Parameter
             beginUpdate();
             _setState(m_State.SetPreset(true));
             _beginPreset(mode, ibw);
+        }
+        else
+        {
+            CancelPreset();
         }
     }
 

@@ -142,7 +142,7 @@ public class DummyPatientModel : VentBackend.IPatientModel
     public float calculateIBW(int gender, float height_cm)
     {
         float devine = (gender == 1 ? 45.5f : 50f) + 0.91f * (height_cm - 152.4f);
-        return Mathf.Max(devine, 2.396f * Mathf.Exp(0.01863f * height_cm));
+        return height_cm < (gender == 1 ? 135f : 125f) ? Mathf.Max(devine, 2.396f * Mathf.Exp(0.01863f * height_cm)) : devine;
     }
 
     /// <summary>

@@ -81,6 +81,14 @@ public class PVToolUIManager : MonoBehaviour
         EventSystemExtension.CancelPVTool.RemoveListener(OnCancelPVTool);
     }
 
+    /// <summary>
+    /// The start button of the PV tool screen.
+    /// </summary>
+    public void StartPVTool()
+    {
+        VentilatorLogic.Instance.parameterLogic.StartManeuver_PVTool();
+    }
+
     void OnStartPVTool()
     {
         if (pvCurveDisplay.MyVerticalCurveBuffer == null)

@@ -896,6 +896,11 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 				break;
 			}
 		}
+		// When the edit ends, confirmed or cancelled, the committed IBW is shown again.
+		if (ParameterEventsExtension.contains (events, ParameterEvents.STATE)
+			&& !ControlledParameterStateExtension.containsAny (((ControlledParameter)sender).State, ControlledParameterState.Edit)) {
+			m_InfoParams [0].SetValue (m_Controls [(int)VentBackend.ModeControlID.IBW].GetValue ());
+		}
 		if (ParameterEventsExtension.contains (events, ParameterEvents.EVENTLOG)) {
 			m_monitor.AddModeControlEvent ((ControlledParameter)sender);
 		}

@@ -51,9 +51,13 @@ public class ControlsTests
         cancel.CancelVirtualMode();
         Assert.Equal("PCV+", vent.virtualModeName);
 
+        // Confirmed straight after another preview, SPONT runs with its own controls only.
+        simv.onClick.Invoke();
+        preview.GetComponent<Button>().onClick.Invoke();
         spont.onClick.Invoke();
         confirm.GetComponent<Button>().onClick.Invoke();
         Assert.Equal("SPONT", vent.activeModeName);
+        Assert.False(vent.parameterLogic.IsParamActiveInCurrentMode("Rate"));
         spont.onClick.Invoke();
         Assert.False(confirm.GetComponent<Button>().interactable);
         // The default patient is passive: in SPONT nothing triggers a breath.

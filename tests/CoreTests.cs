@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using VentBackend;
 using Xunit;
@@ -63,15 +65,30 @@ public class CoreTests : SimulationTests
     }
 
     [Fact]
-    public void HoldIsLoggedWithItsLabels()
+    public void HoldsAreLoggedAndMeasureThePlateauAndTheIntrinsicPEEP()
     {
-        Ventilate("PCV+", 15);
+        // A time constant of 2 s against Ti 1 s and Te 2 s: the lung neither fills nor empties.
+        patient.CustomModeSettingsFloat("r_mech", 30);
+        Ventilate("PCV+", 30, ("TI", 1), ("Rate", 20));
+        var plateaus = new List<float>();
+        monitor.GetMonitoredParam("MDL_O_P_PLAT").registerEventHandler((p, e) => plateaus.Add(p.GetValue()));
         logic.StartManeuver_InspHold();
-        Run(15);
+        Run(5);
+        float held = VentilatorLogic.Instance.rcModel.getPaw();
+        Run(10);
 
+        Assert.True(held < monitor.GetMonitoredParamValue(mdl_outNum_full_set.MDL_O_PMAX) - 2);
+        Assert.Contains(plateaus, p => Math.Abs(p - held) < 0.01f);
         var labels = ((IDeviceEvents)monitor).getAllEvents().Select(e => e.formatLabel()).ToList();
         Assert.Contains("Insp hold Started", labels);
         Assert.Contains("Insp hold 10.0 s", labels);
+
+        logic.StartManeuver_ExpHold();
+        Run(5);
+        float intrinsic = VentilatorLogic.Instance.rcModel.getPaw() - logic.GetParam("PEEP").GetValue();
+        Run(10);
+        Assert.True(intrinsic > 1);
+        Assert.Equal(intrinsic, monitor.GetMonitoredParamValue(mdl_outNum_full_set.MDL_O_INTR_PEEP), 2);
     }
 
     [Fact]

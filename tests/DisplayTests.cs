@@ -169,7 +169,7 @@ public class DisplayTests : IDisposable
         SetField(pvManager, "curveManager", curves);
         UnityPlayer.Run(5f);
 
-        Assert.Equal(VentBackend.ManeuverOperationResult.OK, vent.parameterLogic.StartManeuver_PVTool());
+        pvManager.StartPVTool();
         Assert.True(RunUntil(() => pvManager.PerformingManeuver, 20));
         Assert.True(RunUntil(() => !pvManager.PerformingManeuver, 60));
         Assert.NotEqual(PVAnalysis.OFF_VALUE, pvManager.LIP);

@@ -43,7 +43,18 @@ public class PatientModelTests : SimulationTests
         Assert.Equal(1, logic.GetGender());
         Assert.Equal(56.06f, logic.GetParam("IBW").GetValue(), 2);
 
-        // Below adult size the child formula takes over from Devine's (which would give 3.8 kg).
+        // Below adult size the child formula takes over from Devine's (which would give 3.8 kg);
+        // tall adults keep Devine's.
         Assert.Equal(15.4f, patient.calculateIBW(0, 100), 1);
+        Assert.Equal(79.7f, patient.calculateIBW(1, 190), 1);
+
+        // A height edit previews the IBW; cancelled, the committed IBW shows again.
+        ControlledParameter height = logic.GetParam(ModeControlID._FIRST);
+        InfoParameter shown = logic.GetInfo(InfoParameterID.IBW);
+        height.StartEditing();
+        height.ChangeEditValue(20);
+        Assert.NotEqual(56.06f, shown.GetValue(), 2);
+        height.EndEditing(false);
+        Assert.Equal(56.06f, shown.GetValue(), 2);
     }
 }

@@ -18,6 +18,8 @@ namespace VentBackend
 		private const uint CFLAGS_INSPIRATION = 0x2;
 		private const uint CFLAGS_CBREATH = 0x4;
 		private const uint CFLAGS_INSPMASK = 0x3000;
+		private const uint CFLAGS_INSPHOLDING = 0x20000;
+		private const uint CFLAGS_EXPHOLDING = 0x40000;
 
 		/// <summary>
 		/// The ASV controller's output, handed on with each breath's values (MonitorLogic reads
@@ -91,6 +93,12 @@ namespace VentBackend
 				m_InspSteps++;
 				m_Pplat = m_Paw;
 			}
+			// A hold closes the valves: the pressure held at its end is the plateau (inspiratory
+			// hold) or, less the set PEEP, the intrinsic PEEP (expiratory hold).
+			if ((flags & CFLAGS_INSPHOLDING) != 0)
+				m_Pplat = m_Paw;
+			if ((flags & CFLAGS_EXPHOLDING) != 0)
+				set(mdl_outNum_full_set.MDL_O_INTR_PEEP, m_Paw - Peep);
 			if (m_Flow > 0)
 				m_Vti += m_Flow * DT;
 			else
