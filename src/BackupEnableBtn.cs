@@ -57,6 +57,21 @@ public class BackupEnableBtn : MonoBehaviour
     }
 
     /// <summary>
+    /// Stop following mode changes when this object is destroyed
+    /// </summary>
+    void OnDestroy()
+    {
+        if (!b_isVirtual)
+        {
+            EventSystemExtension.ModeChange.RemoveListener(OnModeChange);
+        }
+        else
+        {
+            EventSystemExtension.VirtualModeChange.RemoveListener(OnVirtualModeChange);
+        }
+    }
+
+    /// <summary>
     /// Update if mode change
     /// </summary>
     private void OnModeChange()
