@@ -71,6 +71,7 @@ public class BugReport : MonoBehaviour
 		else
 		{
 			HideWindow();
+			EventSystemExtension.TriggerChangeTimeScale(1);
 		}
 	}
 
@@ -101,7 +102,11 @@ public class BugReport : MonoBehaviour
 				EventSystemExtension.TriggerChangeTimeScale(1);
 			}
 			else
+			{
 				Debug.LogError("ERROR");
+				HideLoading();
+				Utils.FadeTargetCanvasGroup_SmootherStep(cgr_bugReport, f_fadeDuration, 1, true, true, true);
+			}
 		}));
 
 	}
@@ -221,8 +226,10 @@ public class BugReport : MonoBehaviour
 												+ DateTime.Now.ToLongDateString() + " - " + DateTime.Now.ToShortTimeString()
 												+ ". See attached files.";
 
+		bool sent = false;
 		yield return StartCoroutine(OnSendEmailThroughWebClient((value) =>
 		{
+			sent = value.Key;
 			if (value.Key)
 				Debug.Log("SUCCESS: " + value.Value);
 			else
@@ -231,7 +238,7 @@ public class BugReport : MonoBehaviour
 
 		yield return new WaitForSecondsRealtime(2);
 		
-		toReturn(true);
+		toReturn(sent);
 
 		yield return null;
 

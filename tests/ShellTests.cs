@@ -191,6 +191,14 @@ public class ShellTests : IDisposable
         UnityPlayer.Frame();
         new GameObject("UserManagement").AddComponent<MANAGER_UserManagement>();
 
+        // Closing the window without sending lets the simulation run on.
+        report.DisplayBugReportWindow(true);
+        Assert.Equal(0f, Time.timeScale);
+        report.DisplayBugReportWindow(false);
+        Assert.Equal(1f, Time.timeScale);
+
+        var thankYou = Get<CanvasGroup>(report, "cgr_thankYou");
+        thankYou.alpha = 0f;
         report.DisplayBugReportWindow(true);
         Get<InputField>(report, "if_comments").text = "curve stops";
         report.SendReport();
@@ -205,7 +213,9 @@ public class ShellTests : IDisposable
             Assert.Equal(new[] { "BugReport.csv", "monitoring1.png", "monitoring2.png", "monitoring3.png", "monitoring4.png", "screenshot.png" },
                          zip.Entries.Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal));
         }
-        Assert.Equal(1f, Get<CanvasGroup>(report, "cgr_thankYou").alpha);
+        // No relay is reachable, so no thank-you: the window comes back for another try.
+        Assert.Equal(0f, thankYou.alpha);
+        Assert.Equal(1f, Get<CanvasGroup>(report, "cgr_bugReport").alpha);
     }
 
     // The application manager with the shipped GUI key tables, and the GUI translation table.
