@@ -97,8 +97,8 @@ public class ButtonRefList : MonoBehaviour
 
 
 	/// <summary>
-	/// Shows, hides and enables holders for the previewed mode. An empty unity_ID hides the holder,
-	/// but the next Equals call on a null ID would throw.
+	/// Shows, hides and enables holders for the previewed mode. An empty unity_ID hides the holder
+	/// and skips the remaining checks for it.
 	/// </summary>
 	private void VirtualModeButtonCheck()
 	{
@@ -110,6 +110,7 @@ public class ButtonRefList : MonoBehaviour
 				if (string.IsNullOrEmpty(brh.unity_ID))
 				{
 					brh.gameObject.SetActive(false);
+					continue;
 				}
 
 				// Handle cap parameter
@@ -237,6 +238,7 @@ public class ButtonRefList : MonoBehaviour
 				if (string.IsNullOrEmpty(brh.unity_ID))
 				{
 					brh.gameObject.SetActive(false);
+					continue;
 				}
 
 				// Handle cap parameter
@@ -367,6 +369,11 @@ public class ButtonRefList : MonoBehaviour
 	}
 
 
+
+	private void OnDestroy()
+	{
+		EventSystemExtension.ModeChange.RemoveListener(CheckModeForButtons);
+	}
 
 	// Update is called once per frame
 	void Update ()
