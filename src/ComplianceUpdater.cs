@@ -195,8 +195,8 @@ public class ComplianceUpdater : MonoBehaviour
                 VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod);
             if (currentTargetCompliance > startCompliance)
             {
-                // This branch always moves a full increment, so the last step can pass the target.
-                float pVal = currentCompliance + fIncrement;
+                // This branch moves a full increment, except that the last step stops at the target.
+                float pVal = Mathf.Min(currentCompliance + fIncrement, currentTargetCompliance);
                 VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(ParamToMod,
                     pVal);
 
@@ -213,9 +213,9 @@ public class ComplianceUpdater : MonoBehaviour
             }
             else if (currentTargetCompliance < startCompliance)
             {
-                float pVal = currentCompliance - fIncrement;
+                float pVal = Mathf.Max(currentCompliance - fIncrement, currentTargetCompliance);
                 VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(ParamToMod,
-                    currentCompliance - fIncrement);
+                    pVal);
 
                 ref_initial.UpdateCurrentVal(pVal);
 
@@ -258,9 +258,8 @@ public class ComplianceUpdater : MonoBehaviour
     {
         float minVal = CalculateMinComplianceValue();
         float maxVal = CalculateMaxComplianceValue();
-        // The slider starts at the middle of its range, which is 0 only when the range is
-        // symmetric.
-        float initSliVal = (-minVal + maxVal) * 0.5f;
+        // The slider starts at 0, meaning no pending change.
+        float initSliVal = 0.0f;
 
         // minVal is negated, so the slider's minimum is -minVal.
         sli_initial_slider.minValue = -minVal;
