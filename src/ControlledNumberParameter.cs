@@ -467,7 +467,15 @@ public class ControlledNumberParameter : ControlledParameter {
     public override float HigherValue()
     {
         float value = m_value;
-        if (value > NEGATIVE_INVALID)
+        if (value == VALUE_OFF_MIN)
+        {
+            value = m_range.MergedMin;
+        }
+        else if (value == VALUE_OFF_MAX)
+        {
+            return value;
+        }
+        else if (value > NEGATIVE_INVALID)
         {
             value += getResolution(value + 0.0001f);
         }
