@@ -59,9 +59,14 @@ public class DebugStringForFiles : MonoBehaviour {
      
 
 
-        StartCoroutine(MakeIntToLangKeysDict());
-        StartCoroutine(MakeLangStringsFromFile("enGB"));
+        StartCoroutine(LoadLanguage("enGB"));
 
+    }
+
+    private IEnumerator LoadLanguage(string langFileCode)
+    {
+        yield return StartCoroutine(MakeIntToLangKeysDict());
+        yield return StartCoroutine(MakeLangStringsFromFile(langFileCode));
     }
 
    IEnumerable Thread()
