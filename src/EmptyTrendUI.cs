@@ -310,9 +310,9 @@ public class EmptyTrendUI : MonoBehaviour {
                     }
                     else
                     {
-                        // Indexes units by parameter count, so it expects every parameter to have
-                        // had a label.
-                        for (int j = 0; j < ParamFacades.Length; j++)
+                        // Indexes units by the number of collected units, one per labelled
+                        // parameter.
+                        for (int j = 0; j < units.Count; j++)
                         {
                             label = CreateLabel(myLayoutManager.Curve_UnitYAxis, myLayoutManager.PositionCurveUnitY_TL, AnchorPos.TL);
                             label.GetComponent<Text>().text = units[j];
