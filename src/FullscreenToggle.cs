@@ -20,6 +20,11 @@ public class FullscreenToggle : MonoBehaviour
 		b_isFullscreen = Screen.fullScreen;
 	}
 
+	private void OnDestroy()
+	{
+		SceneManager.activeSceneChanged -= SceneManager_activeSceneChanged;
+	}
+
 	public void FullScreenToggle()
 	{
 		if (b_isFullscreen)
