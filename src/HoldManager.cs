@@ -36,6 +36,14 @@ public class HoldManager : MonoBehaviour
 		EventSystemExtension.EndExpHold.AddListener(OnStopHoldManeuver);
 	}
 
+	private void OnDestroy()
+	{
+		EventSystemExtension.StartInspHold.RemoveListener(OnStartHoldManeuver);
+		EventSystemExtension.StartExpHold.RemoveListener(OnStartHoldManeuver);
+		EventSystemExtension.EndInspHold.RemoveListener(OnStopHoldManeuver);
+		EventSystemExtension.EndExpHold.RemoveListener(OnStopHoldManeuver);
+	}
+
 	/// <summary>
 	/// 1 means an inspiratory hold and 2 an expiratory hold; any other value only swaps the
 	/// buttons.
