@@ -13,7 +13,7 @@ public class IconEnumerator : MonoBehaviour {
     {
         if (myImage == null)
         {
-            this.gameObject.GetComponent<Image>();
+            myImage = this.gameObject.GetComponent<Image>();
         }
     }
 
