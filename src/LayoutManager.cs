@@ -185,12 +185,18 @@ public class LayoutManager : MonoBehaviour
                 if (i.Equals(1) || i.Equals(2) || i.Equals(3) || i.Equals(4))
                 {
                     bUpper = true;
-                    break;
+                    if (bLower)
+                    {
+                        break;
+                    }
                 }
                 else
                 {
                     bLower = true;
-                    break;
+                    if (bUpper)
+                    {
+                        break;
+                    }
                 }
             }
         }
@@ -1939,9 +1945,9 @@ public class LayoutManager : MonoBehaviour
                             GraphicPanel p = positionToField[curUpperPos].parentGraphicPanel;
 
                             GameObject newGObj = Instantiate(gTrend);
-                            // Names the object after the first one or two parameters, which
-                            // requires getParameters() to return at least one entry.
-                            newGObj.name = "Trend Object: " + m.getParameters()[0].UnityID + (m.getParameters().Length > 1 ? " // " + m.getParameters()[1].UnityID : string.Empty);
+                            // Names the object after the first one or two parameters, if there
+                            // are any.
+                            newGObj.name = "Trend Object" + ((m != null && m.getParameters().Length > 0) ? ": " + m.getParameters()[0].UnityID + (m.getParameters().Length > 1 ? " // " + m.getParameters()[1].UnityID : string.Empty) : string.Empty);
                             RectTransform rt = newGObj.GetComponent<RectTransform>();
                             if (rt == null)
                             {
@@ -2813,6 +2819,7 @@ public class LayoutManager : MonoBehaviour
             lowerPos = positionToFieldIndex;
         }
 
+        displayObjReplacedByASV = new DisplayObject();
         if (fieldPosToCurrentCurveBuffer.ContainsKey(upperPos))
         {
             displayObjReplacedByASV.cbTOP = fieldPosToCurrentCurveBuffer[upperPos];
@@ -3015,8 +3022,9 @@ public class LayoutManager : MonoBehaviour
                 buttonToField.Remove(btnObj);
             }
             Destroy(fieldPositionToTrendGameObject[selectedField.position]);
-            // The trend index mapping is kept here, unlike in CheckAndDestroyOtherPanels.
+            // The trend index mapping is dropped too, as in CheckAndDestroyOtherPanels.
             fieldPositionToTrendGameObject.Remove(upperPos);
+            fieldPositionToTrendArrayPosition.Remove(upperPos);
             return true;
         }
 
