@@ -527,7 +527,7 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel {
                         {
                             // Zeroes leading vertical samples above 0.1 until the first sample at
                             // or below 0.1. This modifies the live buffer in place.
-                            for (int i = 0; i < MyHorizontalCurveBuffer.bufferValues.Count; i++)
+                            for (int i = 0; i < MyVerticalCurveBuffer.bufferValues.Count; i++)
                             {
                                 if (MyVerticalCurveBuffer.bufferValues[i] > 0.1f)
                                 {
