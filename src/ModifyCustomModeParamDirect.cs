@@ -302,7 +302,7 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
             if (b_isResistance == true || b_isPatientEffort == true)
             {
                 f_multipleIncrement += fIncrement;
-                increaseVal = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod) + Mathf.Abs(f_multipleIncrement);
+                increaseVal = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod) + f_multipleIncrement;
 
                 if (b_isResistance == true)
                 {
@@ -417,10 +417,9 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
             float decreaseVal = 0.0f;
             if (b_isResistance == true || b_isPatientEffort == true)
             {
-                // Decrease adds to the same positive accumulator as Increase and then subtracts
-                // its absolute value. Mixing up and down presses before a reset therefore does not
-                // cancel out.
-                f_multipleIncrement += fIncrement;
+                // Decrease subtracts from the same signed accumulator as Increase, so mixing up
+                // and down presses before a reset cancels out.
+                f_multipleIncrement -= fIncrement;
                 if(b_isResistance == true)
                 {
                     ref_resistanceUpdater.DisplayGhost();
@@ -430,7 +429,7 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
                     ref_effortUpdater.DisplayGhost();
                 }
 
-                decreaseVal = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod) - Mathf.Abs(f_multipleIncrement);
+                decreaseVal = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod) + f_multipleIncrement;
                 mySlider.value = decreaseVal;
             }
             else
@@ -441,9 +440,9 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
             if (b_isCompliance == true)
             {
                 float curCompliance = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod);
-                f_multipleIncrement += fIncrement;
+                f_multipleIncrement -= fIncrement;
 
-                currentTargetCompliance = curCompliance - f_multipleIncrement;
+                currentTargetCompliance = curCompliance + f_multipleIncrement;
 
                 // The decrease target has a floor of 0.3, matching the lower bound used in
                 // CalculateMinComplianceValue.
