@@ -1516,7 +1516,7 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
 	public void clearAlarm(Parameter param)
 	{
 		if (m_events_activeAlarms.ClearAlarm(param)) {
-			if (0 == m_events_activeAlarms.Count) {
+			if (((null != m_recentAlarm) && (param == m_recentAlarm.Param)) || (0 == m_events_activeAlarms.Count)) {
 				m_recentAlarm = null;
 			}
 			dispatchDeviceEventEvent (DeviceEventEvents.ACTIVE_ALARM);
