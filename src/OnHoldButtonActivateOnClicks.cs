@@ -31,7 +31,7 @@ public class OnHoldButtonActivateOnClicks : MonoBehaviour, IPointerDownHandler, 
 
         // Once past timeToWait this runs every frame, so the repeat rate follows the frame rate;
         // at 60 fps a held button clicks about 60 times per second.
-        if (currentlyPressed && myButton != null && (Time.time > timeToWait) )
+        if (currentlyPressed && myButton != null && myButton.IsInteractable() && (Time.time > timeToWait) )
         {
             if(myButton.onClick != null)
             {
@@ -55,6 +55,11 @@ public class OnHoldButtonActivateOnClicks : MonoBehaviour, IPointerDownHandler, 
     public void OnPointerExit(PointerEventData eventData)
     {
         // Leaving the button ends the hold, so dragging off never keeps repeating.
+        currentlyPressed = false;
+    }
+
+    void OnDisable()
+    {
         currentlyPressed = false;
     }
 }
