@@ -353,7 +353,7 @@ public class PVToolCurveDisplay : MonoBehaviour, IGraphicPanel
 		xAxisPosY 				= (MyVerticalCurveBuffer.myCurveScaleType == CurveScaleType.Symmetric ? (0.5f)*(topleft.y + baseLineY): baseLineY );
 		// For a symmetric horizontal scale, the y-axis is centred horizontally so that negative
 		// values fit to its left.
-		yAxisPosX 				= MyHorizontalCurveBuffer.myCurveScaleType == CurveScaleType.Symmetric ? myLayoutManager.f_PVextraCurveDrawWidth + 0.5f*(bottomright.x - baseLineX) : baseLineX;
+		yAxisPosX 				= MyHorizontalCurveBuffer.myCurveScaleType == CurveScaleType.Symmetric ? baseLineX + 0.5f*(bottomright.x - baseLineX) : baseLineX;
 		axisLineLength			= myLayoutManager.f_PVaxisLineLength ;
 		// This is the curve origin that every plotted point is offset from.
 		zero					= new Vector3 (yAxisPosX , xAxisPosY , 0);
