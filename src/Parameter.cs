@@ -117,7 +117,7 @@ public abstract class Parameter
     /// Values below MINIMUM_VALID are passed through unchanged so the invalid marker survives
     /// conversion; -999990 sits just above NEGATIVE_INVALID.
     /// </summary>
-    public static float convert_cm_inch(float x) {return x < MINIMUM_VALID ? x : x * 2.54f;}
+    public static float convert_cm_inch(float x) {return x < MINIMUM_VALID ? x : x / 2.54f;}
     public static float convert_mmHg_Torr(float x) {return x;}
     public static float convert_mmHg_kPa(float x) {return x < MINIMUM_VALID ? x : x * 1.33322239e-1f;}
     public static float convert_mbar_cmH2O(float x) {return x < MINIMUM_VALID ? x : x * 1.0197163f;}
