@@ -192,11 +192,12 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 	/// Starts or retargets a mode preview. Every mode control, from _STARTUP_COUNT upward, is
 	/// prepared for the new mode. Values are then carried over from the active mode, and the preset
 	/// is finalized in a finally block so that the controls never stay half-prepared if the
-	/// transfer throws. Choosing the active mode again does nothing.
+	/// transfer throws. Choosing the active mode again drops any pending preview.
 	/// </summary>
 	public void SetVirtualVentilationMode (VentBackend.VentModeID modeID)
 	{
 		if (modeID == m_activeMode.ModeID) {
+			CancelVirtualVentilationMode ();
 			return;
 		}
 		float ibw = m_Controls [(int)VentBackend.ModeControlID.IBW].GetValue ();
@@ -646,8 +647,8 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 
 	/// <summary>
 	/// Alarms are enabled before startMode so that alarms raised at start are not suppressed.
-	/// m_standBy is cleared last: startMode runs its checks while m_standBy is still true, so those
-	/// checks report no inverse ratio and no pressure limit.
+	/// m_standBy is cleared before startMode, so its inverse-ratio and pressure-limit checks are
+	/// evaluated.
 	/// </summary>
 	public void OffStandby ()
 	{
@@ -660,9 +661,9 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 				m_Controls [i].SetStandby (false);
 			}
 			m_monitor.EnableAlarms ();
+			m_standBy = false;
 			startMode (false);
 			EventSystemExtension.TriggerBackUp (false);
-			m_standBy = false;
 		} finally {
 			m_monitor.endUpdateDeviceEvents ();
 		}
@@ -1649,7 +1650,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 			if (vctp == VentBackend.VentConfigTimingPhilosophy.PEAKFLOW_TIP) {
 				float Q = m_siblings [32].GetCurrentEditValueFloat ();
 				float QTI = m_siblings [34].GetCurrentValueFloat () * 100.0f / 6.0f;
-				float btot2 = Mathf.Min (0.8f, Mathf.Max (0.2f, 0.2f * Mathf.Max (btot, 4.0f)));
+				float btot2 = Mathf.Min (0.8f, Mathf.Max (0.2f, 0.2f * Mathf.Min (btot, 4.0f)));
 				float pause = btot - btot2 - Q;
 				QMIN = (0.1f * QTI) / valFF;
 				QMAX = (pause * QTI) / valFF;
@@ -1781,7 +1782,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 
 			float VE = m_siblings [27].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
 			float Q = m_siblings [32].GetCurrentValueFloat ();
-			float btot2 = Mathf.Min (4.0f, 0.2f * btot);
+			float btot2 = Mathf.Min (4.0f, btot);
 			float tiec = Mathf.Min (0.8f, Mathf.Max (0.2f, 0.2f * btot2));
 			float TI = btot - tiec - Q;
 			// The minimum peak flow must deliver VT in the time left after the pause and the

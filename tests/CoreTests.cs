@@ -65,6 +65,14 @@ public class CoreTests : SimulationTests
     }
 
     [Fact]
+    public void AnInverseRatioSetInStandbyIsAlarmedOnStart()
+    {
+        // Ti 2.5 s of a 4 s breath.
+        Ventilate("PCV+", 1, ("Rate", 15), ("TI", 2.5f));
+        Assert.Contains(((IDeviceEvents)monitor).getActiveAlarmBuffer(), a => a.AlarmId == DeviceAlarmData.AlarmID.INVERSE_RATIO);
+    }
+
+    [Fact]
     public void HoldsAreLoggedAndMeasureThePlateauAndTheIntrinsicPEEP()
     {
         // A time constant of 2 s against Ti 1 s and Te 2 s: the lung neither fills nor empties.
@@ -102,5 +110,11 @@ public class CoreTests : SimulationTests
 
         Assert.Equal(VentilatorState.BACKUP_VENTILATION, vent.getState());
         Assert.Equal(VentModeID.PCMV, logic.GetBackupModeID());
+
+        // Resuming SPONT while another mode is previewed drops the preview.
+        logic.SetVirtualVentilationMode("(S)CMV");
+        logic.SetActiveVentilationMode("SPONT");
+        Assert.NotEqual(VentilatorState.BACKUP_VENTILATION, vent.getState());
+        Assert.False(logic.GetParam("Rate").State.IsActive());
     }
 }
