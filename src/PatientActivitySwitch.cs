@@ -322,7 +322,7 @@ public class PatientActivitySwitch : MonoBehaviour
                 VentilatorLogic.Instance.patientModel.modifyInitialParameter( currentTick.valuesToEdit[i].ToString(), currentTick.values[i] );
             }
 
-            timeToWait = currentTick.timeThreshold - time;
+            timeToWait = ( curIndex + 1 < tempList.Count ) ? tempList[curIndex + 1].timeThreshold - currentTick.timeThreshold : 0;
             for ( int i = 0; i < timeToWait; i++ )
             {
                 totalTimer--;
