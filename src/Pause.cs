@@ -18,6 +18,11 @@ public class Pause : MonoBehaviour {
         EventSystemExtension.ChangeTimeScale.AddListener(OnTimeScaleChange);
 	}
 
+    void OnDestroy()
+    {
+        EventSystemExtension.ChangeTimeScale.RemoveListener(OnTimeScaleChange);
+    }
+
     private void OnTimeScaleChange(float newTimeScale)
     {
         // Only non-zero scales are remembered, so the pause event itself doesn't overwrite the
