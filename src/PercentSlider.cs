@@ -440,13 +440,12 @@ public class PercentSlider : MonoBehaviour, IActivatable, IPercentable
             weanTimerRaw += Time.deltaTime;
             if (timeTextHolder != null && timeText != null)
             {
-                // Example: 4500 s gives 75 minutes, so hours 1.25 and minutes 15; the "00" format
-                // rounds 1.25 down to 01.
-                minutes = weanTimerRaw / 60;
+                // Example: 4500 s gives 75 minutes, so hours 1 and minutes 15.
+                minutes = Mathf.Floor(weanTimerRaw / 60);
                 hours = 0;
                 if (minutes >= 60)
                 {
-                    hours = (minutes / 60);
+                    hours = Mathf.Floor(minutes / 60);
                     minutes = minutes % 60;
                 }
             }
@@ -475,7 +474,8 @@ public class PercentSlider : MonoBehaviour, IActivatable, IPercentable
             yield return new WaitForSeconds(1f);
             m_Parameter = VentilatorLogic.Instance.monitorLogic.GetMonitoredParam(param);
             TranslateValueIntoUsableForPercent(m_Parameter.GetCurrentValueFloat());
-            timeText.text = hours.ToString("00") + ":" + minutes.ToString("00");
+            if (timeText != null)
+                timeText.text = hours.ToString("00") + ":" + minutes.ToString("00");
             yield return new WaitForSeconds(1f);
         }
     }
