@@ -86,15 +86,15 @@ public class PerformanceSetter : MonoBehaviour
             fps = frameNum / frameTime;
             if (fps <= MinFPS)
             {
-                // Steps down by 1 to no lower than 0. The applied value is floored at minAA.
-                qualityAASetting = Mathf.Max(qualityAASetting - 1, 0);
+                // Halves the level (8, 4, 2, 0) to no lower than 0. The applied value is floored at minAA.
+                qualityAASetting = qualityAASetting <= 2 ? 0 : qualityAASetting / 2;
                 QualitySettings.antiAliasing = Mathf.Max(qualityAASetting, minAA);
             }
 
             if (fps >= MaxFPS)
             {
-                // Steps up by 1, capped at maxAA.
-                qualityAASetting = Mathf.Min(qualityAASetting + 1, maxAA);
+                // Doubles the level (0, 2, 4, 8), capped at maxAA.
+                qualityAASetting = Mathf.Min(qualityAASetting < 2 ? 2 : qualityAASetting * 2, maxAA);
                 QualitySettings.antiAliasing = Mathf.Min(qualityAASetting, maxAA);
             }
 
