@@ -193,8 +193,8 @@ public class ResistanceUpdater : MonoBehaviour {
             float currentResistance = VentilatorLogic.Instance.patientModel.GetCustomModeSettingFloat(ParamToMod);
             // MechResistance is smaller
             if (CurrentTargetResistance > startResistance) {
-                float tmpResist = currentResistance + fIncrement;
-                VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(ParamToMod, currentResistance + fIncrement);
+                float tmpResist = Mathf.Min(currentResistance + fIncrement, CurrentTargetResistance);
+                VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(ParamToMod, tmpResist);
                 ref_initial.UpdateCurrentVal(tmpResist);
                 ref_scene.UpdateCurrentVal(tmpResist);
                 sli_initial_slider.value = tmpResist;
@@ -203,8 +203,8 @@ public class ResistanceUpdater : MonoBehaviour {
                 txt_scene_value.text = tmpResist.ToString("0");
             // Current MechResistance is bigger
             } else if (CurrentTargetResistance < startResistance) {
-                float tmpResist = currentResistance - fIncrement;
-                VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(ParamToMod, currentResistance - fIncrement);
+                float tmpResist = Mathf.Max(currentResistance - fIncrement, CurrentTargetResistance);
+                VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat(ParamToMod, tmpResist);
                 ref_initial.UpdateCurrentVal(tmpResist);
                 ref_scene.UpdateCurrentVal(tmpResist);
                 sli_initial_slider.value = tmpResist;
