@@ -12,10 +12,14 @@ public class StandbyMenu : MonoBehaviour {
     CanvasGroup cgr_myCanvasGroup;
     // Use this for initialization
     void Start () {
-        // Listeners are added but never removed, so a destroyed instance stays registered on these
-        // static events.
+        // Listeners are removed in OnDestroy, so a destroyed instance does not stay registered on
+        // these static events.
         EventSystemExtension.Standby.AddListener(OnStandby);
         EventSystemExtension.StartRunMode.AddListener(OnRun);
+    }
+    void OnDestroy () {
+        EventSystemExtension.Standby.RemoveListener(OnStandby);
+        EventSystemExtension.StartRunMode.RemoveListener(OnRun);
     }
     /// <summary>
     /// Side menus are not shown by standby; they only appear through Check.
