@@ -183,7 +183,7 @@ public class TrendCursorControl : MonoBehaviour
 
             float f_fingerPos = 0;
             // On Windows the mouse x is used while the button is held. On other platforms only a
-            // touch in the Moved phase counts, and otherwise the position stays 0, which lands
+            // touch in the Began, Moved or Stationary phase counts, and otherwise the position stays 0, which lands
             // left of a positive left edge and sets the cursor to 0.
             if (Application.platform.ToString().StartsWith("Windows") || Application.platform.ToString().StartsWith("windows"))
             {
@@ -191,7 +191,7 @@ public class TrendCursorControl : MonoBehaviour
             }
             else if (Input.touchCount > 0)
             {
-                if (Input.GetTouch(0).phase == TouchPhase.Moved)
+                if (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Began)
                 {
                     f_fingerPos = Input.GetTouch(0).position.x;
                     Debug.LogError("Finger pos: " + f_fingerPos);

@@ -25,7 +25,7 @@ namespace UnityEngine
         Return = 13, Space = 32, A = 97, D = 100, H = 104, M = 109, Q = 113, S = 115, W = 119,
         Keypad4 = 260, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, LeftShift = 304, LeftControl = 306,
     }
-    public enum TouchPhase { Moved = 1 }
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2 }
     public struct Touch { public TouchPhase phase { get; set; } public Vector2 position { get; set; } }
 
     public static class Input
