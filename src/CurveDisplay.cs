@@ -182,14 +182,14 @@ public class CurveDisplay : MonoBehaviour, IGraphicPanel
 
         int i = 0;
 
-        while( i < 10 && (int)(Mathf.Pow(2, i)) < displayWidth )
+        while( (int)(Mathf.Pow(2, i)) < displayWidth )
         {
             ++i;
             textureWidth = (int)(Mathf.Pow(2, i));
         }
 
         i = 0;
-        while( i < 10 && (int)(Mathf.Pow(2, i)) < displayHeight )
+        while( (int)(Mathf.Pow(2, i)) < displayHeight )
         {
             ++i;
             textureHeight = (int)(Mathf.Pow(2, i));
