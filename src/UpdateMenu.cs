@@ -96,8 +96,7 @@ public class UpdateMenu : MonoBehaviour {
                 // else if it is older than 7 days display message again and save it again
 
                 Debug.LogError(serverVersionNumber + " /// " + currentVersionNumber);
-                // With no saved reminder time, nothing is shown here, even when the versions
-                // differ.
+                // With no saved reminder time, the menu is shown whenever the versions differ.
                 if (PlayerPrefs.HasKey(str_remindLaterKey)) {
                     string savedEpoch = PlayerPrefs.GetString(str_remindLaterKey);
                     // int.Parse throws on a malformed saved value, which ends this coroutine
@@ -127,7 +126,11 @@ public class UpdateMenu : MonoBehaviour {
                             go_updateAvailable.SetActive(false);
                         }
                     }
-                } 
+                } else if (!serverVersionNumber.Equals(currentVersionNumber)) { // Display Message
+                    DisplayUpdateMenu();
+                } else { // do nothing
+                    go_updateAvailable.SetActive(false);
+                }
             } else {
                 Debug.LogError("versioning file not found on server!");
             }
