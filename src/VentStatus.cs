@@ -142,9 +142,8 @@ public class VentStatus : MonoBehaviour {
                         counter += child1.b_withinRange ? 1 : 0;
                     }
                 }
-                // Compared against the real slider count, so with none registered this always
-                // passes and the green state shows.
-                if (counter >= list_allSliderParameters.Count) {
+                // Compared against the count of whichever list was checked above.
+                if (counter >= (LBisUsed ? list_allVirtualSliderParameters.Count : list_allSliderParameters.Count)) {
                     // display is green if all limit boxes / real percent sliders are all within their limits
                     i_secondsCount += (int)f_checkUpdateRate;
                     i_timerBeforeReset = 0;
