@@ -39,12 +39,8 @@ public class WelcomeOverlay : MonoBehaviour
                 txt_welcomeMsg.text = Utils.ReplaceTagsWith(str_welcome, new string[] { str_name });
             }
         }
-        else
-        {
-            // The panel closes on a timer only when no user manager exists; otherwise it stays
-            // active after the fade.
-            Invoke("CloseWelcomePanel", f_fadeDuration);
-        }
+        // The panel closes on a timer once the fade has finished.
+        Invoke("CloseWelcomePanel", f_fadeDuration);
     }
 
     public void CloseWelcomePanel()
