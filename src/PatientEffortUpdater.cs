@@ -158,7 +158,7 @@ public class PatientEffortUpdater : MonoBehaviour
         float stepsRequired = Mathf.Abs( (startEffort - currentTargetEffort) / fIncrement );
 
         // The 0.1 margin stops float leftovers from adding an extra step. A fractional part above
-        // 0.1 still adds a full increment, which can go past the target.
+        // 0.1 adds one more step, which stops at the target.
         while ( stepsRequired > 0.1f )
         {
             yield return new WaitForSecondsRealtime(timePerStep);
@@ -170,7 +170,7 @@ public class PatientEffortUpdater : MonoBehaviour
 
             if ( currentTargetEffort > startEffort )
             {
-                float resVal = currentEffort + fIncrement;
+                float resVal = Mathf.Min(currentEffort + fIncrement, currentTargetEffort);
                 VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat( ParamToMod, resVal );
 
                 ref_initial.UpdateCurrentVal( resVal );
@@ -181,7 +181,7 @@ public class PatientEffortUpdater : MonoBehaviour
             }
             else if ( currentTargetEffort < startEffort )
             {
-                float resVal = currentEffort - fIncrement;
+                float resVal = Mathf.Max(currentEffort - fIncrement, currentTargetEffort);
                 VentilatorLogic.Instance.patientModel.CustomModeSettingsFloat( ParamToMod, resVal );
 
                 ref_initial.UpdateCurrentVal( resVal );
