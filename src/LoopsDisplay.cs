@@ -344,7 +344,7 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel {
         // Symmetric scales put the axis in the middle of the plot area, and other scales put it on
         // the base line or left line.
         xAxisPosY = (MyVerticalCurveBuffer.myCurveScaleType == CurveScaleType.Symmetric) ? 0.5f * (topleft.y + baseLineY) : baseLineY;
-        yAxisPosX = (MyHorizontalCurveBuffer.myCurveScaleType == CurveScaleType.Symmetric) ? (myLayoutManager.ExtraLoopDrawWidth + 0.5f * (bottomright.x - baseLineX)) : baseLineX;
+        yAxisPosX = (MyHorizontalCurveBuffer.myCurveScaleType == CurveScaleType.Symmetric) ? (baseLineX + 0.5f * (bottomright.x - baseLineX)) : baseLineX;
 		axisLineLength = myLayoutManager.AxisLineLength;
 
 		zero = new Vector3(yAxisPosX, xAxisPosY, 0);
