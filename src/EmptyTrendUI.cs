@@ -142,8 +142,8 @@ public class EmptyTrendUI : MonoBehaviour {
 
 		CreateLabels();
 
-		// Texture sides are the next power of two at or above the display size, capped at 2^10 =
-		// 1024. For a width of 700, that gives 1024.
+		// Texture sides are the next power of two at or above the display size. For a width of
+		// 700, that gives 1024.
 		int displayWidth = Mathf.FloorToInt(myRectTransform.rect.width);
 		int displayHeight = Mathf.FloorToInt(myRectTransform.rect.height);
 
@@ -153,14 +153,14 @@ public class EmptyTrendUI : MonoBehaviour {
 
 		int i = 0;
 
-		while( i < 10 && (int)(Mathf.Pow(2, i)) < displayWidth )
+		while( (int)(Mathf.Pow(2, i)) < displayWidth )
 		{
 		    ++i;
 		    textureWidth = (int)(Mathf.Pow(2, i));
 		}
 
 		i = 0;
-		while( i < 10 && (int)(Mathf.Pow(2, i)) < displayHeight )
+		while( (int)(Mathf.Pow(2, i)) < displayHeight )
 		{
 		    ++i;
 		    textureHeight = (int)(Mathf.Pow(2, i));

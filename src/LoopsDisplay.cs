@@ -211,14 +211,14 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel {
 		int tHeight = 1;
 		int bitCounter = 0;
 		//get the nearest power of 2 for width
-		while(bitCounter<10 && (1<<bitCounter)<width) //maximum size 1024
+		while((1<<bitCounter)<width)
 		{
 			bitCounter++;
 			tWidth = 1<<bitCounter;
 		}
 		//get the nearest power of 2 for height
 		bitCounter=0;
-		while(bitCounter<10 && (1<<bitCounter)<height) //maximum size 1024
+		while((1<<bitCounter)<height)
 		{
 			bitCounter++;
 			tHeight = 1<<bitCounter;

@@ -85,17 +85,16 @@ public class PVToolCurveDisplay : MonoBehaviour, IGraphicPanel
 		int ySize 			= 1;
 
 		int i = 0;
-		// Doubles the size until it reaches the rect width, capped at 2^10, so the texture side is
-		// the smallest power of two at least as wide, at most 1024. Example: a width of 300 gives
-		// 512.
-		while(i < 10 && (1 << i) < textureWidth)
+		// Doubles the size until it reaches the rect width, so the texture side is the smallest
+		// power of two at least as wide. Example: a width of 300 gives 512.
+		while((1 << i) < textureWidth)
 		{
 			i++;
 			xSize 			= (1 << i);
 		}
 
 		i = 0;
-		while(i < 10 && (1 << i) < textureHeight)
+		while((1 << i) < textureHeight)
 		{
 			i++;
 			ySize 			= (1 << i);
