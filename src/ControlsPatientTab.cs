@@ -12,6 +12,12 @@ public class ControlsPatientTab : MonoBehaviour
         EventSystemExtension.StartRunMode.AddListener(OnStandbyChange);
     }
 
+    void OnDestroy()
+    {
+        EventSystemExtension.Standby.RemoveListener(OnStandbyChange);
+        EventSystemExtension.StartRunMode.RemoveListener(OnStandbyChange);
+    }
+
 
     void OnStandbyChange()
     {
