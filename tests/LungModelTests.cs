@@ -5,7 +5,7 @@ using VentBackend;
 using Xunit;
 
 /// <summary>
-/// The lung model, the ASV and APV controllers and the VentModel flow-timer mend, through VentModel,
+/// The lung model, the ASV and APV controllers and the VentModel flow timer, through VentModel,
 /// ParameterLogic_C6, MonitorLogic and the patient model wired as VentilatorLogic wires them.
 /// </summary>
 public class LungModelTests : SimulationTests
