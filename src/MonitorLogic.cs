@@ -609,10 +609,10 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
 	private float m_asv_minRate=5;
 	private float m_asv_maxRate=60;
 	private float m_asv_maxVolume=600;
-	private float m_asv_targetRate=-1e6f;
-	private float m_asv_targetVolume=-1e6f;
-	private float m_asv_targetMinuteVolume=-1e6f;
-	private float m_asv_pInsp=-1e6f;
+	private float m_asv_targetRate=Parameter.NEGATIVE_INVALID;
+	private float m_asv_targetVolume=Parameter.NEGATIVE_INVALID;
+	private float m_asv_targetMinuteVolume=Parameter.NEGATIVE_INVALID;
+	private float m_asv_pInsp=Parameter.NEGATIVE_INVALID;
 	private ASVStatusCallback m_asv_callback;
 
 	public delegate void ASVStatusCallback (IASVStatus sender,ASVStatusEvents events);
@@ -920,9 +920,9 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
 
 		// Non-positive backend targets become the -1e6 sentinel; the minute volume is divided by
 		// 1000, so the display and plot work in litres per minute.
-		targetMinuteVolume=(targetMinuteVolume > 0.0f) ? (targetMinuteVolume/1000.0f) : -1e6f;
-		targetVolume=(targetVolume > 0.0f) ? targetVolume : -1e6f;
-		targetRate=(targetRate > 0.0f) ? targetRate : -1e6f;
+		targetMinuteVolume=(targetMinuteVolume > 0.0f) ? (targetMinuteVolume/1000.0f) : Parameter.NEGATIVE_INVALID;
+		targetVolume=(targetVolume > 0.0f) ? targetVolume : Parameter.NEGATIVE_INVALID;
+		targetRate=(targetRate > 0.0f) ? targetRate : Parameter.NEGATIVE_INVALID;
 
 		// The volume axis is sized to fit both the protection limit and the measured tidal volume.
 		float volumeAxisMax=getAscendingArrayHiBound(ASV_VT_SCALE,System.Math.Max(maxVolume,GetMonitoredParamValue(mdl_outNum_full_set.MDL_O_VT)));
@@ -1385,7 +1385,7 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
         m_events_allEvents = new LimitedList<DeviceEvent>();
         m_events_alarmHistory = new LimitedList<DeviceAlarm>();
         m_events_activeAlarms = new ActiveAlarms();
-        m_events_alarmSupressed_time = 10.0f;
+        m_events_alarmSupressed_time = ALARM_SUPRESS_TIMEOUT;
         m_events_alarmEngaged = 0;
     }
 

@@ -87,7 +87,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 		m_Controls [(int)VentBackend.ModeControlID.PATIENTMODE].SetValue (0);
 		// The ACTIVEMODE value is used as the initial VentModeID for both the active and preset
 		// modes.
-		m_Controls [(int)VentBackend.ModeControlID.ACTIVEMODE].SetValue (8);
+		m_Controls [(int)VentBackend.ModeControlID.ACTIVEMODE].SetValue ((int)VentBackend.VentModeID.ASV);
 		m_Controls [(int)VentBackend.ModeControlID.LOUDNESS_CONTROL].SetHidden (true);
 		// The patient model may push startup parameters back through IPatientModelAutoset here,
 		// before IBW is read below.
@@ -849,15 +849,14 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 					endUpdateControls ();
 				}
 			}
-			m_InfoParams [0].SetValue (ibw);
+			m_InfoParams [(int)InfoParameterID.IBW].SetValue (ibw);
 			updateInfoParams ();
 			// The default spontaneous rate falls as IBW rises, in steps. For example, an IBW of 70
 			// kg gives 12 and 10 kg gives 25.
 			m_ventilator.setDefaultSpontRR (ibw < 5.8f ? 38.0f : ibw < 8.0f ? 32.0f : ibw < 20.0f ? 25.0f : ibw < 29.9f ? 19.0f : ibw < 39.0f ? 17.0f : ibw < 59.0f ? 15.0f : 12.0f);
 		}
-		// Flag value 5 requires two ParameterEvents flags at once: VALUE | USER, a value the user
-		// changed.
-		if (ParameterEventsExtension.containsAll (events, (ParameterEvents)5)) {
+		// Both flags at once: a value the user changed.
+		if (ParameterEventsExtension.containsAll (events, ParameterEvents.VALUE | ParameterEvents.USER)) {
 			float heightCm;
 			switch ((VentBackend.ModeControlID)sender.ID) {
 			case VentBackend.ModeControlID._FIRST:
@@ -888,11 +887,11 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 			switch ((VentBackend.ModeControlID)sender.ID) {
 			case VentBackend.ModeControlID._FIRST:
 			case VentBackend.ModeControlID.GENDER:
-				m_InfoParams [0].SetValue (m_patientModel.calculateIBW (gender, m_Controls [(int)VentBackend.ModeControlID._FIRST].GetCurrentEditValueFloat ()));
+				m_InfoParams [(int)InfoParameterID.IBW].SetValue (m_patientModel.calculateIBW (gender, m_Controls [(int)VentBackend.ModeControlID._FIRST].GetCurrentEditValueFloat ()));
 				updateInfoParams ();
 				break;
 			case VentBackend.ModeControlID.BODYHEIGHT_INCH:
-				m_InfoParams [0].SetValue (m_patientModel.calculateIBW (gender, m_Controls [(int)VentBackend.ModeControlID.BODYHEIGHT_INCH].GetCurrentEditValueFloat () * 2.54f));
+				m_InfoParams [(int)InfoParameterID.IBW].SetValue (m_patientModel.calculateIBW (gender, m_Controls [(int)VentBackend.ModeControlID.BODYHEIGHT_INCH].GetCurrentEditValueFloat () * 2.54f));
 				updateInfoParams ();
 				break;
 			}
@@ -900,7 +899,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 		// When the edit ends, confirmed or cancelled, the committed IBW is shown again.
 		if (ParameterEventsExtension.contains (events, ParameterEvents.STATE)
 			&& !ControlledParameterStateExtension.containsAny (((ControlledParameter)sender).State, ControlledParameterState.Edit)) {
-			m_InfoParams [0].SetValue (m_Controls [(int)VentBackend.ModeControlID.IBW].GetValue ());
+			m_InfoParams [(int)InfoParameterID.IBW].SetValue (m_Controls [(int)VentBackend.ModeControlID.IBW].GetValue ());
 		}
 		if (ParameterEventsExtension.contains (events, ParameterEvents.EVENTLOG)) {
 			m_monitor.AddModeControlEvent ((ControlledParameter)sender);
@@ -922,7 +921,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 	/// </summary>
 	private void onModeControlChanged (Parameter sender, ParameterEvents events)
 	{
-		if (ParameterEventsExtension.containsAll (events, (ParameterEvents)5)) {
+		if (ParameterEventsExtension.containsAll (events, ParameterEvents.VALUE | ParameterEvents.USER)) {
 			VentBackend.VentModeID mode = m_presetMode.ModeID;
 			switch ((VentBackend.ModeControlID)sender.ID) {
 			case VentBackend.ModeControlID.PASV_LIMIT_MBAR:
@@ -1127,7 +1126,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 	{
 		// Values below -999990 are treated as invalid markers such as INFO_INVALID (-1e6). A
 		// non-positive i2e would give a zero or negative Ti, so it is rejected as well.
-		if (rate < -999990.0f || i2e <= 0.0f) {
+		if (rate < Parameter.MINIMUM_VALID || i2e <= 0.0f) {
 			return INFO_INVALID;
 		}
 		// Ti is 60 · i2e/(1 + i2e) / rate. For example, at rate 15 with i2e 0.5 the cycle is 4 s
@@ -1138,7 +1137,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 
 	private float calc_Ti_UserSetting (float rate, float i2e)
 	{
-		if (rate < -999990.0f || i2e < -999990.0f) {
+		if (rate < Parameter.MINIMUM_VALID || i2e < Parameter.MINIMUM_VALID) {
 			return INFO_INVALID;
 		}
 		// A negative control value maps to 1/(1 - value) and a non-negative one to 1 + value, the
@@ -1315,7 +1314,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 		/// </summary>
 		public override bool _reloadDynamicLimits (VentBackend.VentConfigTimingPhilosophy vctp, VentBackend.VentModeID mode, bool backup, ControlledNumberParameter.Range range)
 		{
-			return range.setDynamicMin (0, m_siblings [13].GetCurrentValueFloat () + 5.0f);
+			return range.setDynamicMin (0, m_siblings [(int)VentBackend.ModeControlID.PEEP_MBAR].GetCurrentValueFloat () + 5.0f);
 		}
 	}
 
@@ -1332,8 +1331,8 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 				// In DUOPAP, PEEP must stay below Phigh (sibling 15) and at least 15 mbar below
 				// sibling 70 (pressure alarm high). In other modes PEEP must stay 5 mbar below an
 				// active ASV pressure limit.
-				bool invalid = range.setDynamicMax (0, m_siblings [15].LowerValue ());
-				invalid |= range.setDynamicMax (1, m_siblings [70].GetCurrentValueFloat () - 15.0f);
+				bool invalid = range.setDynamicMax (0, m_siblings [(int)VentBackend.ModeControlID.PHIGH_DUOPAP_MBAR].LowerValue ());
+				invalid |= range.setDynamicMax (1, m_siblings [(int)VentBackend.ModeControlID.PRESSURE_HIGH_MBAR].GetCurrentValueFloat () - 15.0f);
 				return invalid;
 			}
 			float pasvHigh = 0.0f;
@@ -1348,7 +1347,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 	{
 		public override bool _reloadDynamicLimits (VentBackend.VentConfigTimingPhilosophy vctp, VentBackend.VentModeID mode, bool backup, ControlledNumberParameter.Range range)
 		{
-			return range.setDynamicMin (0, m_siblings [17].HigherValue ());
+			return range.setDynamicMin (0, m_siblings [(int)VentBackend.ModeControlID.PLOW_APRV_MBAR].HigherValue ());
 		}
 	}
 
@@ -1356,7 +1355,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 	{
 		public override bool _reloadDynamicLimits (VentBackend.VentConfigTimingPhilosophy vctp, VentBackend.VentModeID mode, bool backup, ControlledNumberParameter.Range range)
 		{
-			return range.setDynamicMin (0, m_siblings [13].HigherValue ());
+			return range.setDynamicMin (0, m_siblings [(int)VentBackend.ModeControlID.PEEP_MBAR].HigherValue ());
 		}
 	}
 
@@ -1371,8 +1370,8 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 		{
 			// Plow must stay below Phigh (sibling 14) and at least 15 mbar below the high-pressure
 			// alarm (sibling 70).
-			bool invalid = range.setDynamicMax (0, m_siblings [14].LowerValue ());
-			invalid |= range.setDynamicMax (1, m_siblings [70].GetCurrentValueFloat () - 15.0f);
+			bool invalid = range.setDynamicMax (0, m_siblings [(int)VentBackend.ModeControlID.PHIGH_APRV_MBAR].LowerValue ());
+			invalid |= range.setDynamicMax (1, m_siblings [(int)VentBackend.ModeControlID.PRESSURE_HIGH_MBAR].GetCurrentValueFloat () - 15.0f);
 			return invalid;
 		}
 	}
@@ -1393,7 +1392,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 				// seconds into milliseconds divided by 3. For example, Ti 0.9 s allows 300 ms.
 				pramp_max *= 333.333f;
 			} else if (TryGetOtherActiveValue (VentBackend.ModeControlID.I_2_E, ref pramp_max)) {
-				float rate = m_siblings [21].GetCurrentValueFloat ();
+				float rate = m_siblings [(int)VentBackend.ModeControlID.RATE_BPM].GetCurrentValueFloat ();
 				if (rate <= 0) {
 					return false;
 				}
@@ -1431,8 +1430,8 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 			if (VentBackend.VentModeIDExtension.ModeIsVolumeControlled (mode)) {
 				float valFF = Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
 				if (vctp == VentBackend.VentConfigTimingPhilosophy.PEAKFLOW_TIP) {
-					float Q = m_siblings [32].GetCurrentValueFloat ();
-					float QTI = m_siblings [34].GetCurrentValueFloat () * 100.0f / 6.0f;
+					float Q = m_siblings [(int)VentBackend.ModeControlID.TIP_SEC].GetCurrentValueFloat ();
+					float QTI = m_siblings [(int)VentBackend.ModeControlID.PEAK_FLOW].GetCurrentValueFloat () * 100.0f / 6.0f;
 					float VE = m_siblings [(int)cid_Vt].GetCurrentValueFloat () * valFF;
 					float TI = VE / QTI;
 					// The breath time is the flow time plus the pause plus an expiration time.
@@ -1443,7 +1442,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 					invalid_max |= range.setDynamicMax (0, 60.0f / btot);
 				} else if (vctp == VentBackend.VentConfigTimingPhilosophy.I2E_PAUSE) {
 					float fIE = CpI_2_E.Control2InspiratoryFraction (m_siblings [(int)cid_I2E].GetCurrentValueFloat ());
-					float TINSPP = m_siblings [31].GetCurrentValueFloat () / 100.0f;
+					float TINSPP = m_siblings [(int)VentBackend.ModeControlID.PLATEAU_PC].GetCurrentValueFloat () / 100.0f;
 					float VE = m_siblings [(int)cid_Vt].GetCurrentValueFloat () * valFF;
 					float QMIN = Mathf.Max (0.1f, VE / QPEAK_MAX);
 					float TMIN = VE / QPEAK_MIN;
@@ -1452,7 +1451,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 					invalid_max |= range.setDynamicMax (0, 60.0f * TIMIN / QMIN);
 				} else {
 					float TI = m_siblings [(int)cid_Ti].GetCurrentValueFloat ();
-					float TINSPP = m_siblings [31].GetCurrentValueFloat () / 100.0f;
+					float TINSPP = m_siblings [(int)VentBackend.ModeControlID.PLATEAU_PC].GetCurrentValueFloat () / 100.0f;
 					float btot = Mathf.Min ((TI + 0.8f) / (1.0f - TINSPP), Mathf.Max ((TI + 0.2f) / (1.0f - TINSPP), TI / (0.8f - TINSPP)));
 					invalid_max |= range.setDynamicMax (0, 60.0f / btot);
 				}
@@ -1500,15 +1499,15 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 		public override bool _reloadDynamicLimits (VentBackend.VentConfigTimingPhilosophy vctp, VentBackend.VentModeID mode, bool backup, ControlledNumberParameter.Range range)
 		{
 			bool invalid_min = false;
-			float rate = m_siblings [21].GetCurrentValueFloat ();
+			float rate = m_siblings [(int)VentBackend.ModeControlID.RATE_BPM].GetCurrentValueFloat ();
 			if (rate <= 0) {
 				return false;
 			}
 			float btot = 60.0f / rate;
 			float btot2 = btot;
 			if (VentBackend.VentModeIDExtension.ModeIsVolumeControlled (mode)) {
-				float VE = m_siblings [27].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
-				float TINSP = m_siblings [31].GetCurrentValueFloat () / 100.0f;
+				float VE = m_siblings [(int)VentBackend.ModeControlID.VT_ML].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
+				float TINSP = m_siblings [(int)VentBackend.ModeControlID.PLATEAU_PC].GetCurrentValueFloat () / 100.0f;
 				btot2 = Mathf.Min (4.0f, btot2);
 				// The minimum expiration time is 20% of the breath, clamped to 0.2–0.8 s, with the
 				// breath capped at 4 s. For example, at 20 bpm it is 0.6 s.
@@ -1600,7 +1599,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 
 		public override bool _reloadDynamicLimits (VentBackend.VentConfigTimingPhilosophy vctp, VentBackend.VentModeID mode, bool backup, ControlledNumberParameter.Range range)
 		{
-			float rate = m_siblings [21].GetCurrentValueFloat ();
+			float rate = m_siblings [(int)VentBackend.ModeControlID.RATE_BPM].GetCurrentValueFloat ();
 			if (rate <= 0) {
 				return false;
 			}
@@ -1610,9 +1609,9 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 			if (VentBackend.VentModeIDExtension.ModeIsVolumeControlled (mode)) {
 				float TIp = Mathf.Min (btot, 4.0f);
 				float tmin = Mathf.Min (0.8f, Mathf.Max (0.2f, 0.2f * TIp));
-				float TINSP = m_siblings [31].GetCurrentValueFloat () / 100.0f;
+				float TINSP = m_siblings [(int)VentBackend.ModeControlID.PLATEAU_PC].GetCurrentValueFloat () / 100.0f;
 				float TMIN = btot * TINSP;
-				float VE = m_siblings [27].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
+				float VE = m_siblings [(int)VentBackend.ModeControlID.VT_ML].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
 				float QMIN = Mathf.Max (0.1f, VE / QPEAK_MAX);
 				float TEye = Mathf.Min (btot - tmin - TMIN, VE / QPEAK_MIN);
 				float i2e_min = (QMIN + TMIN) / (btot - QMIN - TMIN);
@@ -1637,7 +1636,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 	{
 		public override bool _reloadDynamicLimits (VentBackend.VentConfigTimingPhilosophy vctp, VentBackend.VentModeID mode, bool backup, ControlledNumberParameter.Range range)
 		{
-			float rate = m_siblings [21].GetCurrentValueFloat ();
+			float rate = m_siblings [(int)VentBackend.ModeControlID.RATE_BPM].GetCurrentValueFloat ();
 			if (rate <= 0) {
 				return false;
 			}
@@ -1648,8 +1647,8 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 
 			float QMIN, QMAX, valFF = Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
 			if (vctp == VentBackend.VentConfigTimingPhilosophy.PEAKFLOW_TIP) {
-				float Q = m_siblings [32].GetCurrentEditValueFloat ();
-				float QTI = m_siblings [34].GetCurrentValueFloat () * 100.0f / 6.0f;
+				float Q = m_siblings [(int)VentBackend.ModeControlID.TIP_SEC].GetCurrentEditValueFloat ();
+				float QTI = m_siblings [(int)VentBackend.ModeControlID.PEAK_FLOW].GetCurrentValueFloat () * 100.0f / 6.0f;
 				float btot2 = Mathf.Min (0.8f, Mathf.Max (0.2f, 0.2f * Mathf.Min (btot, 4.0f)));
 				float pause = btot - btot2 - Q;
 				QMIN = (0.1f * QTI) / valFF;
@@ -1658,12 +1657,12 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 				float TI = CpI_2_E.Control2InspiratoryFraction (m_siblings [(int)VentBackend.ModeControlID.I_2_E].GetCurrentEditValueFloat ()) * btot;
 				// TB is the flow delivery time, which is Ti minus the pause share of the breath.
 				// VT limits follow from the delivery time × the minimum or maximum peak flow.
-				float TB = TI - btot * (m_siblings [31].GetCurrentValueFloat () / 100.0f);
+				float TB = TI - btot * (m_siblings [(int)VentBackend.ModeControlID.PLATEAU_PC].GetCurrentValueFloat () / 100.0f);
 				QMIN = (TB * QPEAK_MIN) / valFF;
 				QMAX = (TB * QPEAK_MAX) / valFF;
 			} else {
 				float TI = m_siblings [(int)VentBackend.ModeControlID.TI_SEC].GetCurrentValueFloat ();
-				float TB = TI - btot * (m_siblings [31].GetCurrentValueFloat () / 100.0f);
+				float TB = TI - btot * (m_siblings [(int)VentBackend.ModeControlID.PLATEAU_PC].GetCurrentValueFloat () / 100.0f);
 				QMIN = (TB * QPEAK_MIN) / valFF;
 				QMAX = (TB * QPEAK_MAX) / valFF;
 			}
@@ -1696,7 +1695,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 		public override bool _reloadDynamicLimits (VentBackend.VentConfigTimingPhilosophy vctp, VentBackend.VentModeID mode, bool backup, ControlledNumberParameter.Range range)
 		{
 			bool invalid_max = false;
-			float rate = m_siblings [21].GetCurrentValueFloat ();
+			float rate = m_siblings [(int)VentBackend.ModeControlID.RATE_BPM].GetCurrentValueFloat ();
 			if (rate <= 0) {
 				return false;
 			}
@@ -1705,7 +1704,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 			// The formulas are the inverted formulas to calculate necessary falls for minimum/maximum flow settings and given volume and I:E
 
 			if (vctp == VentBackend.VentConfigTimingPhilosophy.I2E_PAUSE) {
-				float VE = m_siblings [27].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
+				float VE = m_siblings [(int)VentBackend.ModeControlID.VT_ML].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
 				float QMIN = Mathf.Max (0.1f, VE / QPEAK_MAX);
 				float QMAX = VE / QPEAK_MIN;
 				float TI = btot * CpI_2_E.Control2InspiratoryFraction (m_siblings [(int)VentBackend.ModeControlID.I_2_E].GetCurrentEditValueFloat ());
@@ -1739,7 +1738,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 
 		public override bool _reloadDynamicLimits (VentBackend.VentConfigTimingPhilosophy vctp, VentBackend.VentModeID mode, bool backup, ControlledNumberParameter.Range range)
 		{
-			float rate = m_siblings [21].GetCurrentValueFloat ();
+			float rate = m_siblings [(int)VentBackend.ModeControlID.RATE_BPM].GetCurrentValueFloat ();
 			if (rate <= 0) {
 				return false;
 			}
@@ -1748,8 +1747,8 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 
 			// The formulas are the inverted formulas to calculate necessary falls for minimum/maximum flow settings and given volume and I:E
 
-			float VE = m_siblings [27].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
-			float QTI = m_siblings [34].GetCurrentValueFloat () * 100.0f / 6.0f;
+			float VE = m_siblings [(int)VentBackend.ModeControlID.VT_ML].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
+			float QTI = m_siblings [(int)VentBackend.ModeControlID.PEAK_FLOW].GetCurrentValueFloat () * 100.0f / 6.0f;
 			float TIp = VE / QTI;
 			float btot2 = Mathf.Min (0.8f, Mathf.Max (0.2f, 0.2f * Mathf.Min (4.0f, btot)));
 			// The pause must fit between the flow delivery time and the minimum expiration time.
@@ -1771,7 +1770,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 	{
 		public override bool _reloadDynamicLimits (VentBackend.VentConfigTimingPhilosophy vctp, VentBackend.VentModeID mode, bool backup, ControlledNumberParameter.Range range)
 		{
-			float rate = m_siblings [21].GetCurrentValueFloat ();
+			float rate = m_siblings [(int)VentBackend.ModeControlID.RATE_BPM].GetCurrentValueFloat ();
 			if (rate <= 0) {
 				return false;
 			}
@@ -1780,8 +1779,8 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 
 			// The formulas are the inverted formulas to calculate necessary flows for minimum/maximum times to have and given volumes
 
-			float VE = m_siblings [27].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
-			float Q = m_siblings [32].GetCurrentValueFloat ();
+			float VE = m_siblings [(int)VentBackend.ModeControlID.VT_ML].GetCurrentValueFloat () * Factor_FlowPattern (m_siblings) * Factor_Sigh (m_siblings);
+			float Q = m_siblings [(int)VentBackend.ModeControlID.TIP_SEC].GetCurrentValueFloat ();
 			float btot2 = Mathf.Min (4.0f, btot);
 			float tiec = Mathf.Min (0.8f, Mathf.Max (0.2f, 0.2f * btot2));
 			float TI = btot - tiec - Q;
@@ -1800,7 +1799,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 		public override bool _reloadDynamicLimits (VentBackend.VentConfigTimingPhilosophy vctp, VentBackend.VentModeID mode, bool backup, ControlledNumberParameter.Range range)
 		{
 			// The APRV low time and high time (sibling 36) together must not exceed 60 s.
-			return range.setDynamicMax (0, 60.0f - m_siblings [36].GetCurrentValueFloat ());
+			return range.setDynamicMax (0, 60.0f - m_siblings [(int)VentBackend.ModeControlID.THOCH_SEC].GetCurrentValueFloat ());
 		}
 	}
 
@@ -1814,7 +1813,7 @@ public class ParameterLogic : VentBackend.IVentilatorSettings, VentBackend.IPati
 			if (TryGetOtherActiveValue (VentBackend.ModeControlID.APRTLOW_SEC, ref Tlow)) {
 				TIec = 60.0f - Tlow;
 			} else {
-				float rate = m_siblings [21].GetCurrentValueFloat ();
+				float rate = m_siblings [(int)VentBackend.ModeControlID.RATE_BPM].GetCurrentValueFloat ();
 				if (rate < MINIMUM_VALID) {
 					return false;
 				}

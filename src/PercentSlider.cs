@@ -319,7 +319,7 @@ public class PercentSlider : MonoBehaviour, IActivatable, IPercentable
                 val = m_Parameter.GetCurrentValueFloat();
               
                 // -1000000 marks a missing reading and hides the marker instead of moving it.
-                if (Mathf.Approximately(-1000000.0f, val))
+                if (Mathf.Approximately(Parameter.NEGATIVE_INVALID, val))
                 {
                     if (myImage != null)
                         myImage.enabled = false;

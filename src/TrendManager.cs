@@ -210,7 +210,7 @@ public class TrendManager : MonoBehaviour {
                             //Get value for this trend
                             List<float> values = new List<float>();
                             // -1000000 marks a missing sample, and such values are not stored.
-                            if (y [0] != -1000000f) {
+                            if (y [0] != Parameter.NEGATIVE_INVALID) {
                                 values.Add(y [0]);
                             }
                             
@@ -218,7 +218,7 @@ public class TrendManager : MonoBehaviour {
                            
                             if (m.getParameters().Length > 1) {
                                 key += m.getParameters()[1].UnityID;
-                                if (y [1] != -1000000f) {
+                                if (y [1] != Parameter.NEGATIVE_INVALID) {
                                     values.Add(y [1]);
                                 }
                             }
@@ -312,7 +312,7 @@ public class TrendManager : MonoBehaviour {
             bool changed = false;
             // If either bound is the missing-value marker, the current range stays the same and no
             // change is reported.
-            if(min > -1000000f && max > -1000000f) {
+            if(min > Parameter.NEGATIVE_INVALID && max > Parameter.NEGATIVE_INVALID) {
                 int sel = m_max.Length - 1;
                 for(int i = 0; i < m_max.Length; ++i) {
                     if (m_max[i] >= max) {

@@ -135,7 +135,7 @@ public class DisplayTests : IDisposable
         TrendUI trend = layout.MainArea.GetComponentInChildren<TrendUI>();
         UnityPlayer.Run(70f);
         // One trend sample every 22 s, the newest first.
-        float[] ppeak = trend.valueDataPoints[0].Where(v => v != -1000000f).ToArray();
+        float[] ppeak = trend.valueDataPoints[0].Where(v => v != Parameter.NEGATIVE_INVALID).ToArray();
         Assert.InRange(ppeak.Length, 3, 4);
         Assert.True(ppeak[0] > 10f);
         Assert.True(trend.valueXVals[0] > trend.valueXVals[1]);

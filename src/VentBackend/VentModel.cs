@@ -466,9 +466,8 @@ namespace VentBackend
 		{
 			if (m_State == VentilatorState.OFF)
 			{
-				// 0xFDFFFFFF clears only CFLAGS_ATC (0x02000000).
 				FControl_Factor_ATC = 0;
-				FControl_Flags &= 0xFDFFFFFF;
+				FControl_Flags &= ~CFLAGS_ATC;
 				return;
 			}
 
@@ -517,7 +516,7 @@ namespace VentBackend
 			else
 			{
 				FControl_Factor_ATC = 0;
-				FControl_Flags &= 0xFDFFFFFF;
+				FControl_Flags &= ~CFLAGS_ATC;
 			}
 
 			FControl_Volume_Tital = m_Settings.getFloat(idVt);
@@ -976,7 +975,7 @@ namespace VentBackend
 				return;
 
 			FControl_Flags = FControl_Flags & PHASE_CHANGE_MASK;
-			if (FControl_Enum_Phase == 0)
+			if (FControl_Enum_Phase == IDPHASE_STANDBY)
 			{
 				// When coming from standby, the cycle timer is primed 1000 ms short of a cycle so
 				// the first timed breath follows about 1 s later; for example, cycle 4000 gives a
@@ -1107,7 +1106,7 @@ namespace VentBackend
 		/// </summary>
 		private void controlPatternChange(bool mandatoryInspiration)
 		{
-			int idPhase = 0;
+			int idPhase = IDPHASE_STANDBY;
 			if (mandatoryInspiration)
 			{
 				switch (FControl_Enum_PatternInsp)
@@ -1177,8 +1176,8 @@ namespace VentBackend
 		/// </summary>
 		private void controlModeChange(int mode)
 		{
-			int patternExp = 0;
-			int patternInsp = 0;
+			int patternExp = IDPATTERN_EXP_STANDBY;
+			int patternInsp = IDPATTERN_INSP_NONE;
 			FControl_Flags &= ~CFLAGS_CBREATH1;
 			FControl_Time_TriggerInsp = 0;
 			int currentMode = FControl_Enum_InternalMode;
