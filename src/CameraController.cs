@@ -89,7 +89,7 @@ public class CameraController : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-	    // f_startYPos and the bobbing fields are not read in the code shown here.
+	    // f_startYPos and the bobbing fields are not read anywhere.
 	    f_startYPos = transform.position.y;
 
         oldScreenHeight = Screen.height;

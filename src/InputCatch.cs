@@ -53,7 +53,7 @@ public class InputCatch : MonoBehaviour, IScrollHandler, IPointerClickHandler
 
 	public ParamValType _myType;
 
-	// item 020 we need to take the value with mouse wheel changing too
+	// we need to take the value with mouse wheel changing too
 	private ParamControlButton _myParamButton;
 
 	//check if we need to send the value to the backend
@@ -81,7 +81,6 @@ public class InputCatch : MonoBehaviour, IScrollHandler, IPointerClickHandler
 	{
 		_myParamButton = this.gameObject.GetComponent<ParamControlButton>();
 
-		// item 20
 		if (_myParamButton == null)
 		{
             ParamControlButton[] myParents = this.gameObject.GetComponentsInParent<ParamControlButton>();
@@ -225,7 +224,7 @@ public class InputCatch : MonoBehaviour, IScrollHandler, IPointerClickHandler
 	}
 
 
-	//item 20 for param control button, we need to take the value change upon click
+	// for param control button, we need to take the value change upon click
 	public void OnPointerClick(PointerEventData eventData)
 	{
 

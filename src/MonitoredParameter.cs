@@ -118,7 +118,7 @@ public class MonitoredParameter : IndicatedParameter
 	{
 		// m_alarms_enabled is assumed to be checked this level.
 
-		// add.26 SpO2-Special Case
+		// SpO2-Special Case
 		if (m_ID == (int)VentBackend.mdl_outNum_full_set.MDL_O_SPO2)
 		{
 			// SpO2 ignores the linked lower alarm ID. High priority applies below 85 or more than

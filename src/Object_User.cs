@@ -26,8 +26,7 @@ public class Object_User : BaseObject
         Expert = 2,
         /// <summary>
         /// GetAccessLevelString treats NONE as "not given" and recomputes the level, so "Guest" is
-        /// returned only if GetAccessLevel itself could yield NONE, which the shown code never
-        /// does.
+        /// returned only if GetAccessLevel itself could yield NONE, which it never does.
         /// </summary>
         NONE = 3  // No connection
     };

@@ -97,7 +97,7 @@ public class ParamControl : MonoBehaviour, IPointerClickHandler
 		}
 		else
 		{
-			//item 10, when it is nul, it is probably the transverse layer
+			// when it is nul, it is probably the transverse layer
 			Debug.LogError("Param Control clicked where Button was null ", this.gameObject);
 			GlobalVariables.clickedParamControl = this;
 		}

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 16 (ASV targets shown) and 17 (dynamic lung picture), through their screens on
+/// The ASV targets shown and the dynamic lung picture, through their screens on
 /// VentilatorLogic ventilating in ASV.
 /// </summary>
 public class ASVAndLungPictureTests
