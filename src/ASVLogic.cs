@@ -38,12 +38,12 @@ internal class ASVLogic
     {
         m_ParameterLogic = parameterLogic;
 
-        Parameter startupParam = m_ParameterLogic.GetStartupParam((StartupControlID)StartupControlID.IBW);
+        Parameter startupParam = m_ParameterLogic.GetStartupParam(StartupControlID.IBW);
         m_IBW = startupParam.GetCurrentValueFloat();
         // The same handler serves both startup parameters and tells them apart by ID.
         startupParam.registerEventHandler(onStartupValueChanged);
 
-        startupParam = m_ParameterLogic.GetStartupParam((StartupControlID)StartupControlID.ACTIVEMODE);
+        startupParam = m_ParameterLogic.GetStartupParam(StartupControlID.ACTIVEMODE);
         startupParam.registerEventHandler(onStartupValueChanged);
 
         // m_MV_Factor is still 0 here, so the target computed below is 0 until the MINVOL_PC value
@@ -171,7 +171,7 @@ internal class ASVLogic
         // Passing null removes the handler from the current MINVOL_PC parameter.
         setParam_PercentMinVol(null);
 
-        m_ParameterLogic.GetStartupParam((StartupControlID)StartupControlID.IBW).removeEventHandler(onStartupValueChanged);
-        m_ParameterLogic.GetStartupParam((StartupControlID)StartupControlID.ACTIVEMODE).removeEventHandler(onStartupValueChanged);
+        m_ParameterLogic.GetStartupParam(StartupControlID.IBW).removeEventHandler(onStartupValueChanged);
+        m_ParameterLogic.GetStartupParam(StartupControlID.ACTIVEMODE).removeEventHandler(onStartupValueChanged);
     }
 }

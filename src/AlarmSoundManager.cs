@@ -149,9 +149,9 @@ public class AlarmSoundManager : MonoBehaviour
                         StartNewAlarm();
                     }
 
-                    // Priority is cast straight to an index, so both arrays must hold one entry
+                    // Priority is used straight as an index, so both arrays must hold one entry
                     // for every priority value or this throws.
-                    PlayCurrentAlarm(AlarmSoundsByPriority[(int)currentAlarm.Priority], AST_ByPrio[(int)currentAlarm.Priority]);
+                    PlayCurrentAlarm(AlarmSoundsByPriority[currentAlarm.Priority], AST_ByPrio[currentAlarm.Priority]);
 
                     if (!go_alarmButton.activeInHierarchy)
                     {

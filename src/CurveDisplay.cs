@@ -113,7 +113,7 @@ public class CurveDisplay : MonoBehaviour, IGraphicPanel
             if( i > 0 ) // skip first/0 value
             {
                 label = CreateLabel(myLayoutManager.Curve_LabelXAxis, new Vector2(topleft.x + i*xAxisDelta, xAxisPosY - myLayoutManager.DeltaCurveLabelX), AnchorPos.BL);
-                label.GetComponent<Text>().text = "" + Mathf.RoundToInt((float)(i*MyCurveBuffer.TimeScale/(float)(xAxisLines - 1)));
+                label.GetComponent<Text>().text = "" + Mathf.RoundToInt(i*MyCurveBuffer.TimeScale/(float)(xAxisLines - 1));
                 labels.Add(label);
             }
         }

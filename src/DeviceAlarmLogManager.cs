@@ -109,9 +109,9 @@ public class DeviceAlarmLogManager : MonoBehaviour {
 
             // Priorities are compared as ints against the DeviceAlarmData constants 1, 2 and 3. An
             // alarm with any other value lands in none of these lists.
-            List<DeviceAlarm> HighPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityHigh))));
-            List<DeviceAlarm> MediumPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityMedium))));
-            List<DeviceAlarm> LowPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityLow))));
+            List<DeviceAlarm> HighPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals(DeviceAlarmData.alarmPriorityHigh)));
+            List<DeviceAlarm> MediumPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals(DeviceAlarmData.alarmPriorityMedium)));
+            List<DeviceAlarm> LowPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals(DeviceAlarmData.alarmPriorityLow)));
 
             int totalActiveAlarms = activeAlarms.Count;
             int highPriorityCount = HighPriorityAlarms.Count;
@@ -197,8 +197,8 @@ public class DeviceAlarmLogManager : MonoBehaviour {
         str_entryTextArray[0] = str_entryTime;
         str_entryTextArray[1] = str_alarmText;
         str_entryTextArray[2] = str_alarmHelpText;
-        Color color_BGColor = (alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityHigh))) ? col_highPrioBG : col_lowToMedPrioBG;
-        Color color_TextColor = (alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityHigh))) ? col_highPrioText : col_lowToMedPrioText;
+        Color color_BGColor = (alarm.Priority.Equals(DeviceAlarmData.alarmPriorityHigh)) ? col_highPrioBG : col_lowToMedPrioBG;
+        Color color_TextColor = (alarm.Priority.Equals(DeviceAlarmData.alarmPriorityHigh)) ? col_highPrioText : col_lowToMedPrioText;
         GameObject ref_go_bufferEntry = Instantiate(go_BufferEntryPrefab, AlarmTextParent.transform);
         // Each row moves to the top, so the rows end up in reverse order of the list, with the
         // last added alarm first.
@@ -217,8 +217,8 @@ public class DeviceAlarmLogManager : MonoBehaviour {
         while (true) {
             if (list_currentAlarmsToDisplay.Count > 0) {
                 curAlarm = list_currentAlarmsToDisplay[i_displayAlarmIndex];
-                go_alarmBarTop.GetComponent<Image>().color = (curAlarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityHigh))) ? col_highPrioBG : col_lowToMedPrioBG;
-                txt_alarmBarTop.color = (curAlarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityHigh))) ? col_highPrioText : col_lowToMedPrioText;
+                go_alarmBarTop.GetComponent<Image>().color = (curAlarm.Priority.Equals(DeviceAlarmData.alarmPriorityHigh)) ? col_highPrioBG : col_lowToMedPrioBG;
+                txt_alarmBarTop.color = (curAlarm.Priority.Equals(DeviceAlarmData.alarmPriorityHigh)) ? col_highPrioText : col_lowToMedPrioText;
                 txt_alarmBarTop.text = L.GetTranslatedText(curAlarm.formatLabel());
                 go_alarmBarTop.SetActive(true);
                 yield return new WaitForSeconds(f_alarmToggleEvery);

@@ -101,9 +101,9 @@ public class DeviceAlarmLogManager_C3 : MonoBehaviour {
             go_infoButton.SetActive(false);
             btn_reset.GetComponentInChildren<Text>().color = col_resetTextDisabled;
 
-            List<DeviceAlarm> HighPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityHigh))));
-            List<DeviceAlarm> MediumPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityMedium))));
-            List<DeviceAlarm> LowPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityLow))));
+            List<DeviceAlarm> HighPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals(DeviceAlarmData.alarmPriorityHigh)));
+            List<DeviceAlarm> MediumPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals(DeviceAlarmData.alarmPriorityMedium)));
+            List<DeviceAlarm> LowPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals(DeviceAlarmData.alarmPriorityLow)));
 
             int totalActiveAlarms = activeAlarms.Count;
             int highPriorityCount = HighPriorityAlarms.Count;
@@ -189,9 +189,9 @@ public class DeviceAlarmLogManager_C3 : MonoBehaviour {
         str_entryTextArray[0] = str_entryTime;
         str_entryTextArray[1] = str_alarmText;
         str_entryTextArray[2] = str_alarmHelpText;
-        Color color_BGColor = (alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityHigh))) ? col_highPrioBG : col_lowToMedPrioBG;
-        Color color_TextColor = (alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityHigh))) ? col_highPrioText : col_lowToMedPrioText;
-        GameObject ref_go_bufferEntry = Instantiate((alarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityHigh))) ? go_HPBufferEntryPrefab : go_LPBufferEntryPrefab, AlarmTextParent.transform);
+        Color color_BGColor = (alarm.Priority.Equals(DeviceAlarmData.alarmPriorityHigh)) ? col_highPrioBG : col_lowToMedPrioBG;
+        Color color_TextColor = (alarm.Priority.Equals(DeviceAlarmData.alarmPriorityHigh)) ? col_highPrioText : col_lowToMedPrioText;
+        GameObject ref_go_bufferEntry = Instantiate((alarm.Priority.Equals(DeviceAlarmData.alarmPriorityHigh)) ? go_HPBufferEntryPrefab : go_LPBufferEntryPrefab, AlarmTextParent.transform);
         // Each row moves to the top, so the last alarm added is shown first.
         ref_go_bufferEntry.transform.SetAsFirstSibling();
         DeviceAlarmLogItem_C3 ref_item = ref_go_bufferEntry.GetComponent<DeviceAlarmLogItem_C3>();
@@ -208,7 +208,7 @@ public class DeviceAlarmLogManager_C3 : MonoBehaviour {
         while (true) {
             if (list_currentAlarmsToDisplay.Count > 0) {
                 curAlarm = list_currentAlarmsToDisplay[i_displayAlarmIndex];
-                if (curAlarm.Priority.Equals((int)(DeviceAlarmData.alarmPriorityHigh))) {
+                if (curAlarm.Priority.Equals(DeviceAlarmData.alarmPriorityHigh)) {
                     LPAlarmBarWindow.SetActive(false);
                     HPAlarmBarWindow.SetActive(true);
                     HPAlarmBarWindowText.text = L.GetTranslatedText(curAlarm.formatLabel());

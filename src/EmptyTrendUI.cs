@@ -234,12 +234,12 @@ public class EmptyTrendUI : MonoBehaviour {
         zero = new Vector3(topleft.x, xAxisPosY, 0f);
 		// Pixels per second from the first tick (timeRange ago) to the last tick (now), as the
 		// minute labels place them; timeRange defaults to 3600 seconds, or one hour.
-		curveXScale = new Vector3( (xAxisLines - 1)*xAxisDelta/(float)timeRange , 0f, 0f);
+		curveXScale = new Vector3( (xAxisLines - 1)*xAxisDelta/timeRange , 0f, 0f);
 		float minValue = 0f;
 		float maxValue = 1f;
 		// The y scale maps a fixed value range of 0 to 1 onto the full axis height.
 		float max = maxValue - minValue;
-		curveYScale = new Vector3( 0f, (float)(topleft.y - xAxisPosY)/max, 0f );
+		curveYScale = new Vector3( 0f, (topleft.y - xAxisPosY)/max, 0f );
 	}
 
     /// <summary>
@@ -344,7 +344,7 @@ public class EmptyTrendUI : MonoBehaviour {
 		{
 			label = CreateLabel(myLayoutManager.Curve_LabelYAxis, new Vector2(topleft.x - myLayoutManager.DeltaCurveLabelY, xAxisPosY + i*yAxisDelta), AnchorPos.BL);
 			// currentScale is the trend's y maximum (set by TrendUI); an empty trend reads 0.
-			label.GetComponent<Text>().text = "" + Mathf.RoundToInt((float)(i*currentScale/(float)(yAxisLines - 1)));
+			label.GetComponent<Text>().text = "" + Mathf.RoundToInt(i*currentScale/(float)(yAxisLines - 1));
 			labels.Add(label);
 		}
 	}

@@ -50,7 +50,7 @@ public class Field : GraphicPanel
     /// </summary>
     public bool IsOnlyWaveformAvailable()
     {
-        int myInt = Convert.ToInt32(1);
+        int myInt = 1;
 
         myInt -= Convert.ToInt32(TrendsAvailable) + Convert.ToInt32(LoopsAvailable) + Convert.ToInt32(VentStatusAvailable)
             + Convert.ToInt32(DynamicLungAvailable) + Convert.ToInt32(ASVGraphAvailable);

@@ -161,7 +161,7 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel {
 	/// </summary>
 	RectTransform CreateLabel(RectTransform orig, Vector2 pos, AnchorPos ap)
 	{
-        RectTransform lab = (RectTransform)Instantiate(orig);
+        RectTransform lab = Instantiate(orig);
 		lab.SetParent(myRectTransform); 
 		lab.localPosition = Vector3.zero;
 		lab.localRotation = Quaternion.identity;
@@ -230,7 +230,7 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel {
 		myRenderTexture.anisoLevel = 8;
 
 
-        myCamera = (Camera)gameObject.GetComponent<Camera>();
+        myCamera = gameObject.GetComponent<Camera>();
         if (myCamera == null)
         {
             myCamera = gameObject.AddComponent<Camera>();
@@ -244,7 +244,7 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel {
         
         myCamera.Render();
 		
-		RawImage myRawImage = (RawImage)gameObject.GetComponent<RawImage>();
+		RawImage myRawImage = gameObject.GetComponent<RawImage>();
         if (myRawImage == null)
         {
             myRawImage = gameObject.AddComponent<RawImage>();

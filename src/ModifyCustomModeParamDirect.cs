@@ -187,7 +187,7 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
 
             if (value > curCompliance)
             {
-                float percentSetting = ((float)(value - curCompliance) / curCompliance);
+                float percentSetting = ((value - curCompliance) / curCompliance);
                 if (percentSetting > maxVal)
                 {
                     percentSetting = maxVal;
@@ -199,7 +199,7 @@ public class ModifyCustomModeParamDirect : MonoBehaviour
             }
             else if (value < curCompliance)
             {
-                float percentSetting = ((float)(value - curCompliance) / curCompliance);
+                float percentSetting = ((value - curCompliance) / curCompliance);
                 if (percentSetting > minVal)
                 {
                     percentSetting = minVal;

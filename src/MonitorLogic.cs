@@ -302,7 +302,7 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
 			m_plot_ReadPtr--;
 			m_plot_ReadPtr %= (uint)MonitorLogic.TREND_BUFFER_SIZE;
 
-			return (IMonitorTrendPlots)this;
+			return this;
 		}
 
 		MonitoredParameter[] IMonitorTrend.getParameters() {
@@ -447,7 +447,7 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
 					satisfied = false;
 					break;
 				}
-				items[i] = m_Params[(int)m_trend_Parameters[k]];
+				items[i] = m_Params[m_trend_Parameters[k]];
 			} // for
 
 			if (satisfied) {

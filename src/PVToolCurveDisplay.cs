@@ -377,7 +377,7 @@ public class PVToolCurveDisplay : MonoBehaviour, IGraphicPanel
 
 			// Sets how many half-pixel-offset copies of each line are drawn, which thickens the
 			// lines. A curCurveQuality of 4 or more draws no layout lines and no curves.
-			int exp = 4 - (int)CurveDisplay.curCurveQuality;
+			int exp = 4 - CurveDisplay.curCurveQuality;
 
 			// Draw the base line.
 			GL.Color(Color.grey);

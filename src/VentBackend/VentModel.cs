@@ -1378,7 +1378,7 @@ namespace VentBackend
 			else if (FTimer_InspMan > FControl_Time_Flow)
 				FPneumatic_Control_Flow = 0;
 			else
-				FPneumatic_Control_Flow = Math.Max(0, (float)(FControl_Flow_Peak));
+				FPneumatic_Control_Flow = Math.Max(0, FControl_Flow_Peak);
 		}
 
 		private void controlPhase_Insp_VCDec50()
@@ -1388,7 +1388,7 @@ namespace VentBackend
 			else if (FTimer_InspMan > FControl_Time_Flow)
 				FPneumatic_Control_Flow = 0;
 			else
-				FPneumatic_Control_Flow = Math.Max(0, (float)(FControl_Flow_Peak * (1.0f - FTimer_InspMan / (2.0f * FControl_Time_Flow))));
+				FPneumatic_Control_Flow = Math.Max(0, FControl_Flow_Peak * (1.0f - FTimer_InspMan / (2.0f * FControl_Time_Flow)));
 		}
 
 		private void controlPhase_Insp_VCDec100()
@@ -1398,7 +1398,7 @@ namespace VentBackend
 			else if (FTimer_InspMan > FControl_Time_Flow)
 				FPneumatic_Control_Flow = 0;
 			else
-				FPneumatic_Control_Flow = Math.Max(0, (float)(FControl_Flow_Peak * (1.0f - ((float)FTimer_InspMan / (float)FControl_Time_Flow))));
+				FPneumatic_Control_Flow = Math.Max(0, FControl_Flow_Peak * (1.0f - ((float)FTimer_InspMan / (float)FControl_Time_Flow)));
 		}
 
 		private void controlPhase_Insp_Pcontrol()
