@@ -15,7 +15,7 @@ public class ActiveStateSpriteSwap : MonoBehaviour
     public TMPro.TextMeshProUGUI[] AltMaxMin;
     public Text txt_label;
     public TMPro.TextMeshProUGUI txt_altLabel;
-    private Sprite ActiveSprite;
+    private Sprite inactiveSprite;
     private Sprite OriginalSprite;
     public Sprite SwapSprite;
     [SerializeField] private GameObject go_barFill;
@@ -183,8 +183,8 @@ public class ActiveStateSpriteSwap : MonoBehaviour
 
         // Captured only when not already set. A state change made before Start has already stored
         // the sprite to restore, and it is kept.
-        if (ActiveSprite == null)
-            ActiveSprite = myImage.sprite;
+        if (inactiveSprite == null)
+            inactiveSprite = myImage.sprite;
 
         // Originals are captured once, guarded by the null check, so later activations never
         // overwrite them with activated sprites.
@@ -279,7 +279,7 @@ public class ActiveStateSpriteSwap : MonoBehaviour
                 myImage = gameObject.GetComponent<Image>();
                 myParamControl = gameObject.GetComponent<ParamControl>();
 
-                ActiveSprite = myImage.sprite;
+                inactiveSprite = myImage.sprite;
                 myImage.sprite = SwapSprite;
             }
 
@@ -355,7 +355,7 @@ public class ActiveStateSpriteSwap : MonoBehaviour
 
             // The sprite saved before activation is restored, whether it was captured in Start or
             // on the early-activation path.
-            myImage.sprite = ActiveSprite;
+            myImage.sprite = inactiveSprite;
 
             foreach (Text txt in MaxMin)
             {

@@ -175,9 +175,9 @@ public class AlarmSoundManager : MonoBehaviour
                     {
                         // Minutes and seconds are split from the remaining time; 95.7 seconds left
                         // gives 1 and 35, shown as "1:35".
-                        float frac = Mathf.Floor(seconds % 60);
-                        float frac2 = Mathf.Floor(seconds / 60);
-                        string output = frac2.ToString("0") + ":" + frac.ToString("00");
+                        float secs = Mathf.Floor(seconds % 60);
+                        float mins = Mathf.Floor(seconds / 60);
+                        string output = mins.ToString("0") + ":" + secs.ToString("00");
                         silenceCountDownText.text = output;
                     }
                 }

@@ -315,9 +315,9 @@ public class BugReport : MonoBehaviour
 		if (File.Exists(filePath))
 		{
 			// write stuff!
-			StreamWriter newTask = File.CreateText(filePath);
-			newTask.WriteLine(sb);
-			newTask.Close();
+			StreamWriter writer = File.CreateText(filePath);
+			writer.WriteLine(sb);
+			writer.Close();
 		}
 		else
 		{
@@ -327,9 +327,9 @@ public class BugReport : MonoBehaviour
 				if (value)
 				{
 					// write stuff!
-					StreamWriter newTask = File.CreateText(filePath);
-					newTask.WriteLine(sb);
-					newTask.Close();
+					StreamWriter writer = File.CreateText(filePath);
+					writer.WriteLine(sb);
+					writer.Close();
 				}
 			}, filePath));
 			

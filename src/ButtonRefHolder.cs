@@ -325,10 +325,10 @@ public class ButtonRefHolder : MonoBehaviour
                     // Controls without a BarView take their dynamic-limit flags from the active
                     // mode's control of the same id. This only applies when that control is a
                     // ControlledNumberParameter.
-                    Parameter temp = VentilatorLogic.Instance.parameterLogic.ActiveVentilationMode.getControl(unity_ID);
-                    if (temp != null && temp is ControlledNumberParameter)
+                    Parameter modeControl = VentilatorLogic.Instance.parameterLogic.ActiveVentilationMode.getControl(unity_ID);
+                    if (modeControl != null && modeControl is ControlledNumberParameter)
                     {
-                        m_CN_Parameter = (ControlledNumberParameter)temp;
+                        m_CN_Parameter = (ControlledNumberParameter)modeControl;
                         hasDynamicMaxLimit = m_CN_Parameter.HasDynamicMax();
                         hasDynamicMinLimit = m_CN_Parameter.HasDynamicMin();
                         if (hasDynamicMinLimit || hasDynamicMaxLimit)

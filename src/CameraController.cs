@@ -221,17 +221,17 @@ public class CameraController : MonoBehaviour
 
                     // If our time scale is normal or paused, we still want to send this iterative message so that we arrive at our new destination
                     // We do this using unscaled delta time
-                    float severityScale = Time.timeScale;
+                    float timeScale = Time.timeScale;
                     float deltaTime = Time.deltaTime;
                     // When paused (timeScale 0), this switches to unscaled time so that moves
                     // still finish in real time.
-                    if (severityScale < 0.01f)
+                    if (timeScale < 0.01f)
                     {
-                        severityScale = 1.0f;
+                        timeScale = 1.0f;
                         deltaTime = Time.unscaledDeltaTime;
                     }
                     // Amount to change each frame
-                    increment = deltaTime / severityScale / duration;
+                    increment = deltaTime / timeScale / duration;
                     // Add our amount/percentage change
                     percentMoved += increment;
                     // All three steps must run every frame, so none is folded into a short-circuit

@@ -27,12 +27,12 @@ public class ChangeCurveTiming : MonoBehaviour
     void Awake()
     {
         MyDropDown = this.gameObject.GetComponent<Dropdown>();
-        var ar = ApplicationManager.Instance.isC6;
+        var isC6 = ApplicationManager.Instance.isC6;
         // Preselects the "11 s" or "7 s" option to match CurveManager's default width for isC6; if
         // no label matches, the dropdown keeps its value.
         for (int i = 0; i < MyDropDown.options.Count; i++)
         {
-            if (MyDropDown.options[i].text.Equals(ar ? "11 s" : "7 s")) {
+            if (MyDropDown.options[i].text.Equals(isC6 ? "11 s" : "7 s")) {
                 MyDropDown.value = i;
             }
         }
@@ -62,8 +62,8 @@ public class ChangeCurveTiming : MonoBehaviour
 
 	public void SetSecondsWithText(Text t)
 	{
-		var oldValue = ParseSecondsStringWithText(t);
-		ChangeTiming(oldValue);
+		var newTiming = ParseSecondsStringWithText(t);
+		ChangeTiming(newTiming);
 	}
 
 	public float ParseSecondsStringWithText (Text t) {
@@ -82,8 +82,8 @@ public class ChangeCurveTiming : MonoBehaviour
             return output;
         }
 
-        var ar = ApplicationManager.Instance.isC6;
-        return ar ? 11f : 7f;
+        var isC6 = ApplicationManager.Instance.isC6;
+        return isC6 ? 11f : 7f;
     }
 
 	/// <summary>

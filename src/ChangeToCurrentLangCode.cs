@@ -29,10 +29,10 @@ public class ChangeToCurrentLangCode : MonoBehaviour {
                     d.value = i;
                 }
             }
-            LangScript[] go = GameObject.FindObjectsOfType<LangScript>();
-            foreach (LangScript g in go)
+            LangScript[] langScripts = GameObject.FindObjectsOfType<LangScript>();
+            foreach (LangScript langScript in langScripts)
             {
-                g.LangChanged();
+                langScript.LangChanged();
             }
         }
     }

@@ -26,11 +26,11 @@ public class ChapterChangeMessage : MonoBehaviour {
         if (VentilatorLogic.Instance.patientModel.getCurrentChapter() != currentChap)
         {
             currentChap = VentilatorLogic.Instance.patientModel.getCurrentChapter();
-            ChapMessag();
+            ShowChapterMessage();
         }
 	}
 
-    void ChapMessag()
+    void ShowChapterMessage()
     {
         if (myUM != null)
         {

@@ -175,10 +175,10 @@ public class ConfirmMode : MonoBehaviour {
     public void CatchButtonClick()
     {
         // Falls back to the virtual mode name when no mapped button has been chosen.
-        string playerPrefString = VentilatorLogic.Instance.parameterLogic.VirtualVentilationMode.name;
+        string modeName = VentilatorLogic.Instance.parameterLogic.VirtualVentilationMode.name;
         if (currentButton != null && ModeParam.ContainsKey(currentButton))
         {
-            playerPrefString = ModeParam[currentButton];
+            modeName = ModeParam[currentButton];
         }
 
         // Does nothing unless a label exists; with both set only tToChange is updated. Assumes a
@@ -188,15 +188,15 @@ public class ConfirmMode : MonoBehaviour {
             LangScript LANG = FindObjectOfType<LangScript>();
             if (tToChange)
             {
-                tToChange.text = LANG.GetModeNameTranslation(playerPrefString);
+                tToChange.text = LANG.GetModeNameTranslation(modeName);
             }
             else
             {
-                alttToChange.text = LANG.GetModeNameTranslation(playerPrefString);
+                alttToChange.text = LANG.GetModeNameTranslation(modeName);
             }
             if (changesVirtual)
             {
-                VentilatorLogic.Instance.parameterLogic.SetVirtualVentilationMode(playerPrefString);
+                VentilatorLogic.Instance.parameterLogic.SetVirtualVentilationMode(modeName);
                 if (myBRL != null)
                 {
                     myBRL.CheckModeForButtons();
@@ -205,7 +205,7 @@ public class ConfirmMode : MonoBehaviour {
             else
             {
                 // this path actually sets a new mode
-				VentilatorLogic.Instance.parameterLogic.SetActiveVentilationMode(playerPrefString);
+				VentilatorLogic.Instance.parameterLogic.SetActiveVentilationMode(modeName);
 
                 // These three triggers must stay in this order; see the notes on each.
                 EventSystemExtension.TriggerUserModeChange(true); //needed to 'reactivate' setting of SetActiveVentilationMode Parameters (under the hood mode is reset to old parameter settings when fixed by backup when closing settings page)

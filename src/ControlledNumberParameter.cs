@@ -247,13 +247,13 @@ public class ControlledNumberParameter : ControlledParameter {
                     newVal = newVal > NEGATIVE_INVALID ? Mathf.Min(newVal, v) : v;
                 }
             }
-            bool err = newVal == m_dynamicMax;
+            bool unchanged = newVal == m_dynamicMax;
             m_dynamicMax = newVal;
-            if (!err)
+            if (!unchanged)
             {
                 updateMergedMax();
             }
-            return !err;
+            return !unchanged;
         }
 
         /// <summary>
@@ -282,13 +282,13 @@ public class ControlledNumberParameter : ControlledParameter {
                     newVal = newVal > NEGATIVE_INVALID ? Mathf.Max(newVal, v) : v;
                 }
             }
-            bool err = newVal == m_dynamicMin;
+            bool unchanged = newVal == m_dynamicMin;
             m_dynamicMin = newVal;
-            if (!err)
+            if (!unchanged)
             {
                 updateMergedMin();
             }
-            return !err;
+            return !unchanged;
         }
     }
     private Range m_activeRange;
@@ -515,12 +515,12 @@ public class ControlledNumberParameter : ControlledParameter {
     /// </summary>
     protected void setRange(Range r)
     {
-        bool updated = m_range.compare(r);
+        bool sameLimits = m_range.compare(r);
         if(m_range != r)
         {
             m_range = r;
         }
-        if (!updated)
+        if (!sameLimits)
         {
             dispatchEvent(ParameterEvents.RANGE);
         }

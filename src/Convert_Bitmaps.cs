@@ -40,12 +40,12 @@ public class Convert_Bitmaps : MonoBehaviour
     /// <param name="file"></param>
     private void ConvertFile(string file,string path)
     {
-        // Paths are expected to use '/'; name is the subfolder relative to path, e.g. "Sub/" for
+        // Paths are expected to use '/'; subFolder is the subfolder relative to path, e.g. "Sub/" for
         // path + "Sub/x.bmp".
         int lastIndex = file.LastIndexOf('/');
-        string name = file.Substring(path.Length, lastIndex + 1 - path.Length);
+        string subFolder = file.Substring(path.Length, lastIndex + 1 - path.Length);
         // Skips files already inside the output folder.
-        if (name == "Converted/")
+        if (subFolder == "Converted/")
             return;
         // Drops the 4-character ".bmp" extension, since Resources.Load takes names without one.
         string FileName = file.Substring(lastIndex + 1, file.Length - lastIndex - 1 - 4);
@@ -53,7 +53,7 @@ public class Convert_Bitmaps : MonoBehaviour
 
         // Resources.Load only finds the file when folder is a Resources folder; otherwise tex is
         // null and the next line throws.
-        Texture2D tex = (Texture2D)Resources.Load(name+FileName, typeof(Texture2D));
+        Texture2D tex = (Texture2D)Resources.Load(subFolder+FileName, typeof(Texture2D));
 
         // Empty texture is used to create alpha channel, the size is the same as the original texture.
         Texture2D newTex = new Texture2D(tex.width, tex.height);

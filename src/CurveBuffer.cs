@@ -212,7 +212,7 @@ public class CurveBuffer
 			// the last clear.
 			bufferValues = new List<float>();
 			bufferPositions = new List<float>();
-			CalculateNegativeStuffTEMP();
+			AdjustActiveScale();
 		}
 		
 		didCrossMaxValue = false;
@@ -351,7 +351,7 @@ public class CurveBuffer
 
 				// The scale is chosen once per full sweep. The flags are then reset so the next
 				// sweep is judged on its own samples.
-				CalculateNegativeStuffTEMP();
+				AdjustActiveScale();
 
 				didCrossMaxValue = false;
 				didCrossMinValue = false;
@@ -374,7 +374,7 @@ public class CurveBuffer
 	}
 	
 	// ADJUST SCALE FOR THE CURVE
-	private void CalculateNegativeStuffTEMP()
+	private void AdjustActiveScale()
 	{
 		// An indicator of 1 means grow the scale, -1 means shrink it, and 0 means keep it.
 		// Crossing the max wins over the 40% test.

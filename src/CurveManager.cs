@@ -108,12 +108,12 @@ public class CurveManager : MonoBehaviour
 
     void Awake ()
     {
-        var ar = ApplicationManager.Instance.isC6;
+        var isC6 = ApplicationManager.Instance.isC6;
 
         // Axis width and division count follow isC6: 11 s with 11 divisions, otherwise 7 s with 7
         // divisions, so each division is one second.
-        curveTimeAxisWidth = ar ? 11f : 7f;
-        timeAxisDivisions = ar ? 11 : 7;
+        curveTimeAxisWidth = isC6 ? 11f : 7f;
+        timeAxisDivisions = isC6 ? 11 : 7;
 
     }
 
@@ -399,26 +399,26 @@ public class CurveManager : MonoBehaviour
             // Layouts 0 and 1 use the full-curve list, layout 2 the half-curve list, later layouts
             // (which keep the options of the layout before) either list. newValue must have an
             // entry in the list used; that entry supplies width, divisions and label interval.
-            CurveTimeScale curve_tmoScl = null;
+            CurveTimeScale curveTimeScale = null;
             switch (layoutManager.i_currentLayout)
             {    
                 case 0:
                 case 1:
-                     curve_tmoScl = list_fullCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue));
+                     curveTimeScale = list_fullCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue));
                      break;
                 case 2:
-                     curve_tmoScl = list_halfCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue));
+                     curveTimeScale = list_halfCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue));
                      break;
                 default:
-                    curve_tmoScl = list_fullCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue)) ?? list_halfCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue));
+                    curveTimeScale = list_fullCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue)) ?? list_halfCurvesTimeScales.Find(cts => Mathf.Approximately(cts.timeScale, newValue));
                     break;
             }
 
-            curveTimeAxisWidth = curve_tmoScl.timeScale;
+            curveTimeAxisWidth = curveTimeScale.timeScale;
             // One division per second: 11 s gives 11 divisions; a fractional width is truncated,
             // so 2.5 s gives 2.
-            timeAxisDivisions = (int)curve_tmoScl.timeScale;
-            timeAxisLabelsEvery = curve_tmoScl.labelInterval;
+            timeAxisDivisions = (int)curveTimeScale.timeScale;
+            timeAxisLabelsEvery = curveTimeScale.labelInterval;
         }
 
 	}

@@ -272,11 +272,11 @@ public class DebugStringForFiles : MonoBehaviour {
         {
             for (int i = 0; i < scenarioFileNames.Count; i++)
             {
-                WWW fileName = new WWW(scenarioFileNames[i]);
-                yield return fileName;
-                if (fileName.isDone)
+                WWW request = new WWW(scenarioFileNames[i]);
+                yield return request;
+                if (request.isDone)
                 {
-                    StringBuilder scenarioFileString = new StringBuilder(fileName.text);
+                    StringBuilder scenarioFileString = new StringBuilder(request.text);
 
                     scenList.Add(scenarioFileString.ToString());
                 }

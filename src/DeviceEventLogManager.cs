@@ -206,7 +206,7 @@ public class DeviceEventLogManager : MonoBehaviour
 
     /// <summary>
     /// Maps the two known codes; anything else is lowercased and then capitalized, e.g. "MODE"
-    /// becomes "Mode". An empty string throws on a[0].
+    /// becomes "Mode". An empty string throws on chars[0].
     /// </summary>
     public string TranslateType(string type) {
         string newType = type.ToLower();
@@ -219,12 +219,12 @@ public class DeviceEventLogManager : MonoBehaviour
                 newType = "Alarm";
                 break;
             default:
-                char[] a = newType.ToCharArray();
-                string b = a[0].ToString();
-                b = b.ToUpper();
-                newType = b;
-                for (int i = 1; i < a.Length; i++) {
-                    newType += a[i];
+                char[] chars = newType.ToCharArray();
+                string firstLetter = chars[0].ToString();
+                firstLetter = firstLetter.ToUpper();
+                newType = firstLetter;
+                for (int i = 1; i < chars.Length; i++) {
+                    newType += chars[i];
                 }
                 break;
         }
@@ -252,25 +252,25 @@ public class DeviceEventLogManager : MonoBehaviour
             log = eventGO.AddComponent<DeviceEventLogItem>();
         }
 
-        string colr = string.Empty;
+        string priorityLabelKey = string.Empty;
         Color newBG = Color.white;
         Color newText = Color.white;
 
-        // Low and medium share the low colors. Any other priority leaves colr empty, so that empty
-        // key gets translated.
+        // Low and medium share the low colors. Any other priority leaves priorityLabelKey empty,
+        // so that empty key gets translated.
         switch(da.Priority) {
             case 1:
-                colr = "LM_LanguageID_Label_EventGroupLowPrioAlarm";
+                priorityLabelKey = "LM_LanguageID_Label_EventGroupLowPrioAlarm";
                 newBG = col_lowEventBG;
                 newText = col_lowEventText;
                 break;
             case 2:
-                colr = "LM_LanguageID_Label_EventGroupMediumPrioAlarm";
+                priorityLabelKey = "LM_LanguageID_Label_EventGroupMediumPrioAlarm";
                 newBG = col_lowEventBG;
                 newText = col_lowEventText;
                 break;
             case 3:
-                colr = "LM_LanguageID_Label_EventGroupHighPrioAlarm";
+                priorityLabelKey = "LM_LanguageID_Label_EventGroupHighPrioAlarm";
                 newBG = col_highEventBG;
                 newText = col_highEventText;
                 break;
@@ -280,7 +280,7 @@ public class DeviceEventLogManager : MonoBehaviour
 
         string[] stringArray = { string.Empty, string.Empty, string.Empty };
         stringArray[0] = da.Timestamp.ToString("MM-dd HH:mm");
-        stringArray[1] = L.GetTranslatedText(colr);
+        stringArray[1] = L.GetTranslatedText(priorityLabelKey);
         // The label is passed as a translation key, not as a language-ID constant.
         stringArray[2] = L.GetTranslatedText(da.formatLabel());
 

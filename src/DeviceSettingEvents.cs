@@ -19,13 +19,13 @@ public abstract class DeviceSettingEvent : DeviceEvent {
     /// </summary>
     public static DeviceEvent CreateModeControChange(ControlledParameter param) {
         int id = param.ID;
-        VentBackend.ModeControlID mode = (VentBackend.ModeControlID)id;
+        VentBackend.ModeControlID controlId = (VentBackend.ModeControlID)id;
 
-        if(mode >= VentBackend.ModeControlID.Limit_MaxPAW) {
+        if(controlId >= VentBackend.ModeControlID.Limit_MaxPAW) {
             return new DeviceLimitSettingEvent(param);
         }
 
-        if(mode >= VentBackend.ModeControlID.Mode_Pause) {
+        if(controlId >= VentBackend.ModeControlID.Mode_Pause) {
             return new ModeControlEvent(param);
         }
         return new StartupSettingEvent(param);

@@ -161,7 +161,7 @@ public class DynamicLung : MonoBehaviour, IGraphicPanel
                     if (BronchialSprites.Length == 4)
                     {
 
-                        float flowVal = _sceneVent.rcModel.getMonitoringValue(mdl_outNum_full_set.MDL_O_R_INSP);
+                        float measuredRInsp = _sceneVent.rcModel.getMonitoringValue(mdl_outNum_full_set.MDL_O_R_INSP);
 
 
                         float R_InspPredicted = -1;
@@ -176,7 +176,7 @@ public class DynamicLung : MonoBehaviour, IGraphicPanel
                             R_InspPredicted = 5.5f;
                         }
 
-                        float newScaleValue = flowVal / R_InspPredicted;
+                        float newScaleValue = measuredRInsp / R_InspPredicted;
                         // A ratio of exactly -1 is used as a no-value marker and selects sprite 3.
                         // The final else catches only NaN.
                         if (Mathf.Approximately(newScaleValue, -1f))
@@ -220,10 +220,10 @@ public class DynamicLung : MonoBehaviour, IGraphicPanel
                         }
                         else {
                             float heartOutflow = _sceneVent.rcModel.getMonitoringValue(mdl_outNum_full_set.MDL_O_HLI_OUT);
-                            float heartIn = _sceneVent.rcModel.getVolume();
-                            float heartOut = _sceneVent.rcModel.getMeasured_Vti();
+                            float volume = _sceneVent.rcModel.getVolume();
+                            float measuredVti = _sceneVent.rcModel.getMeasured_Vti();
 
-                            if (Mathf.Approximately(0.0f, heartIn))
+                            if (Mathf.Approximately(0.0f, volume))
                             {
                                 if (heartOutflow < 0.1)
                                 {
@@ -243,7 +243,7 @@ public class DynamicLung : MonoBehaviour, IGraphicPanel
                                 // Sprites 2, 4 and 5 are used only when measured Vti equals the
                                 // volume. Outflow then picks among them, with cut points at 0.1
                                 // and 0.2.
-                                if (Mathf.Approximately(heartOut, heartIn))
+                                if (Mathf.Approximately(measuredVti, volume))
                                 {
                                     if (heartOutflow < 0.1)
                                     {

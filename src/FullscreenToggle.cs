@@ -70,10 +70,10 @@ public class FullscreenToggle : MonoBehaviour
 			go_fullscreenEnter.SetActive(false);
 			go_fullscreenExit.SetActive(true);
 
-			Button btn_enterFullscreen = go_fullscreenExit.GetComponent<Button>();
+			Button btn_exitFullscreen = go_fullscreenExit.GetComponent<Button>();
 			// Listeners are cleared first so repeated Setup calls do not stack toggles.
-			btn_enterFullscreen.onClick.RemoveAllListeners();
-			btn_enterFullscreen.onClick.AddListener(() =>
+			btn_exitFullscreen.onClick.RemoveAllListeners();
+			btn_exitFullscreen.onClick.AddListener(() =>
 			{
 				FullScreenToggle();
 			});
@@ -83,9 +83,9 @@ public class FullscreenToggle : MonoBehaviour
 			go_fullscreenExit.SetActive(false);
 			go_fullscreenEnter.SetActive(true);
 
-			Button btn_exitFullscreen = go_fullscreenEnter.GetComponent<Button>();
-			btn_exitFullscreen.onClick.RemoveAllListeners();
-			btn_exitFullscreen.onClick.AddListener(() =>
+			Button btn_enterFullscreen = go_fullscreenEnter.GetComponent<Button>();
+			btn_enterFullscreen.onClick.RemoveAllListeners();
+			btn_enterFullscreen.onClick.AddListener(() =>
 			{
 				FullScreenToggle();
 			});

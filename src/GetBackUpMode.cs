@@ -36,13 +36,13 @@ public class GetBackUpMode : MonoBehaviour
             bool bCustomSet = false;
             VentBackend.VentModeID currMode = forVirtualMode ? VentilatorLogic.Instance.parameterLogic.GetVirtualModeID() : VentilatorLogic.Instance.parameterLogic.GetCurrentModeID();
             // Mode names are looked up by enum value, so this table's order must match VentModeID.
-            string aString = VentBackend.UnityID.MODE_NAMES[(int)currMode];
-            Debug.Log(aString);
+            string modeName = VentBackend.UnityID.MODE_NAMES[(int)currMode];
+            Debug.Log(modeName);
             //if match to the struct, change text to one of our struct objects' settings - includes turning off our label
             foreach (ModeToBackUpMode data in myModesToBackUpModes)
             {
                 // If more than one entry matches, the last one wins.
-                if (data.mode == aString)
+                if (data.mode == modeName)
                 {
                     bCustomSet = true;
                     BackUpModeText.text = data.backupmode;
@@ -58,8 +58,8 @@ public class GetBackUpMode : MonoBehaviour
         else
         {
             //else, display the backup mode that the model has
-            string aString = VentBackend.UnityID.MODE_NAMES[(int)BackUpMode];
-            BackUpModeText.text = aString;
+            string modeName = VentBackend.UnityID.MODE_NAMES[(int)BackUpMode];
+            BackUpModeText.text = modeName;
         }
     }
 
@@ -73,17 +73,17 @@ public class GetBackUpMode : MonoBehaviour
         }
 
         bool bCustomSet = false;
-        string aString = string.Empty;
+        string modeName = string.Empty;
         if (_sceneParamLogic != null)
         {
             if (forVirtualMode)
             {
                 // This compares the mode object's name, not the MODE_NAMES entry used in
                 // SetBackUpMode, so the entries must match whichever name is used here.
-                aString = _sceneParamLogic.VirtualVentilationMode.name;
+                modeName = _sceneParamLogic.VirtualVentilationMode.name;
             } else
             {
-                aString = _sceneParamLogic.ActiveVentilationMode.name;
+                modeName = _sceneParamLogic.ActiveVentilationMode.name;
             }
 
         }
@@ -92,7 +92,7 @@ public class GetBackUpMode : MonoBehaviour
         // matches.
         foreach (ModeToBackUpMode data in myModesToBackUpModes)
         {
-            if (data.mode == aString)
+            if (data.mode == modeName)
             {
                 bCustomSet = true;
             }

@@ -394,7 +394,7 @@ public class InputCatch : MonoBehaviour, IScrollHandler, IPointerClickHandler
 	}
 
 
-	//rotate the dinosaur
+	//rotate the triangle
 	void MoveTri(float currentVal)
 	{
 		float degreeStepper = CalcTriCurrentVal(currentVal);
@@ -404,7 +404,7 @@ public class InputCatch : MonoBehaviour, IScrollHandler, IPointerClickHandler
 		_myBR.tri.transform.rotation = Quaternion.Euler(new Vector3(0, 0, degreeStepper));
 	}
 
-	//calculate the degree stepper for dinosaur rotation
+	//calculate the degree stepper for triangle rotation
 	float CalcTriCurrentVal(float currentVal)
 	{
 		// Maps the percentage to an angle, 2.36 degrees per percent from the 50% center. At 75%,

@@ -511,8 +511,8 @@ public class LayoutManager : MonoBehaviour
     private void CheckTrigAvailable(CurveDisplay cd, int position)
     {
         //odd number = top -> can show
-        int uPos = position % 2;
-        if (uPos == 1)
+        int parity = position % 2;
+        if (parity == 1)
         {
             cd.bCanShowTriggerTri = true;
             int bottomPos = position + 1;
@@ -801,16 +801,16 @@ public class LayoutManager : MonoBehaviour
 
         // The field objects are destroyed from a copied key list, then both maps are cleared.
         // Buttons of the destroyed fields would otherwise stay in buttonToField.
-        List<int> fieldDict = new List<int>();
+        List<int> fieldPositions = new List<int>();
         foreach (int key in positionToField.Keys)
         {
-            fieldDict.Add(key);
+            fieldPositions.Add(key);
         }
-        for (int i = 0; i < fieldDict.Count; i++)
+        for (int i = 0; i < fieldPositions.Count; i++)
         {
-            if (positionToField[fieldDict[i]].rt != null)
+            if (positionToField[fieldPositions[i]].rt != null)
             {
-                Destroy(positionToField[fieldDict[i]].rt.gameObject);
+                Destroy(positionToField[fieldPositions[i]].rt.gameObject);
             }
         }
 
@@ -1798,10 +1798,10 @@ public class LayoutManager : MonoBehaviour
                             rt.anchoredPosition = new Vector2(p.Area.min.x * MainArea.rect.width, -(p.Area.min.y + posFactor * p.Area.height) * MainArea.rect.height);
                             rt.sizeDelta = new Vector2(p.Area.width * MainArea.rect.width, p.Area.height * MainArea.rect.height * scaleY);
 
-                            EmptyTrendUI loopDisplay = newGObj.gameObject.GetComponent<EmptyTrendUI>();
-                            if (loopDisplay == null)
+                            EmptyTrendUI trendUI = newGObj.gameObject.GetComponent<EmptyTrendUI>();
+                            if (trendUI == null)
                             {
-                                loopDisplay = newGObj.gameObject.AddComponent<EmptyTrendUI>();
+                                trendUI = newGObj.gameObject.AddComponent<EmptyTrendUI>();
                             }
                             // Labels are replaced in place on the caller's array. Any key found in
                             // allParamsToLabelIds becomes its display label.
@@ -1815,7 +1815,7 @@ public class LayoutManager : MonoBehaviour
                                     }
                                 }
                             }
-                            loopDisplay.CreateEmptyTrendUI(paramFacade);
+                            trendUI.CreateEmptyTrendUI(paramFacade);
                             // fieldPositionToTrendArrayPosition is not set here.
                             // IDTrendByArrayPosWith sets it.
                             fieldPositionToTrendGameObject[curUpperPos] = newGObj;
@@ -1969,15 +1969,15 @@ public class LayoutManager : MonoBehaviour
                             rt.anchoredPosition = new Vector2(p.Area.min.x * MainArea.rect.width, -(p.Area.min.y + posFactor * p.Area.height) * MainArea.rect.height);
                             rt.sizeDelta = new Vector2(p.Area.width * MainArea.rect.width, p.Area.height * MainArea.rect.height * scaleY);
 
-                            TrendUI loopDisplay = newGObj.gameObject.GetComponent<TrendUI>();
-                            if (loopDisplay == null)
+                            TrendUI trendUI = newGObj.gameObject.GetComponent<TrendUI>();
+                            if (trendUI == null)
                             {
-                                loopDisplay = newGObj.gameObject.AddComponent<TrendUI>();
+                                trendUI = newGObj.gameObject.AddComponent<TrendUI>();
                             }
                             // Set before StartTrend so the trend begins with the current range.
-                            loopDisplay.timeRange = trendTimeRange;
-                            loopDisplay.InititializeDict(allParamsToLabelIds);
-                            loopDisplay.m_trend = m;
+                            trendUI.timeRange = trendTimeRange;
+                            trendUI.InititializeDict(allParamsToLabelIds);
+                            trendUI.m_trend = m;
                             if (m != null)
                             {
                                 // The concatenated parameter ids form a key. The first TrendUI for
@@ -1995,16 +1995,16 @@ public class LayoutManager : MonoBehaviour
                                 }
                                 if (!myTrendUIs.ContainsKey(id))
                                 {
-                                    myTrendUIs[id] = loopDisplay;
+                                    myTrendUIs[id] = trendUI;
                                 }
                                 else
                                 {
-                                    loopDisplay.valueDataPoints = myTrendUIs[id].valueDataPoints;
-                                    loopDisplay.valueXVals = myTrendUIs[id].valueXVals;
-                                    loopDisplay.valueXValTimes = myTrendUIs[id].valueXValTimes;
+                                    trendUI.valueDataPoints = myTrendUIs[id].valueDataPoints;
+                                    trendUI.valueXVals = myTrendUIs[id].valueXVals;
+                                    trendUI.valueXValTimes = myTrendUIs[id].valueXValTimes;
                                 }
                             }
-                            loopDisplay.StartTrend();
+                            trendUI.StartTrend();
                             fieldPositionToTrendGameObject[curUpperPos] = newGObj;
                             Button b = newGObj.AddComponent<Button>();
                             b.onClick.RemoveAllListeners();
@@ -2108,14 +2108,14 @@ public class LayoutManager : MonoBehaviour
                             rt.anchoredPosition = new Vector2(p.Area.min.x * MainArea.rect.width, -(p.Area.min.y + posFactor * p.Area.height) * MainArea.rect.height);
                             rt.sizeDelta = new Vector2(p.Area.width * MainArea.rect.width, p.Area.height * MainArea.rect.height * scaleY);
 
-                            TrendUI loopDisplay = newGObj.gameObject.GetComponent<TrendUI>();
-                            if (loopDisplay == null)
+                            TrendUI trendUI = newGObj.gameObject.GetComponent<TrendUI>();
+                            if (trendUI == null)
                             {
-                                loopDisplay = newGObj.gameObject.AddComponent<TrendUI>();
+                                trendUI = newGObj.gameObject.AddComponent<TrendUI>();
                             }
-                            loopDisplay.timeRange = trendTimeRange;
-                            loopDisplay.InititializeDict(allParamsToLabelIds);
-                            loopDisplay.m_trend = m;
+                            trendUI.timeRange = trendTimeRange;
+                            trendUI.InititializeDict(allParamsToLabelIds);
+                            trendUI.m_trend = m;
                             if (m != null)
                             {
                                 string id = string.Empty;
@@ -2129,16 +2129,16 @@ public class LayoutManager : MonoBehaviour
                                 }
                                 if (!myTrendUIs.ContainsKey(id))
                                 {
-                                    myTrendUIs[id] = loopDisplay;
+                                    myTrendUIs[id] = trendUI;
                                 }
                                 else
                                 {
-                                    loopDisplay.valueDataPoints = myTrendUIs[id].valueDataPoints;
-                                    loopDisplay.valueXVals = myTrendUIs[id].valueXVals;
-                                    loopDisplay.valueXValTimes = myTrendUIs[id].valueXValTimes;
+                                    trendUI.valueDataPoints = myTrendUIs[id].valueDataPoints;
+                                    trendUI.valueXVals = myTrendUIs[id].valueXVals;
+                                    trendUI.valueXValTimes = myTrendUIs[id].valueXValTimes;
                                 }
                             }
-                            loopDisplay.StartTrend();
+                            trendUI.StartTrend();
                             fieldPositionToTrendGameObject[curUpperPos] = newGObj;
                             Button b = newGObj.AddComponent<Button>();
                             b.onClick.RemoveAllListeners();
@@ -2242,10 +2242,10 @@ public class LayoutManager : MonoBehaviour
                             rt.anchoredPosition = new Vector2(p.Area.min.x * MainArea.rect.width, -(p.Area.min.y + posFactor * p.Area.height) * MainArea.rect.height);
                             rt.sizeDelta = new Vector2(p.Area.width * MainArea.rect.width, p.Area.height * MainArea.rect.height * scaleY);
 
-                            EmptyTrendUI loopDisplay = newGObj.gameObject.GetComponent<EmptyTrendUI>();
-                            if (loopDisplay == null)
+                            EmptyTrendUI trendUI = newGObj.gameObject.GetComponent<EmptyTrendUI>();
+                            if (trendUI == null)
                             {
-                                loopDisplay = newGObj.gameObject.AddComponent<EmptyTrendUI>();
+                                trendUI = newGObj.gameObject.AddComponent<EmptyTrendUI>();
                             }
                             for (int i = 0; i < paramFacade.Length; i++)
                             {
@@ -2257,7 +2257,7 @@ public class LayoutManager : MonoBehaviour
                                     }
                                 }
                             }
-                            loopDisplay.CreateEmptyTrendUI(paramFacade);
+                            trendUI.CreateEmptyTrendUI(paramFacade);
                             fieldPositionToTrendGameObject[curUpperPos] = newGObj;
                             Button b = newGObj.AddComponent<Button>();
                             b.onClick.RemoveAllListeners();
@@ -3089,27 +3089,27 @@ public class LayoutManager : MonoBehaviour
         public KeyValuePair<bool, int> IsWaveForm()
         {
             bool bOne = false;
-            int upperWFcase = 0;
+            int waveformCase = 0;
             if (cbTOP != null && cbBOT == null)
             {
                 bOne = true;
-                upperWFcase = 1;
+                waveformCase = 1;
             }
             else if (cbBOT != null && cbTOP == null)
             {
                 bOne = true;
-                upperWFcase = 2;
+                waveformCase = 2;
             }
             else if (cbBOT != null && cbTOP != null)
             {
                 bOne = true;
-                upperWFcase = 3;
+                waveformCase = 3;
             }
             else
             {
                 return new KeyValuePair<bool, int>(false, 0);
             }
-            return new KeyValuePair<bool, int>(bOne, upperWFcase);
+            return new KeyValuePair<bool, int>(bOne, waveformCase);
         }
 
         /// <summary>

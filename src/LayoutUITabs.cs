@@ -40,14 +40,14 @@ public class LayoutUITabs : MonoBehaviour {
 	{
 		if (this.sceneLayoutManager.SelectedField != null)
 		{
-			Field selectedFieldCollection = this.sceneLayoutManager.SelectedField;
+			Field selectedField = this.sceneLayoutManager.SelectedField;
 
 
-			if (selectedFieldCollection != null)
+			if (selectedField != null)
 			{
-				this.ActivateAppropriateTabs(selectedFieldCollection.WaveFormsAvailable, selectedFieldCollection.TrendsAvailable, selectedFieldCollection.LoopsAvailable, selectedFieldCollection.DynamicLungAvailable);
+				this.ActivateAppropriateTabs(selectedField.WaveFormsAvailable, selectedField.TrendsAvailable, selectedField.LoopsAvailable, selectedField.DynamicLungAvailable);
 
-				if (selectedFieldCollection.currentCD != null)
+				if (selectedField.currentCD != null)
 				{
 				}
 			}

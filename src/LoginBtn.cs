@@ -18,14 +18,13 @@ public class LoginBtn : MonoBehaviour
         
     private void Update()
     {
-        // Despite its name, this flag is true when login must be blocked.
-        bool _b_isInteractable = false;
+        bool _b_isBlocked = false;
         
         // Login needs the policy accepted plus every checked field filled in.
-        if(!ref_policyAgreement.IsPolicyConfirmed()) _b_isInteractable = true;
-        if(b_checkUsername && string.IsNullOrEmpty(if_username.text)) _b_isInteractable = true;
-        if(b_checkPassword && string.IsNullOrEmpty(if_password.text)) _b_isInteractable = true;
+        if(!ref_policyAgreement.IsPolicyConfirmed()) _b_isBlocked = true;
+        if(b_checkUsername && string.IsNullOrEmpty(if_username.text)) _b_isBlocked = true;
+        if(b_checkPassword && string.IsNullOrEmpty(if_password.text)) _b_isBlocked = true;
         
-        btn_myButton.interactable = !_b_isInteractable;
+        btn_myButton.interactable = !_b_isBlocked;
     }
 }

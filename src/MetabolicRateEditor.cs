@@ -69,15 +69,15 @@ public class MetabolicRateEditor : MonoBehaviour
 	private void Update()
 	{
 		// Keys are ignored while a ramp is running, so targets cannot change partway through.
-		bool _isUpdatingMetabolicRate = true;
+		bool _canUseKeys = true;
 
 		//CHECK IF UPDATING IS ALREADY RUNNING
 		if (b_isUpdatingMetabolicRate)
 		{
-			_isUpdatingMetabolicRate = false;
+			_canUseKeys = false;
 		}
 
-		if (Input.GetKey(key_base) && _isUpdatingMetabolicRate)
+		if (Input.GetKey(key_base) && _canUseKeys)
 		{
 			//Check for Increase
 			if (Input.GetKeyDown(key_increase))

@@ -460,17 +460,17 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
 
 	public IMonitorTrend createTrend(IRangeSelector rangeSelector, string[] idParam)
 	{
-		VentBackend.mdl_outNum_full_set[] idylParams=new VentBackend.mdl_outNum_full_set[idParam.Length];
+		VentBackend.mdl_outNum_full_set[] ids=new VentBackend.mdl_outNum_full_set[idParam.Length];
 
 		bool satisfied = true;
 		for (int i = 0; i < idParam.Length; i++) {
-			if (!MonitorHash.TryGetValue(idParam[i], out idylParams[i])) {
+			if (!MonitorHash.TryGetValue(idParam[i], out ids[i])) {
 				satisfied = false;
 				break;
 			}
 		}
 
-		return (satisfied) ? createTrend (rangeSelector,idylParams) : null;
+		return (satisfied) ? createTrend (rangeSelector,ids) : null;
 	}
 
 	public IMonitorTrend createTrend(IRangeSelector rangeSelector, VentBackend.mdl_outNum_full_set idParam)
@@ -638,15 +638,15 @@ public class MonitorLogic : IParameterLookup, IVentilatorParameterDataSink, IASV
 	/// </summary>
 	private static float getAscendingArrayHiBound(float[] arr,float x)
 	{
-		int multiCompare;
+		int i;
 		int max_index = arr.Length - 1;
 		int best_index = max_index;
-		for(multiCompare=0; multiCompare<=max_index; multiCompare++)
+		for(i=0; i<=max_index; i++)
 		{
-			float y = arr[multiCompare];
+			float y = arr[i];
 			if(x <= y)
 			{
-				best_index=multiCompare;
+				best_index=i;
 				break;
 			}
 		}

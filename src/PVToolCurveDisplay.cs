@@ -377,11 +377,11 @@ public class PVToolCurveDisplay : MonoBehaviour, IGraphicPanel
 
 			// Sets how many half-pixel-offset copies of each line are drawn, which thickens the
 			// lines. A curCurveQuality of 4 or more draws no layout lines and no curves.
-			int exp = 4 - CurveDisplay.curCurveQuality;
+			int passes = 4 - CurveDisplay.curCurveQuality;
 
 			// Draw the base line.
 			GL.Color(Color.grey);
-			for (int j = 0; j < exp; j++)
+			for (int j = 0; j < passes; j++)
 			{
 				GL.Vertex (new Vector3(topleft.x, baseLineY - (0.5f)* j , 0));
 				GL.Vertex (new Vector3(bottomright.x + topleft.x - 35, baseLineY - (0.5f)* j, 0));
@@ -398,18 +398,18 @@ public class PVToolCurveDisplay : MonoBehaviour, IGraphicPanel
 			float scale = curveXScale.x;
 			for ( int i = 0; i < MyHorizontalCurveBuffer.Scales[MyHorizontalCurveBuffer.Scales.Length-1].ScaleMarkerPositions.Length; i++)
 			{
-				for (int j = 0; j < exp; j++)
+				for (int j = 0; j < passes; j++)
 				{
 					Vector3 par = new Vector3(j * 0.5f ,  0 , 0 ) ;
 					GL.Vertex ( new Vector3(yAxisPosX + MyHorizontalCurveBuffer.Scales[MyHorizontalCurveBuffer.Scales.Length-1].ScaleMarkerPositions[i] * scale, baseLineY, 0) + par) ;
-					// The tick length grows by exp pixels, so thicker lines also get longer ticks.
-					GL.Vertex ( new Vector3(yAxisPosX + MyHorizontalCurveBuffer.Scales[MyHorizontalCurveBuffer.Scales.Length-1].ScaleMarkerPositions[i] * scale, baseLineY - axisLineLength - exp, 0) + par) ;
+					// The tick length grows by passes pixels, so thicker lines also get longer ticks.
+					GL.Vertex ( new Vector3(yAxisPosX + MyHorizontalCurveBuffer.Scales[MyHorizontalCurveBuffer.Scales.Length-1].ScaleMarkerPositions[i] * scale, baseLineY - axisLineLength - passes, 0) + par) ;
 				}
 			}
 
 			// Draw the y-axis line.
 			GL.Color(Color.grey);
-			for (int j = 0; j < exp; j++)
+			for (int j = 0; j < passes; j++)
 			{
 				GL.Vertex(new Vector3(topleft.x + (0.5f* j), topleft.y, 0));
 				GL.Vertex(new Vector3(topleft.x + (0.5f* j), MyVerticalCurveBuffer.myCurveScaleType.Equals(CurveScaleType.Symmetric) 
@@ -420,7 +420,7 @@ public class PVToolCurveDisplay : MonoBehaviour, IGraphicPanel
 			scale = curveYScale.y;
 			for ( int i = 0; i < MyVerticalCurveBuffer.Scales[MyVerticalCurveBuffer.Scales.Length-1].ScaleMarkerPositions.Length; i++)
 			{
-				for (int j = 0; j < exp; j++)
+				for (int j = 0; j < passes; j++)
 				{
 					Vector3 par = new Vector3( 0 , j * 0.5f , 0 ) ;
 					GL.Vertex ( new Vector3(topleft.x , xAxisPosY + MyVerticalCurveBuffer.Scales[MyVerticalCurveBuffer.Scales.Length-1].ScaleMarkerPositions[i] * scale, 0) - par) ;
@@ -456,7 +456,7 @@ public class PVToolCurveDisplay : MonoBehaviour, IGraphicPanel
 					// points draws nothing.
 					for(int i = 1; i < count; ++i)
 					{
-						for (int repeat = 0 ; repeat < exp ; repeat ++)
+						for (int repeat = 0 ; repeat < passes ; repeat ++)
 						{
 							Vector3 par = new Vector3( repeat*0.5f  , 0 , 0) ;
 							Vector3 leftvertex = zero + ref_horizontalCurveBuffer.bufferValues[i - 1] * curveXScale +
@@ -496,7 +496,7 @@ public class PVToolCurveDisplay : MonoBehaviour, IGraphicPanel
 				{
 					GL.Color(Color.red);
 
-					for (int repeat = 0 ; repeat < exp ; repeat ++)
+					for (int repeat = 0 ; repeat < passes ; repeat ++)
 					{
 						Vector3 par = new Vector3(repeat*0.5f , 0 , 0) ;
 						Vector3 leftvertex = zero + MyHorizontalCurveBuffer.bufferValues[i - 1] * curveXScale +

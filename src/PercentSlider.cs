@@ -382,8 +382,8 @@ public class PercentSlider : MonoBehaviour, IActivatable, IPercentable
     private void SetLightBluePercent(float value)
     {
         float totalLBHeight = Mathf.Abs(fLBMaxPosition - fLBMinPosition);
-        float hundoPercentdiff = fLBMax - fLBMin;
-        float percentVal = ((value - fLBMin) / hundoPercentdiff);
+        float rangeWidth = fLBMax - fLBMin;
+        float percentVal = ((value - fLBMin) / rangeWidth);
 
         //Weaning timer control
 
@@ -392,7 +392,7 @@ public class PercentSlider : MonoBehaviour, IActivatable, IPercentable
             ActivateLightBlueTimer(true);
             b_withinRange = true;
         }
-        else if (fLBMin - (hundoPercentdiff/100) > value || value > fLBMax + (hundoPercentdiff / 100))
+        else if (fLBMin - (rangeWidth/100) > value || value > fLBMax + (rangeWidth / 100))
         {
             ActivateLightBlueTimer(false);
             b_withinRange = false;

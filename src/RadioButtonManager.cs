@@ -91,8 +91,8 @@ public class RadioButtonManager : MonoBehaviour
         }
         if(this.gameObject.name == "Tab AdultPed")
         {
-            string[] TabInGameOver = { "1" };
-            SetIndexOrder(TabInGameOver);
+            string[] tabSuffixes = { "1" };
+            SetIndexOrder(tabSuffixes);
         }
 
         // Selects the first button after any reordering.

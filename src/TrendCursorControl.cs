@@ -68,7 +68,7 @@ public class TrendCursorControl : MonoBehaviour
 
     public static event Action<float> onUpdateTrendCursor;
 
-    private float temp;
+    private float f_pendingSliderValue;
 
     void Start()
     {
@@ -343,17 +343,17 @@ public class TrendCursorControl : MonoBehaviour
 
     /// <summary>
     /// The value is applied 0.01 s later through Invoke by method name, so renaming AdjustSlider
-    /// breaks this. Only the last value before the call fires is kept in temp.
+    /// breaks this. Only the last value before the call fires is kept in f_pendingSliderValue.
     /// </summary>
     public void EditSlider(float value)
     {
-        temp = value;
+        f_pendingSliderValue = value;
         Invoke("AdjustSlider", 0.01f);
     }
 
     public void AdjustSlider()
     {
-        sli_freeze.value = temp;
+        sli_freeze.value = f_pendingSliderValue;
     }
 
     public void OnValueChanged(float value)

@@ -167,13 +167,13 @@ public class VentStatus : MonoBehaviour {
                         txt_timer.gameObject.SetActive(true);
                         // Integer division by 60 before formatting; with a 1 s rate, 3600 counts
                         // show as "01:00".
-                        float secs = (i_secondsCount / 60);
-                        float mins = 0;
-                        if (secs >= 60) {
-                            mins = Mathf.Floor(secs / 60);
-                            secs = secs % 60;
+                        float minutes = (i_secondsCount / 60);
+                        float hours = 0;
+                        if (minutes >= 60) {
+                            hours = Mathf.Floor(minutes / 60);
+                            minutes = minutes % 60;
                         }
-                        txt_timer.text = mins.ToString("00") + ":" + secs.ToString("00");
+                        txt_timer.text = hours.ToString("00") + ":" + minutes.ToString("00");
                     }
                 } else {
                     // resets timer after a couple of seconds of red state

@@ -173,7 +173,7 @@ namespace VentBackend
 		private float FControl_Pressure_Max = 100;		//mbar
 		private float FControl_Pressure_Limit;		//mbar
 		private float FControl_PSlope_PVRamp;			//mbar/ms
-		private float FControl_Volume_Tital = 500;		//ml
+		private float FControl_Volume_Tidal = 500;		//ml
 		private float FControl_Factor_ATC;
 		private float FControl_Pressure_Insp;
 		private float FControl_Pressure_Exp;
@@ -519,7 +519,7 @@ namespace VentBackend
 				FControl_Flags &= ~CFLAGS_ATC;
 			}
 
-			FControl_Volume_Tital = m_Settings.getFloat(idVt);
+			FControl_Volume_Tidal = m_Settings.getFloat(idVt);
 			switch (FControl_Enum_InternalMode)
 			{
 				case IDENT_CMV:
@@ -534,7 +534,7 @@ namespace VentBackend
 						// cycle; for example, Ti 1500, cycle 4000 and 10 % give 1500 - 400 = 1100
 						// ms.
 						FControl_Time_Flow = FControl_Time_Insp - (int)Math.Round(FControl_Time_CycleMan * m_Settings.getFloat(ModeControlID.PLATEAU_PC) / 100);
-						FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tital, FControl_Time_Flow);
+						FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tidal, FControl_Time_Flow);
 					}
 					else
 					{
@@ -550,18 +550,18 @@ namespace VentBackend
 								I2E_Ratio = (I2E_Ratio >= 0 ? 1 + I2E_Ratio : 1 / (1 - I2E_Ratio));
 								FControl_Time_Insp = (int)Math.Round((double)(FControl_Time_CycleMan * (1 - 1.0f/(1 + I2E_Ratio))));
 								FControl_Time_Flow = FControl_Time_Insp - (int)Math.Round(FControl_Time_CycleMan * m_Settings.getFloat(ModeControlID.PLATEAU_PC) / 100);
-								FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tital, FControl_Time_Flow);
+								FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tidal, FControl_Time_Flow);
 								break;
 							case VentConfigTimingPhilosophy.TI_PAUSE:
 								FControl_Time_Insp = (int)Math.Round(m_Settings.getFloat(idTi) * 1000);
 								FControl_Time_Flow = FControl_Time_Insp - (int)Math.Round(FControl_Time_CycleMan * m_Settings.getFloat(ModeControlID.PLATEAU_PC) / 100);
-								FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tital, FControl_Time_Flow);
+								FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tidal, FControl_Time_Flow);
 								break;
 							case VentConfigTimingPhilosophy.PEAKFLOW_TIP:
 								// Converts L/min to ml/s (×1000/60); for example, 30 L/min becomes
 								// 500 ml/s. Ti is the flow time plus the pause TIP.
 								FControl_Flow_Peak = m_Settings.getFloat(ModeControlID.PEAK_FLOW) * 100.0f / 6.0f;
-								FControl_Time_Flow = calculateFlowTime(FControl_Volume_Tital, FControl_Flow_Peak);
+								FControl_Time_Flow = calculateFlowTime(FControl_Volume_Tidal, FControl_Flow_Peak);
 								FControl_Time_Insp = FControl_Time_Flow + (int)Math.Round(m_Settings.getFloat(ModeControlID.TIP_SEC) * 1000);
 								break;
 						}
@@ -600,7 +600,7 @@ namespace VentBackend
 					{
 						FControl_Time_Insp = (int)Math.Round(m_Settings.getFloat(idTi) * 1000);
 						FControl_Time_Flow = FControl_Time_Insp - (int)Math.Round(FControl_Time_CycleMan * m_Settings.getFloat(ModeControlID.PLATEAU_PC) / 100);
-						FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tital, FControl_Time_Flow);
+						FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tidal, FControl_Time_Flow);
 					}
 					else
 					{
@@ -611,16 +611,16 @@ namespace VentBackend
 								I2E_Ratio = (I2E_Ratio >= 0 ? 1 + I2E_Ratio : 1 / (1 - I2E_Ratio));
 								FControl_Time_Insp = (int)Math.Round((double)(FControl_Time_CycleMan * (1 - 1.0f / (1 + I2E_Ratio))));
 								FControl_Time_Flow = FControl_Time_Insp - (int)Math.Round(FControl_Time_CycleMan * m_Settings.getFloat(ModeControlID.PLATEAU_PC) / 100);
-								FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tital, FControl_Time_Flow);
+								FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tidal, FControl_Time_Flow);
 								break;
 							case VentConfigTimingPhilosophy.TI_PAUSE:
 								FControl_Time_Insp = (int)Math.Round(m_Settings.getFloat(idTi) * 1000);
 								FControl_Time_Flow = FControl_Time_Insp - (int)Math.Round(FControl_Time_CycleMan * m_Settings.getFloat(ModeControlID.PLATEAU_PC) / 100);
-								FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tital, FControl_Time_Flow);
+								FControl_Flow_Peak = calculatePeakFlow(FControl_Volume_Tidal, FControl_Time_Flow);
 								break;
 							case VentConfigTimingPhilosophy.PEAKFLOW_TIP:
 								FControl_Flow_Peak = m_Settings.getFloat(ModeControlID.PEAK_FLOW) * 100.0f / 6.0f;
-								FControl_Time_Flow = calculateFlowTime(FControl_Volume_Tital, FControl_Flow_Peak);
+								FControl_Time_Flow = calculateFlowTime(FControl_Volume_Tidal, FControl_Flow_Peak);
 								FControl_Time_Insp = FControl_Time_Flow + (int)Math.Round(m_Settings.getFloat(ModeControlID.TIP_SEC) * 1000);
 								break;
 						}
@@ -866,7 +866,7 @@ namespace VentBackend
 					// last pressure.
 					if (trigger < TriggerType.PATIENT_SUPPORT)
 					{
-						m_APVController.update(FControl_Time_CycleMan, FControl_Volume_Tital, FControl_Pressure_Exp, FControl_Pressure_Limit, m_VentilatorParameters.getMeasured_VPRatio(), m_VentilatorParameters.getMeasured_Vti(), m_VentilatorParameters.getMeasured_Vte());
+						m_APVController.update(FControl_Time_CycleMan, FControl_Volume_Tidal, FControl_Pressure_Exp, FControl_Pressure_Limit, m_VentilatorParameters.getMeasured_VPRatio(), m_VentilatorParameters.getMeasured_Vti(), m_VentilatorParameters.getMeasured_Vte());
 						FControl_Pressure_Insp = FControl_Pressure_Exp + m_APVController.P_control;
 						if (m_APVController.P_limit)
 							setPLimitState(2);
@@ -877,7 +877,7 @@ namespace VentBackend
 				hasMandatoryVolume = ((FControl_Flags & CFLAGS_CBREATH1) != 0);
 				// For volume breaths the target passed on is the tidal volume; otherwise it is the
 				// pressure above PEEP, capped at the pressure limit.
-				vControl_AirwayPressure = hasMandatoryVolume ? FControl_Volume_Tital : FControl_Pressure_Insp - FControl_Pressure_Exp;
+				vControl_AirwayPressure = hasMandatoryVolume ? FControl_Volume_Tidal : FControl_Pressure_Insp - FControl_Pressure_Exp;
 				if (trigger == TriggerType.PATIENT_SUPPORT)
 				{
 					hasMandatoryVolume = false;
