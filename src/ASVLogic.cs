@@ -17,7 +17,7 @@ internal class ASVLogic
     private float m_IBW;
     private float m_MV_Factor;
 
-    private float m_MV_Target;     // [l/min] corresponding to 100%, depends on IBW
+    private float m_MV_Target;     // [ml/min] corresponding to 100%, depends on IBW
     private float m_Vt_Target;
     private float m_Rate_Target;
 
@@ -92,7 +92,7 @@ internal class ASVLogic
                     ? 322.22222f - (200 * IBW / 27)
                     : 100f;
         // For example, IBW 70 with a factor of 100 gives 100 * 70 * 100 / 100 = 7000.
-        return (MV_ml * IBW * MV_Factor) / 100f;   //l/min
+        return (MV_ml * IBW * MV_Factor) / 100f;   //ml/min
     }
 
     /// <summary>
