@@ -177,8 +177,7 @@ public class AlarmSoundManager : MonoBehaviour
                         // gives 1 and 35, shown as "1:35".
                         float secs = Mathf.Floor(seconds % 60);
                         float mins = Mathf.Floor(seconds / 60);
-                        string output = mins.ToString("0") + ":" + secs.ToString("00");
-                        silenceCountDownText.text = output;
+                        silenceCountDownText.text = mins.ToString("0") + ":" + secs.ToString("00");
                     }
                 }
 

@@ -17,8 +17,7 @@ public class BackUpModeCheck : MonoBehaviour
             // The button is switched on first so it ends up showing exactly what ModeHasBackUpMode
             // returns.
             ApneaButton.SetActive(true);
-            bool result = myGetBackUpMode.ModeHasBackUpMode();
-            ApneaButton.SetActive(result);
+            ApneaButton.SetActive(myGetBackUpMode.ModeHasBackUpMode());
         }
     }
 }

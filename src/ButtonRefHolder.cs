@@ -253,11 +253,9 @@ public class ButtonRefHolder : MonoBehaviour
 
                 foreach (Button _but in _myButtons)
                 {
-                    // Local copies give each closure its own button reference.
-                    Button bTemp = _but; ButtonRefHolder tempBRH = this;
-                    bTemp.onClick.AddListener(() =>
+                    _but.onClick.AddListener(() =>
                     {
-                        manager.StartParamModification(tempBRH, bTemp);
+                        manager.StartParamModification(this, _but);
                     });
 
                     ParamControl paramControl = _but.GetComponent<ParamControl>();

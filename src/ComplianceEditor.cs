@@ -62,10 +62,7 @@ public class ComplianceEditor : MonoBehaviour
     /// </summary>
     void Update()
     {
-        bool val = true;
-        val = !b_isUpdatingCompliance;
-        
-        if (Input.GetKey(key_base)&&val)
+        if (Input.GetKey(key_base)&&!b_isUpdatingCompliance)
         {
             if (Input.GetKeyDown(key_increase))
             {

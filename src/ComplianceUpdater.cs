@@ -62,9 +62,7 @@ public class ComplianceUpdater : MonoBehaviour
 
     void Update()
     {
-        bool val = true;
-        val = !b_isUpdatingCompliance;
-        if (Input.GetKey(key_base)&&val)
+        if (Input.GetKey(key_base)&&!b_isUpdatingCompliance)
         {
             if (Input.GetKeyDown(key_increase))
             {

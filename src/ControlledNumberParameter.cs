@@ -725,8 +725,7 @@ public class ControlledNumberParameter : ControlledParameter {
 
     public override string GetCurrentEditValueString()
     {
-        string ret = m_State.IsEdit() ? FormatValue(m_editValue) : GetCurrentValueString();
-        return ret;
+        return m_State.IsEdit() ? FormatValue(m_editValue) : GetCurrentValueString();
     }
 
     public override float GetCurrentValuePercent()

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Linq;
 using TMPro;
 using System;
-using System.Text;
 using System.IO;
 
 /// <summary>
@@ -207,9 +206,8 @@ public class DebugStringForFiles : MonoBehaviour {
         yield return config;
         if (config.isDone)
             contents = config.text;
-        StringBuilder configFileString = new StringBuilder(contents);
 
-        Debug.Log(configFileString.ToString());
+        Debug.Log(contents);
     }
     #endregion
 
@@ -276,9 +274,7 @@ public class DebugStringForFiles : MonoBehaviour {
                 yield return request;
                 if (request.isDone)
                 {
-                    StringBuilder scenarioFileString = new StringBuilder(request.text);
-
-                    scenList.Add(scenarioFileString.ToString());
+                    scenList.Add(request.text);
                 }
             }
 

@@ -113,7 +113,6 @@ public class DeviceAlarmLogManager : MonoBehaviour {
             List<DeviceAlarm> MediumPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals(DeviceAlarmData.alarmPriorityMedium)));
             List<DeviceAlarm> LowPriorityAlarms = new List<DeviceAlarm>(activeAlarms.FindAll(alarm => alarm.Priority.Equals(DeviceAlarmData.alarmPriorityLow)));
 
-            int totalActiveAlarms = activeAlarms.Count;
             int highPriorityCount = HighPriorityAlarms.Count;
             int mediumPriorityCount = MediumPriorityAlarms.Count;
             int lowPriorityCount = LowPriorityAlarms.Count;

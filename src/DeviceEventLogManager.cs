@@ -240,8 +240,6 @@ public class DeviceEventLogManager : MonoBehaviour
         if (index > 2 || index < 0)
             index = 0;
 
-        string type = TranslateType(da.EventClass.ToString().Replace("SETTING_", string.Empty));
-
         // Unlike the text rows, this does not check EventTextParent for null.
         GameObject eventGO = Instantiate(go_eventEntryPrefab, EventTextParent.transform);
         eventGO.transform.SetAsFirstSibling();

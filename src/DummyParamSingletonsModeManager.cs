@@ -397,8 +397,7 @@ public class DummyParamSingletonsModeManager
             if (p is ControlledNumberParameter)
             {
                 ControlledNumberParameter nP = (ControlledNumberParameter)p;
-                bool isDynamic = nP.HasMaxLimitTerm();
-                return isDynamic;
+                return nP.HasMaxLimitTerm();
             }
             else
                 return false;
@@ -408,8 +407,7 @@ public class DummyParamSingletonsModeManager
             if (p is ControlledNumberParameter)
             {
                 ControlledNumberParameter nP = (ControlledNumberParameter)p;
-                bool isDynamic = nP.HasMaxLimitTerm();
-                return isDynamic;
+                return nP.HasMaxLimitTerm();
             }
             else
                 return false;
@@ -427,8 +425,7 @@ public class DummyParamSingletonsModeManager
             if (p is ControlledNumberParameter)
             {
                 ControlledNumberParameter nP = (ControlledNumberParameter)p;
-                bool isDynamic = nP.HasMinLimitTerm();
-                return isDynamic;
+                return nP.HasMinLimitTerm();
             }
             else
                 return false;
@@ -438,8 +435,7 @@ public class DummyParamSingletonsModeManager
             if (p is ControlledNumberParameter)
             {
                 ControlledNumberParameter nP = (ControlledNumberParameter)p;
-                bool isDynamic = nP.HasMinLimitTerm();
-                return isDynamic;
+                return nP.HasMinLimitTerm();
             }
             else
                 return false;
@@ -663,13 +659,11 @@ public class DummyParamSingletonsModeManager
 
         if (!bVirt && parameterLogic.ActiveVentilationMode.TryGetValue(unity_ID, out p))
         {
-            string ret = p.GetCurrentEditValueString();
-            return ret;
+            return p.GetCurrentEditValueString();
         }
         else if (bVirt && parameterLogic.VirtualVentilationMode.TryGetValue(unity_ID, out p))
         {
-            string ret = p.GetCurrentEditValueString();
-            return ret;
+            return p.GetCurrentEditValueString();
         }
         else
             return "NID";
@@ -697,13 +691,11 @@ public class DummyParamSingletonsModeManager
 
         if (!bVirt && parameterLogic.ActiveVentilationMode.TryGetValue(unity_ID, out p))
         {
-            string ret = p.FormatValue(p.GetMaxValue());
-            return ret;
+            return p.FormatValue(p.GetMaxValue());
         }
         else if (bVirt && parameterLogic.VirtualVentilationMode.TryGetValue(unity_ID, out p))
         {
-            string ret = p.FormatValue(p.GetMaxValue());
-            return ret;
+            return p.FormatValue(p.GetMaxValue());
         }
         else
             return "NID";
@@ -715,13 +707,11 @@ public class DummyParamSingletonsModeManager
 
         if (!bVirt && parameterLogic.ActiveVentilationMode.TryGetValue(unity_ID, out p))
         {
-            string ret = p.FormatValue(p.GetMinValue());
-            return ret;
+            return p.FormatValue(p.GetMinValue());
         }
         else if (bVirt && parameterLogic.VirtualVentilationMode.TryGetValue(unity_ID, out p))
         {
-            string ret = p.FormatValue(p.GetMinValue());
-            return ret;
+            return p.FormatValue(p.GetMinValue());
         }
         else
             return "NID";
@@ -733,13 +723,11 @@ public class DummyParamSingletonsModeManager
 
         if (!bVirt && parameterLogic.ActiveVentilationMode.TryGetValue(unity_ID, out p))
         {
-            string ret = p.FormatValue(p.HasDynamicMax() ? p.GetDynamicMax() : p.GetMaxValue());
-            return ret;
+            return p.FormatValue(p.HasDynamicMax() ? p.GetDynamicMax() : p.GetMaxValue());
         }
         else if (bVirt && parameterLogic.VirtualVentilationMode.TryGetValue(unity_ID, out p))
         {
-            string ret = p.FormatValue(p.HasDynamicMax() ? p.GetDynamicMax() : p.GetMaxValue());
-            return ret;
+            return p.FormatValue(p.HasDynamicMax() ? p.GetDynamicMax() : p.GetMaxValue());
         }
         else
             return "NID";
@@ -751,13 +739,11 @@ public class DummyParamSingletonsModeManager
 
         if (!bVirt && parameterLogic.ActiveVentilationMode.TryGetValue(unity_ID, out p))
         {
-            string ret = p.FormatValue(p.HasDynamicMin() ? p.GetDynamicMin() : p.GetMinValue());
-            return ret;
+            return p.FormatValue(p.HasDynamicMin() ? p.GetDynamicMin() : p.GetMinValue());
         }
         else if (bVirt && parameterLogic.VirtualVentilationMode.TryGetValue(unity_ID, out p))
         {
-            string ret = p.FormatValue(p.HasDynamicMin() ? p.GetDynamicMin() : p.GetMinValue());
-            return ret;
+            return p.FormatValue(p.HasDynamicMin() ? p.GetDynamicMin() : p.GetMinValue());
         }
         else
             return "NID";

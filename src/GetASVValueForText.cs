@@ -21,8 +21,7 @@ public class GetASVValueForText : MonoBehaviour
 
     void ChangeASVText(IASVStatus sender, ASVStatusEvents events){
         if(textForOutPut != null){
-            string val1 = sender.getTargetMinuteVolumeString();
-            textForOutPut.text = val1;
+            textForOutPut.text = sender.getTargetMinuteVolumeString();
             // Setting new text can change the label's size, so layout groups are told to refresh.
             EventSystemExtension.TriggerRefreshLayoutElements();
         }

@@ -228,8 +228,7 @@ public class GetParamValueForText : MonoBehaviour
         // Nothing is written when the parameter is inactive, so the previous text stays.
         if (VentilatorLogic.Instance.SingletonsModeManager.IsParamActive(this.OutPutVal, monitor) == true)
         {
-            string newValue = string.Empty;
-            newValue = VentilatorLogic.Instance.SingletonsModeManager.ReturnNewValue(this.OutPutVal, monitor);
+            string newValue = VentilatorLogic.Instance.SingletonsModeManager.ReturnNewValue(this.OutPutVal, monitor);
 
             if(OutPutVal.Equals("Pinsp"))
             {

@@ -19,7 +19,6 @@ public class GetScenarioTime : MonoBehaviour
     {
         if (ScenarioTimeText != null)
         {
-            string s = string.Empty;
             // Model time is in seconds. For example 5400 s gives 90 minutes, which becomes 1 hour
             // and 30 minutes, shown as "01:30".
             float floatTime = VentilatorLogic.Instance.patientModel.getScenarioTime();
@@ -30,8 +29,7 @@ public class GetScenarioTime : MonoBehaviour
                 hours = Mathf.Floor(Minutes / 60);
                 Minutes %= 60;
             }
-            s = string.Format("{0:00}:{1:00}", hours, Minutes);
-            ScenarioTimeText.text = s;
+            ScenarioTimeText.text = string.Format("{0:00}:{1:00}", hours, Minutes);
         }
     }
 }

@@ -312,10 +312,7 @@ public class HotButtonControl : MonoBehaviour {
                         DecreaseActiveParam();
                     }
                     
-                    string t=string.Empty;       
-
-                    t = manager.ReturnNewValue(GlobalVariables.activeControl.unity_ID,GlobalVariables.activeControl.bIsVirtual);
-                    CurrentValueText.text = t;
+                    CurrentValueText.text = manager.ReturnNewValue(GlobalVariables.activeControl.unity_ID,GlobalVariables.activeControl.bIsVirtual);
                 }
                 else {
                     CurrentValueText.text = myHotSlider.value.ToString();
@@ -353,21 +350,14 @@ public class HotButtonControl : MonoBehaviour {
 
                 if (MaxValueText != null)
                 {
-                string maxvaluestring;
-                
-                    maxvaluestring = manager.ReturnNewDynamicMaxValue(GlobalVariables.activeControl.unity_ID,GlobalVariables.activeControl.bIsVirtual);
-
-                        MaxValueText.text = (maxvaluestring);
+                    MaxValueText.text = manager.ReturnNewDynamicMaxValue(GlobalVariables.activeControl.unity_ID,GlobalVariables.activeControl.bIsVirtual);
 
                 }
 
                 if (MinValueText != null)
                 {
 
-                string minvaluestring;
-
-                    minvaluestring = manager.ReturnNewDynamicMinValue(GlobalVariables.activeControl.unity_ID,GlobalVariables.activeControl.bIsVirtual);
-                        MinValueText.text = (minvaluestring);
+                    MinValueText.text = manager.ReturnNewDynamicMinValue(GlobalVariables.activeControl.unity_ID,GlobalVariables.activeControl.bIsVirtual);
 
                 }
 

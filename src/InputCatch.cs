@@ -360,8 +360,7 @@ public class InputCatch : MonoBehaviour, IScrollHandler, IPointerClickHandler
 		//percentage of max
 		float percentMove = ((fMax - currentMax) / maxOffset) * 100;
 
-		float multiplier = (1);
-		float currentBarY = multiplier * percentMove;
+		float currentBarY = percentMove;
 
 		if (_myGreyBar != null)
 		{
@@ -384,8 +383,7 @@ public class InputCatch : MonoBehaviour, IScrollHandler, IPointerClickHandler
 		//percentage of how much it has changed
 		float percentMove = ((currentMin - fMin) / minOffset) * 100;
 
-		float multiplier = (1);
-		float currentBarY = multiplier * percentMove;
+		float currentBarY = percentMove;
 
 		if (_myGreyBar != null)
 		{

@@ -894,8 +894,7 @@ public class LayoutManager : MonoBehaviour
                     }
                     if (fieldPosToCurrentCurveBufferPair.ContainsKey(count))
                     {
-                        int uPos = count;
-                        caughtPositions.Add(uPos);
+                        caughtPositions.Add(count);
                     }
                     count++;
                 }
@@ -2423,11 +2422,10 @@ public class LayoutManager : MonoBehaviour
         // mapping is also dropped, so the trend is not restored on the next save.
         if (fieldPosToCurrentCurveBufferPair.ContainsKey(upPos) && fieldPosToLoopGameObject.ContainsKey(upPos))
         {
-            int upperPos = upPos;
-            int lowerPos = upperPos + 1;
-            if (positionToField.ContainsKey(upperPos) && positionToField.ContainsKey(lowerPos))
+            int lowerPos = upPos + 1;
+            if (positionToField.ContainsKey(upPos) && positionToField.ContainsKey(lowerPos))
             {
-                positionToField[upperPos].rt.gameObject.SetActive(true);
+                positionToField[upPos].rt.gameObject.SetActive(true);
                 positionToField[lowerPos].rt.gameObject.SetActive(true);
             }
             Button btnObj = fieldPosToLoopGameObject[upPos].GetComponent<Button>();
@@ -2437,16 +2435,15 @@ public class LayoutManager : MonoBehaviour
                 buttonToField.Remove(btnObj);
             }
             Destroy(fieldPosToLoopGameObject[upPos]);
-            fieldPosToLoopGameObject.Remove(upperPos);
-            fieldPosToCurrentCurveBufferPair.Remove(upperPos);
+            fieldPosToLoopGameObject.Remove(upPos);
+            fieldPosToCurrentCurveBufferPair.Remove(upPos);
         }
         if (fieldPositionToTrendGameObject.ContainsKey(upPos))
         {
-            int upperPos = upPos;
-            int lowerPos = upperPos + 1;
-            if (positionToField.ContainsKey(upperPos) && positionToField.ContainsKey(lowerPos))
+            int lowerPos = upPos + 1;
+            if (positionToField.ContainsKey(upPos) && positionToField.ContainsKey(lowerPos))
             {
-                positionToField[upperPos].rt.gameObject.SetActive(true);
+                positionToField[upPos].rt.gameObject.SetActive(true);
                 positionToField[lowerPos].rt.gameObject.SetActive(true);
             }
             Button btnObj = fieldPositionToTrendGameObject[upPos].GetComponent<Button>();
@@ -2456,8 +2453,8 @@ public class LayoutManager : MonoBehaviour
                 buttonToField.Remove(btnObj);
             }
             Destroy(fieldPositionToTrendGameObject[upPos]);
-            fieldPositionToTrendGameObject.Remove(upperPos);
-            fieldPositionToTrendArrayPosition.Remove(upperPos);
+            fieldPositionToTrendGameObject.Remove(upPos);
+            fieldPositionToTrendArrayPosition.Remove(upPos);
         }
     }
 

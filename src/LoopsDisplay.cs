@@ -454,9 +454,8 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel {
                         string sValue = VentilatorLogic.Instance.SingletonsModeManager.ReturnNewValue(AL.id);
                         float.TryParse(sValue, out AdditionalValue);
                     }
-                    // Both branches give baseLineY, so the limit lines always run from the top
-                    // down to the base line.
-                    float y1 = (MyVerticalCurveBuffer.myCurveScaleType == CurveScaleType.Symmetric) ? baseLineY : baseLineY;
+                    // The limit lines always run from the top down to the base line.
+                    float y1 = baseLineY;
                     // The Pasvlimit line is hidden in (S)CMV. Outside ASV it sits at Pressure_high
                     // minus 10, so a Pressure_high of 40 draws it at 30.
                     if (AL.id.Equals("Pasvlimit"))
@@ -570,15 +569,11 @@ public class LoopsDisplay : MonoBehaviour, IGraphicPanel {
                             // last live loop.
                             if (i == 1)
                             {
-                                float vv = MyVerticalCurveBuffer.bufferValues[i - 1];
-                                vertTrendVals.Add(vv);
-                                float hh = MyHorizontalCurveBuffer.bufferValues[i - 1];
-                                horizTrendVals.Add(hh);
+                                vertTrendVals.Add(MyVerticalCurveBuffer.bufferValues[i - 1]);
+                                horizTrendVals.Add(MyHorizontalCurveBuffer.bufferValues[i - 1]);
                             }
-                            float xx = MyVerticalCurveBuffer.bufferValues[i];
-                            vertTrendVals.Add(xx);
-                            float yy = MyHorizontalCurveBuffer.bufferValues[i];
-                            horizTrendVals.Add(yy);
+                            vertTrendVals.Add(MyVerticalCurveBuffer.bufferValues[i]);
+                            horizTrendVals.Add(MyHorizontalCurveBuffer.bufferValues[i]);
                         }
 
                         // The reference loop is drawn in grey as a single pass, and the colour is

@@ -69,9 +69,8 @@ public class ResistanceUpdater : MonoBehaviour {
     void Update() {
         // Hotkeys only act while the base key is held, and only when no stepped update is running,
         // so a key press cannot change the value mid-walk.
-        bool canUpdate = true;
         // INITIAL SCREEN
-        canUpdate = !b_isUpdatingResistance;
+        bool canUpdate = !b_isUpdatingResistance;
         if (Input.GetKey(key_base) && canUpdate) {
             if (Input.GetKeyDown(key_increase)) {
                 ref_initial.Increase();

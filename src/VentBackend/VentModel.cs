@@ -784,8 +784,7 @@ namespace VentBackend
 		/// </summary>
 		private bool checkPatientTrigger()
 		{
-			var result = (FControl_Time_CycleSpn > 0) && (FTimer_Phase > MS_EXP_MIN) && !(FTimer_CycleSpn < FControl_Time_CycleSpn);
-			return result;
+			return (FControl_Time_CycleSpn > 0) && (FTimer_Phase > MS_EXP_MIN) && !(FTimer_CycleSpn < FControl_Time_CycleSpn);
 		}
 
 		/// <summary>
