@@ -89,24 +89,25 @@ public class ModeManager : MonoBehaviour
 			}
 		}
 		// This runs after the dictionaries are filled, because FirstStart looks the first button
-		// up in buttonToActiveView.
+		// up in buttonToActiveView, and after the flag is set, because FirstStart's Refresh would
+		// otherwise run Initialize again.
+		initialized = true;
 		if (bTriggerFirst)
 		{
 			FirstStart();
 		}
-		initialized = true;
 	}
 
 	// NotFirstOnEnableThisTime is called before this Monobehaviour 'becomes' disabled inside its hierarchy
 	// during the call of VentilatorMode::setMode at the start of a test.  Because the game objects for modes
 	// tend to destroy themselves on disable, we have to make sure we don't run the Setup Mode flow again
 	// as we re-enable them at the end of a self test.  We reset the flags back to what they were originally in 
-	// response to the OnDisable message.
+	// response to the next OnEnable message, once it has skipped that flow.
 	private bool triggeredChangeOfFirstOnEnable = false;
 	private bool OriginalFirstOnEnable = false;
 	private bool OriginalbTriggerOnFirst = false;
 	/// <summary>
-	/// Saves the current flags before clearing them. The next OnDisable restores the saved values,
+	/// Saves the current flags before clearing them. The next OnEnable restores the saved values,
 	/// so the suppression lasts for one disable/enable cycle only.
 	/// </summary>
 	public void NotFirstOnEnableThisTime()
@@ -117,18 +118,6 @@ public class ModeManager : MonoBehaviour
 		FirstOnEnable = false;
 		bTriggerFirst = false;	
 		triggeredChangeOfFirstOnEnable = true;
-	}
-
-	private void OnDisable() 
-	{
-		// Restores only when NotFirstOnEnableThisTime was called. An ordinary disable leaves the
-		// flags untouched.
-		if (triggeredChangeOfFirstOnEnable)
-		{
-			FirstOnEnable = OriginalFirstOnEnable;
-			bTriggerFirst = OriginalbTriggerOnFirst;	
-			triggeredChangeOfFirstOnEnable = false;
-		}
 	}
 
 	/// <summary>
@@ -146,11 +135,20 @@ public class ModeManager : MonoBehaviour
 		{
 			FirstStart();
 		}
+		// Restores only when NotFirstOnEnableThisTime was called. An ordinary enable leaves the
+		// flags untouched.
+		if (triggeredChangeOfFirstOnEnable)
+		{
+			FirstOnEnable = OriginalFirstOnEnable;
+			bTriggerFirst = OriginalbTriggerOnFirst;	
+			triggeredChangeOfFirstOnEnable = false;
+		}
 	}
 
 	/// <summary>
-	/// Disables the button and dims its label. It then drops every entry using that button from the
-	/// array and the lookups, and shows the default view if nothing is left open.
+	/// Disables the button and dims its label, and closes its view if open, as CloseAll does. It
+	/// then drops every entry using that button from the array and the lookups, and shows the
+	/// default view if nothing is left open.
 	/// </summary>
 	public void RemoveModeKeyValue(ModeKeyValue mkvNew, Text t = null)
 	{
@@ -163,6 +161,15 @@ public class ModeManager : MonoBehaviour
 			}
 		}
 		
+		if (buttonToMode.ContainsKey(mkvNew.bButton) && buttonToMode[mkvNew.bButton].activeSelf)
+		{
+			buttonToMode[mkvNew.bButton].SetActive(false);
+			if (buttonToActiveView.ContainsKey(mkvNew.bButton))
+			{
+				buttonToActiveView[mkvNew.bButton].ActiveStateToggle();
+			}
+		}
+
 		// Works on a copy because entries are removed while the loop index advances.
 		List<ModeKeyValue> tempMKV = new List<ModeKeyValue>();
 		tempMKV.AddRange(gModeKeyVal);

@@ -66,6 +66,50 @@ public class ControlsTests
     }
 
     [Fact]
+    public void ModeViewsOpenTheFirstAndCloseWhenRemoved()
+    {
+        UnityPlayer.Reset();
+        ModeKeyValue[] entries = new ModeKeyValue[2];
+        for (int i = 0; i < entries.Length; i++)
+        {
+            Button button = TestWorld.Make<Button>("Mode button " + i, b =>
+            {
+                b.gameObject.AddComponent<Image>();
+                ActiveStateSpriteSwap swap = b.gameObject.AddComponent<ActiveStateSpriteSwap>();
+                swap.MaxMin = new Text[0];
+                swap.AltMaxMin = new TMPro.TextMeshProUGUI[0];
+            });
+            entries[i] = new ModeKeyValue { bButton = button, gMode = new GameObject("Mode view " + i) };
+        }
+        GameObject firstView = entries[0].gMode;
+        ModeManager modes = TestWorld.Make<ModeManager>("ModeManager", m =>
+        {
+            m.gDefault = new GameObject("Default view");
+            m.bTriggerFirst = true;
+            m.FirstOnEnable = true;
+            m.gModeKeyVal = entries;
+        });
+        UnityPlayer.Frame();
+        Assert.True(firstView.activeSelf);
+        Assert.False(modes.gDefault.activeSelf);
+
+        // Suppressed for one disable and enable only.
+        modes.CloseAll();
+        modes.NotFirstOnEnableThisTime();
+        modes.gameObject.SetActive(false);
+        modes.gameObject.SetActive(true);
+        Assert.False(firstView.activeSelf);
+        modes.gameObject.SetActive(false);
+        modes.gameObject.SetActive(true);
+        Assert.True(firstView.activeSelf);
+
+        modes.RemoveModeKeyValue(entries[0]);
+        Assert.False(firstView.activeSelf);
+        Assert.False(entries[0].bButton.GetComponent<ActiveStateSpriteSwap>().GetActiveState());
+        Assert.True(modes.gDefault.activeSelf);
+    }
+
+    [Fact]
     public void ChangeSettingWithHotControlAndConfirm_VentilatorUsesIt()
     {
         VentilatorLogic vent = TestWorld.Running("PCV+", 5);
