@@ -493,8 +493,9 @@ public class ButtonRefHolder : MonoBehaviour
                             float plimit = manager.GetEditValueFloat("Pasvlimit", bIsVirtual);
                             if (!Mathf.Approximately(plimit + 10f, editValue))
                                 VentilatorLogic.Instance.parameterLogic.GetParam("Pasvlimit").ChangeValue(editValue - 10f);
-                            // This raises Pressure_high back up to Pasvlimit + 10 if it has
-                            // dropped below that.
+                            // This raises Pressure_high back up to Pasvlimit + 10 if Pasvlimit,
+                            // held above its own minimum, could not follow it down.
+                            plimit = manager.GetEditValueFloat("Pasvlimit", bIsVirtual);
                             if (editValue < plimit + 10f)
                                 VentilatorLogic.Instance.parameterLogic.GetParam("Pressure_high").ChangeValue(plimit + 10f);
 

@@ -110,6 +110,31 @@ public class ControlsTests
     }
 
     [Fact]
+    public void InAsvPressureHighAndPasvlimitStayTenApart()
+    {
+        VentilatorLogic vent = TestWorld.Running("ASV", 1);
+        ControlledParameter high = vent.parameterLogic.GetParam("Pressure_high"), limit = vent.parameterLogic.GetParam("Pasvlimit");
+        TestWorld.Make<ButtonRefHolder>("Pressure_high", b =>
+        {
+            b.unity_ID = "Pressure_high";
+            b.Value = TestWorld.Make<Text>("Value");
+        });
+        float before = high.GetValue();
+        Assert.Equal(before - 10, limit.GetValue());
+
+        high.ChangeValue(before - 5);
+        EventSystemExtension.TriggerParamRefresh();
+        Assert.Equal(before - 5, high.GetValue());
+        Assert.Equal(before - 15, limit.GetValue());
+
+        // Pasvlimit stops at its minimum, PEEP + 5, and Pressure_high is raised to 10 above it.
+        high.ChangeValue(limit.GetDynamicMin());
+        EventSystemExtension.TriggerParamRefresh();
+        Assert.Equal(limit.GetDynamicMin(), limit.GetValue());
+        Assert.Equal(limit.GetDynamicMin() + 10, high.GetValue());
+    }
+
+    [Fact]
     public void ChangeSettingWithHotControlAndConfirm_VentilatorUsesIt()
     {
         VentilatorLogic vent = TestWorld.Running("PCV+", 5);
