@@ -20,12 +20,15 @@ public class IndicatedParameter : Parameter
     {
         m_ID = id;
         m_value = NEGATIVE_INVALID;
+        // The unit text follows the unit chosen in the preferences, as the value does.
+        string unit = UNIT_STR[(int)idUnit];
         switch (idUnit)
         {
             case ParamUnit.CENTIMETERS:
                 if (PlayerPrefs.GetString("cmCode") == "inches")
                 {
                     m_Convert = convert_cm_inch;
+                    unit = UNIT_STR[(int)ParamUnit.INCHES];
                 }
                 break;
             case ParamUnit.MILLIBARS:
@@ -34,10 +37,15 @@ public class IndicatedParameter : Parameter
                     if (s == "hPa")
                     {
                         m_Convert = convert_mbar_hPa;
+                        unit = s;
                     }
                     else if (s != "mbar")
                     {
                         m_Convert = convert_mbar_cmH2O;
+                    }
+                    else
+                    {
+                        unit = s;
                     }
                 }
                 break;
@@ -47,10 +55,12 @@ public class IndicatedParameter : Parameter
                     if (s == "Torr")
                     {
                         m_Convert = convert_mmHg_Torr;
+                        unit = s;
                     }
                     else if (s == "kPa")
                     {
                         m_Convert = convert_mmHg_kPa;
+                        unit = s;
                     }
                 }
                 break;
@@ -58,7 +68,7 @@ public class IndicatedParameter : Parameter
                 break;
         }
         // idUnit indexes UNIT_STR and Formats, so both must follow ParamUnit order.
-        Unit = UNIT_STR[(int)idUnit];
+        Unit = unit;
         m_Format = Parameter.Formats[(int)idUnit];
     }
 

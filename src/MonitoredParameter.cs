@@ -15,9 +15,9 @@ public class MonitoredParameter : IndicatedParameter
 		m_monitorId = id;
 		m_unityID = id.ToString();
 		// Format and unit text are both looked up by the unit from ID_2_UNIT, so this table must
-		// have one entry per ID in enum order.
+		// have one entry per ID in enum order; the base constructor has set the unit text for the
+		// chosen unit.
 		m_Format = Parameter.Formats[(int)ID_2_UNIT[ID]];
-		Unit = Parameter.UNIT_STR[(int)ID_2_UNIT[ID]];
 	}
 
 	/// <summary>Enables history recording for this parameter.

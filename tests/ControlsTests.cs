@@ -192,6 +192,19 @@ public class ControlsTests
     }
 
     [Fact]
+    public void MonitoredValuesAreLabelledInTheChosenUnits()
+    {
+        // The config screen stores the choices before the simulation is built.
+        UnityPlayer.Reset();
+        PlayerPrefs.SetString("pressure", "mbar");
+        PlayerPrefs.SetString("CO2", "kPa");
+        new GameObject("_appManager").AddComponent<ApplicationManager>();
+        MonitorLogic monitor = new GameObject("VentilatorLogic").AddComponent<VentilatorLogic>().monitorLogic;
+        Assert.Equal("mbar", monitor.GetMonitoredParam("MDL_O_PMAX").Unit);
+        Assert.Equal("kPa", monitor.GetMonitoredParam("MDL_O_ETCO2").Unit);
+    }
+
+    [Fact]
     public void ReadOutShowsMonitoredValueWithUnitAfterBreath()
     {
         VentilatorLogic vent = TestWorld.Build();
