@@ -557,7 +557,7 @@ public class BugReport : MonoBehaviour
 		Debug.LogWarning("localfile: " + localFile.url);
 
 		form.AddField("post_content", "<h1>BUG REPORT</h1>\n<p>A bug report came in from the Valnolor-C6 Simulator application.</p>");
-		string url = "http://www.dev.bugreport-relay.example/Valnolor/WebMail.php";
+		string url = "https://www.dev.bugreport-relay.example/Valnolor/WebMail.php";
 
 		var www = new WWW(url, form);
 		float timeout = 0;
