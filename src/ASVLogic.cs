@@ -39,7 +39,8 @@ internal class ASVLogic
         m_ParameterLogic = parameterLogic;
 
         Parameter startupParam = m_ParameterLogic.GetStartupParam(StartupControlID.IBW);
-        m_IBW = startupParam.GetCurrentValueFloat();
+        // Loads IBW with the safety minimum that follows from it.
+        updateIBW();
         // The same handler serves both startup parameters and tells them apart by ID.
         startupParam.registerEventHandler(onStartupValueChanged);
 
@@ -129,8 +130,7 @@ internal class ASVLogic
         if (m_IBW != newValue)
         {
             m_IBW = newValue;
-            // For example, IBW 70 gives 2 * 2.2 * 70 = 308. This is set only when IBW changes, not
-            // at construction.
+            // For example, IBW 70 gives 2 * 2.2 * 70 = 308.
             m_Vt_SafetyMin = 2 * C_VDS_PER_KG * m_IBW;
             updateMVTarget();
         }
