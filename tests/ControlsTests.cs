@@ -194,7 +194,9 @@ public class ControlsTests
     [Fact]
     public void MonitoredValuesAreLabelledInTheChosenUnits()
     {
-        // The config screen stores the choices before the simulation is built.
+        // The config screen stores the choices before the simulation is built; they are kept away
+        // from the PlayerPrefs file the start reads.
+        UnityPlayer.PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "SimulationTests");
         UnityPlayer.Reset();
         PlayerPrefs.SetString("pressure", "mbar");
         PlayerPrefs.SetString("CO2", "kPa");
